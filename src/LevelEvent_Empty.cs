@@ -1,0 +1,10 @@
+namespace Prinetix.Swaperoo
+{
+    /// <summary>
+    /// Empty level event.
+    /// </summary>
+    public class LevelEvent_Empty : LevelEvent
+    {
+
+    }
+}

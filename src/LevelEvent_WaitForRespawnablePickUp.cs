@@ -1,0 +1,44 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Prinetix.Swaperoo
+{
+    public class LevelEvent_WaitForRespawnablePickUp : LevelEvent
+    {
+        [SerializeField] private Respawner respawner;
+        private GameObject currentObject;
+        private bool pickedUp;
+
+        /// <summary>
+        /// The spawned object is tracked from level initialization onward, because Execute needs an
+        /// object that was spawned before the event ran.
+        /// </summary>
+        protected override void OnInitialize(LevelLoadedArgs args)
+        {
+            respawner.Spawned += OnObjectSpawned;
+        }
+
+        protected override IEnumerator Execute()
+        {
+            // This needs a spawn to have already happened, and the spawned object needs a
+            // PortableObject component.
+            currentObject.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
+            pickedUp = false;
+
+            while (!pickedUp)
+            {
+                yield return null;
+            }
+        }
+
+        private void OnObjectSpawned(GameObject obj)
+        {
+            currentObject = obj;
+        }
+
+        private void OnObjectPickedUp(PortableObject obj)
+        {
+            pickedUp = true;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Prinetix.Swaperoo
+{
+    /// <summary>
+    /// Empty asset used only as an identity key to match transitions.
+    /// </summary>
+    public class TransitionIdentifier : ScriptableObject
+    {
+    }
+}

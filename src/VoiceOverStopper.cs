@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Prinetix.Swaperoo
+{
+    public class VoiceOverStopper : MonoBehaviour
+    {
+        void Start()
+        {
+            VoiceOverPlayer.Stop();
+        }
+    }
+}
