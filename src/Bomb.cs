@@ -1,4 +1,3 @@
-using Prinetix.Swaperoo.Scripting;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Prinetix.Audio;
 using UnityEngine;
 
 namespace Prinetix.Swaperoo

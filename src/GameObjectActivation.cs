@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Prinetix.Audio;
 using UnityEngine;
 
 namespace Prinetix.Swaperoo

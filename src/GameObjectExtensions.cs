@@ -7,7 +7,7 @@ namespace Prinetix.Swaperoo
         /// <summary>
         /// True when the layer's bit is already set in the mask, so OR-ing it changes nothing.
         /// </summary>
-        public static bool IsLayerInMask(GameObject go, LayerMask layerMask)
+        public static bool IsLayerInMask(this GameObject go, LayerMask layerMask)
         {
             return layerMask == (layerMask | (1 << go.layer));
         }

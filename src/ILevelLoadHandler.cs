@@ -1,4 +1,3 @@
-using Kickstarter.Runtime.LevelLoading;
 
 namespace Prinetix.Swaperoo
 {

@@ -1,6 +1,4 @@
 using System;
-using Prinetix.Swaperoo.Extensions;
-using Prinetix.Utilities;
 using UnityEngine;
 
 namespace Prinetix.Swaperoo

@@ -1,4 +1,3 @@
-using Prinetix.Swaperoo.Extensions;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

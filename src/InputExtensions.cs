@@ -7,7 +7,7 @@ namespace Prinetix.Swaperoo
         /// <summary>
         /// Returns false rather than throwing when the reference or its action is unassigned.
         /// </summary>
-        public static bool WasPressed(InputActionReference actionReference)
+        public static bool WasPressed(this InputActionReference actionReference)
         {
             return actionReference != null
                 && actionReference.action != null

@@ -7,7 +7,7 @@ namespace Prinetix.Swaperoo
         /// <summary>
         /// Removes one occurrence per entry in toRemove; duplicates in toRemove remove that many.
         /// </summary>
-        public static void Remove<T>(List<T> collection, List<T> toRemove)
+        public static void Remove<T>(this List<T> collection, List<T> toRemove)
         {
             foreach (var item in toRemove)
             {

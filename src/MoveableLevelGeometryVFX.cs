@@ -1,4 +1,3 @@
-using Prinetix.Localization;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;

@@ -177,6 +177,18 @@ namespace Prinetix.Swaperoo
             }
         }
 
+        public void OnPickedUp()
+        {
+            // Stores the current Rigidbody configuration so OnDropped can restore it.
+            backupConfig = new RigidbodyConfig(rigidbody);
+            PickedUpConfig.ApplyTo(rigidbody);
+
+            IsPickedUp = true;
+            GetComponent<Collider>().material = pickedUpPhysicMaterial;
+
+            PickedUp?.Invoke(this);
+        }
+
         public void OnDropped()
         {
             // Keeps only downward vertical speed; horizontal and upward motion are removed.

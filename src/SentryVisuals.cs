@@ -1,4 +1,3 @@
-using Swaperoo;
 using UnityEngine;
 using UnityEngine.VFX;
 

@@ -1,5 +1,3 @@
-using Prinetix.Audio;
-using Swaperoo;
 using UnityEngine;
 
 namespace Prinetix.Swaperoo

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Swaperoo;
 using UnityEngine;
 
 namespace Prinetix.Swaperoo

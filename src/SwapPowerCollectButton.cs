@@ -1,5 +1,4 @@
 using System;
-using Prinetix.Audio;
 using UnityEngine;
 using UnityEngine.VFX;
 

@@ -1,4 +1,3 @@
-using Prinetix.Swaperoo.Scripting;
 using System;
 using UnityEngine;
 

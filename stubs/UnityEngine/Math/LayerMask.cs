@@ -1,0 +1,93 @@
+// Stand-in for Unity's math types (UnityEngine.LayerMask): a 32-bit layer mask and the layer-name table so the game's code can run without the engine.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct LayerMask
+    {
+        private static readonly string[] layerNames = CreateDefaultNames();
+
+        [SerializeField] private int m_Mask;
+
+        public int value
+        {
+            get => m_Mask;
+            set => m_Mask = value;
+        }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+
+        public static implicit operator LayerMask(int intVal)
+        {
+            LayerMask mask;
+            mask.m_Mask = intVal;
+            return mask;
+        }
+
+        private static string[] CreateDefaultNames()
+        {
+            string[] names = new string[32];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = "";
+            }
+            names[0] = "Default";
+            names[1] = "TransparentFX";
+            names[2] = "Ignore Raycast";
+            names[4] = "Water";
+            names[5] = "UI";
+            return names;
+        }
+
+        /// <summary>
+        /// Not a Unity API: in Unity user layers are named in the project settings; here the host
+        /// or a test names them. An empty name or null clears the layer's name.
+        /// </summary>
+        public static void SetLayerName(int layer, string name)
+        {
+            if (layer < 0 || layer >= layerNames.Length)
+            {
+                throw new ArgumentOutOfRangeException(nameof(layer), "Layer numbers go from 0 to 31.");
+            }
+            layerNames[layer] = name ?? "";
+        }
+
+        /// <summary>The layer's name, or "" when it has none.</summary>
+        public static string LayerToName(int layer)
+        {
+            return layer >= 0 && layer < layerNames.Length ? layerNames[layer] : "";
+        }
+
+        /// <summary>The number of the named layer, or -1 when no layer has that name.</summary>
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName))
+            {
+                return -1;
+            }
+            return Array.IndexOf(layerNames, layerName);
+        }
+
+        /// <summary>The mask with the bits of the named layers set; unknown names are skipped.</summary>
+        public static int GetMask(params string[] layerNames)
+        {
+            if (layerNames == null)
+            {
+                throw new ArgumentNullException(nameof(layerNames));
+            }
+            int mask = 0;
+            foreach (string name in layerNames)
+            {
+                int layer = NameToLayer(name);
+                if (layer != -1)
+                {
+                    mask |= 1 << layer;
+                }
+            }
+            return mask;
+        }
+
+        public override string ToString() => "LayerMask(" + m_Mask + ")";
+    }
+}
