@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Host;
+using Prinetix.Swaperoo;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,15 +12,36 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Each test starts from a reset engine with its own persistent-data folder.
+    /// Each test starts from a reset engine, fresh game statics and its own persistent-data folder.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
         protected EngineTest()
         {
             EngineLoop.Reset();
+            ResetStatic(typeof(SceneLoader), "<CurrentLoadRequest>k__BackingField", "previousLoadRequest", "isLoading");
+            ResetStatic(typeof(LevelManager), "<Session>k__BackingField");
+            ResetStatic(typeof(SaveFile), "<Current>k__BackingField");
             EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(EngineLoop.PersistentDataPath);
+        }
+
+        /// <summary>Boots through the host's scenes until the main menu is active.</summary>
+        protected static void BootToMenu()
+        {
+            GameScenes.Register();
+            GameScenes.Start();
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.MainMenu, 5));
+            EngineLoop.RunFor(0.5f);
+        }
+
+        private static void ResetStatic(Type type, params string[] fields)
+        {
+            foreach (var field in fields)
+            {
+                var info = type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                info.SetValue(null, info.FieldType.IsValueType ? Activator.CreateInstance(info.FieldType) : null);
+            }
         }
 
         public void Dispose()

@@ -59,6 +59,8 @@ namespace UnityEngine
         internal static void RaiseLogged(LogType type, string message) => Logged?.Invoke(type, message);
 
         /// <summary>Runs an action during the next frame (async operations complete this way).</summary>
+        internal static readonly List<Action> completions = new List<Action>();
+
         internal static void Schedule(Action action) => scheduled.Add((Time.frameCount + 1, action));
 
         /// <summary>One frame of Time.fixedDeltaTime unscaled seconds.</summary>
@@ -79,6 +81,11 @@ namespace UnityEngine
                     s.action();
                 }
             Lifecycle.RunStarts();
+            foreach (var c in completions.ToArray())
+            {
+                completions.Remove(c);
+                c();
+            }
 
             Time.acc += Time.dt;
             while (Time.acc >= Time.fixedDeltaTime - 1e-7 && Time.fixedDeltaTime > 0f)
@@ -138,6 +145,7 @@ namespace UnityEngine
             Lifecycle.Clear();
             Coroutines.Clear();
             pendingDestroys.Clear();
+            completions.Clear();
             scheduled.Clear();
             SceneManager.Clear();
             Time.t = Time.ut = Time.rt = Time.ft = Time.acc = 0;

@@ -65,6 +65,7 @@ namespace UnityEngine
                 foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)CreateLike(type);
+            FillSerializedDefaults(c);
             c.go = this;
             components.Add(c);
             Lifecycle.ComponentAdded(c);
@@ -237,6 +238,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)CreateLike(type);
+            FillSerializedDefaults(so);
             so.objName = "";
             Lifecycle.RegisterAsset(so);
             return so;

@@ -170,8 +170,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             result = value;
             status = ok ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             done = true;
-            foreach (var c in completed.ToArray()) c.call();
-            completed.Clear();
+            // As in Unity, Completed callbacks run after the loaded objects have had their Start.
+            EngineLoop.completions.Add(() =>
+            {
+                foreach (var c in completed.ToArray()) c.call();
+                completed.Clear();
+            });
         }
 
         internal void Add(Delegate key, Action call)
