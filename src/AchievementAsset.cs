@@ -23,7 +23,7 @@ namespace Prinetix.Swaperoo
                 return;
             }
 
-            Debug.Log($"[AchievementManager] Requesting achievement unlock: {identifier}");
+            Debug.Log($"[{nameof(AchievementManager)}] Requesting achievement unlock: {identifier}");
             SteamUserStats.SetAchievement(identifier);
             // SetAchievement only changes local state; StoreStats sends it to the server.
             SteamUserStats.StoreStats();

@@ -64,15 +64,18 @@ namespace Host
             });
             foreach (var level in Levels)
             {
-                SceneCatalog.Register(level, _ =>
-                {
-                    Room(LevelSpawn);
-                    var exit = new GameObject("LevelEndPortal");
-                    exit.transform.position = LevelSpawn + new Vector3(0, 1, 4);
-                    Trigger(exit, new Vector3(2, 2, 1));
-                    Add<LevelEndPortal>(exit, ("playerTag", PlayerTag), ("enterSoundEvent", new Event("Play_Portal_Enter")));
-                });
+                SceneCatalog.Register(level, _ => BuildLevel());
             }
+        }
+
+        /// <summary>What every level holds: a floor, the spawn marker and, ahead of it, the exit portal.</summary>
+        public static void BuildLevel()
+        {
+            Room(LevelSpawn);
+            var exit = new GameObject("LevelEndPortal");
+            exit.transform.position = LevelSpawn + new Vector3(0, 1, 8);
+            Trigger(exit, new Vector3(2, 2, 1));
+            Add<LevelEndPortal>(exit, ("playerTag", PlayerTag), ("enterSoundEvent", new Event("Play_Portal_Enter")));
         }
 
         /// <summary>The first scene, as Unity would open it: Bootstrap starts the game.</summary>
@@ -186,7 +189,7 @@ namespace Host
             Add<ScriptableTags>(marker, ("tags", new List<ScriptableTag> { SpawnTag }));
         }
 
-        private static void Trigger(GameObject gameObject, Vector3 size)
+        public static void Trigger(GameObject gameObject, Vector3 size)
         {
             var box = gameObject.AddComponent<BoxCollider>();
             box.size = size;
@@ -215,14 +218,14 @@ namespace Host
             return component;
         }
 
-        private static GameObject Inactive(string name)
+        public static GameObject Inactive(string name)
         {
             var gameObject = new GameObject(name);
             gameObject.SetActive(false);
             return gameObject;
         }
 
-        private static GameObject Child(GameObject parent, string name)
+        public static GameObject Child(GameObject parent, string name)
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);

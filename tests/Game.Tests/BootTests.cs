@@ -32,6 +32,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelWithoutLoadingRoomLoadsDirectly()
+        {
+            var player = LoadLevel();
+            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+        }
+
+        [Fact]
         public void ASecondRequestDuringALoadIsRefused()
         {
             GameScenes.Register();

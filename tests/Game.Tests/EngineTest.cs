@@ -6,6 +6,7 @@ using Prinetix.Swaperoo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -33,6 +34,26 @@ namespace Game.Tests
             GameScenes.Start();
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameScenes.MainMenu, 5));
             EngineLoop.RunFor(0.5f);
+        }
+
+        /// <summary>
+        /// Boots to the menu, then loads the level at that index (without a loading room by
+        /// default) with the extra objects the test builds into it; returns the spawned player.
+        /// </summary>
+        protected static FirstPersonController LoadLevel(Action content = null, int index = 1)
+        {
+            BootToMenu();
+            string key = GameScenes.Levels[index];
+            SceneCatalog.Register(key, _ =>
+            {
+                GameScenes.BuildLevel();
+                content?.Invoke();
+            });
+            LevelManager.LoadLevel(index);
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == key
+                && Object.FindObjectOfType<FirstPersonController>(), 10));
+            EngineLoop.RunFor(0.5f);
+            return Object.FindObjectOfType<FirstPersonController>();
         }
 
         private static void ResetStatic(Type type, params string[] fields)
