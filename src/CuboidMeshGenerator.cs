@@ -53,7 +53,7 @@ namespace Prinetix.Swaperoo
         [SerializeField] private float verticalColliderExtension;
 
         /// <summary>
-        /// Listeners attach here; no code in this class raises it.
+        /// Raised by UpdateMesh once the mesh and the collider are rebuilt.
         /// </summary>
         public Action MeshUpdated;
         
@@ -100,6 +100,23 @@ namespace Prinetix.Swaperoo
 
         public void UpdateMesh()
         {
+            CreateMeshData();
+
+            // One mesh per generator, rebuilt in place; faces and bevels are two submeshes.
+            if (!mesh)
+                mesh = new Mesh { name = $"{name}_Cuboid" };
+
+            mesh.Clear();
+            mesh.SetVertices(vertices);
+            mesh.SetNormals(normals);
+            mesh.SetUVs(0, uvs);
+            mesh.subMeshCount = 2;
+            mesh.SetTriangles(faceTriangles, 0);
+            mesh.SetTriangles(bevelWidth > 0 ? bevelTriangles : new List<int>(), 1);
+            meshFilter.sharedMesh = mesh;
+
+            UpdateCollider();
+            MeshUpdated?.Invoke();
         }
 
         public void DeleteMesh()

@@ -82,6 +82,20 @@ namespace Prinetix.Swaperoo
 
         public void UpdateMesh()
         {
+            CreateMeshData();
+
+            // One mesh per generator, rebuilt in place.
+            if (!mesh)
+                mesh = new Mesh { name = $"{name}_Plane" };
+
+            mesh.Clear();
+            mesh.SetVertices(vertices);
+            mesh.SetNormals(normals);
+            mesh.SetUVs(0, uvs);
+            mesh.SetTriangles(triangles, 0);
+            meshFilter.sharedMesh = mesh;
+
+            UpdateCollider();
         }
 
         public void DeleteMesh()
