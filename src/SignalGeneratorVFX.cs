@@ -29,11 +29,7 @@ namespace Prinetix.Swaperoo
             // generator's source.
             energySourceMaterial = energySourceRenderer.material;
         }
-        /// <summary>
-        /// Unsubscribes in OnDestroy although subscription happens in OnEnable, so each enable
-        /// after a disable adds another handler.
-        /// </summary>
-        private void OnDestroy()
+        private void OnDisable()
         {
             emitter.ValidColliderEnter -= OnValidColliderEnter;
             emitter.ValidColliderExit -= OnValidColliderExit;
