@@ -39,14 +39,13 @@ namespace Prinetix.Swaperoo
 
         private void OnDisable()
         {
-            // After Kill the reference stays non-null, so signals after a disable or enable use a
-            // dead tween.
+            // The killed tween is built anew on the next signal.
             AnimationTween.Kill();
         }
 
         public void OnSignalResponseChanged(bool signal)
         {
-            if (AnimationTween == null)
+            if (!AnimationTween.IsActive())
             {
                 AnimationTween = BuildTween();
                 // Auto-kill is turned off so the tween survives reaching either end and can be

@@ -50,10 +50,14 @@ namespace Prinetix.Swaperoo.SignalResponse
         public void OnSignalResponseChanged(bool signal)
         {
             // The sequence is built lazily on the first signal, so element tweens are created only
-            // then.
+            // then; a sequence killed by OnDisable is rebuilt from reset elements.
             if (animationSequence == null)
             {
                 BuildSequence();
+            }
+            else if (!animationSequence.IsActive())
+            {
+                RebuildSequence();
             }
 
             // A change while playing reverses smoothly through a time scale turn instead of
