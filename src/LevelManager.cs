@@ -33,6 +33,13 @@ namespace Prinetix.Swaperoo
             LevelLoadRequest.SceneLoaded -= OnSceneLoaded;
         }
 
+        private void Update()
+        {
+            // The reload input restarts the current level and keeps its checkpoint.
+            if (PlayerInput.ReloadLevel)
+                ReloadCurrentLevel(false);
+        }
+
         public static int GetLevelIndex(object key)
         {
             return instance.levelDatabase.IndexOfLevel(key);
