@@ -104,7 +104,7 @@ namespace Prinetix.Swaperoo
         {
             // A still-inactive scene is activated first so it can be unloaded. Unloading follows
             // the reverse of the load order.
-            if (!sceneHandle.Result.Scene.isLoaded)
+            if (sceneHandle.IsValid() && !sceneHandle.Result.Scene.isLoaded)
             {
                 var op = sceneHandle.Result.ActivateAsync();
                 while (!op.isDone) yield return null;

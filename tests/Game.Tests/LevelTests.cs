@@ -128,6 +128,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARequestWithoutALevelShowsOnlyTheLoadingRoomAndIsUnloadedByTheNext()
+        {
+            BootToMenu();
+            SceneLoader.LoadScene(new LevelLoadRequest(null, true));
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<FirstPersonController>(), 5));
+            EngineLoop.RunFor(1);
+            Assert.Equal(GameScenes.LoadingRoom, Active);
+            Assert.True(Logged(LogType.Warning, "key is null"));
+
+            LevelManager.LoadLevel(1);
+            Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
+            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
+        }
+
+        [Fact]
         public void EnteringTheEndPortalLoadsTheNextLevelAndSavesTheProgress()
         {
             LoadLevel();

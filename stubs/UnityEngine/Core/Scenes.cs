@@ -196,7 +196,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => op != null && op.done;
         public bool IsValid() => op != null && !op.released;
         public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
-        public TObject Result => op != null && op.result is TObject r ? r : default;
+        /// <summary>As in Unity, reading the result of an invalid (never started or released) handle throws.</summary>
+        public TObject Result => !IsValid() ? throw new Exception("Attempting to use an invalid operation handle")
+            : op.result is TObject r ? r : default;
         public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
