@@ -48,6 +48,7 @@ namespace Prinetix.Swaperoo
             if (!unlockPortalInstantly)
             {
                 SaveFile.Current.MonologueFinished = true;
+                SaveFile.Current.Save();
             }
 
             portal.SetPortalActive(true);
@@ -77,6 +78,7 @@ namespace Prinetix.Swaperoo
             if (!unlockPortalInstantly)
             {
                 SaveFile.Current.MonologueFinished = true;
+                SaveFile.Current.Save();
                 portal.SetPortalActive(true);
             }
         }
