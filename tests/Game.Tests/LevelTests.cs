@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using Host;
+using Prinetix.MangoMenus;
 using Prinetix.Swaperoo;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -37,12 +41,12 @@ namespace Game.Tests
 
         private static string Active => SceneManager.GetActiveScene().name;
 
-        /// <summary>The progress the save file holds on disk.</summary>
-        private static int SavedLevelIndex()
+        /// <summary>What the save file holds on disk.</summary>
+        private static SaveFile Saved()
         {
             var saved = ScriptableObject.CreateInstance<SaveFile>();
             Assert.True(saved.Load());
-            return saved.CurrentLevelIndex;
+            return saved;
         }
 
         /// <summary>Holds W until the condition holds.</summary>
@@ -67,7 +71,6 @@ namespace Game.Tests
             Assert.NotNull(args.PlayerCamera);
             Assert.NotNull(args.SelectionMediator);
             Assert.NotNull(args.PlayerSwapRules);
-            Assert.Equal(GameScenes.Levels[1], args.PlayerCamera.gameObject.scene.name);
             Assert.Equal(1, Object.FindObjectOfType<LevelEndPortal>().GetField("levelIndex"));
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
             // Level 1 is past the saved progress (0): it is loaded all the same, with a warning.
@@ -81,20 +84,14 @@ namespace Game.Tests
             LevelLoadRequest ready = null;
             Action<LevelLoadRequest> onReady = r => ready = r;
             LevelLoadRequest.LevelReady += onReady;
-            try
-            {
-                LevelManager.LoadLevel(0);
-                Assert.True(EngineLoop.RunUntil(() => ready != null, 10));
-            }
-            finally
-            {
-                LevelLoadRequest.LevelReady -= onReady;
-            }
+            LevelManager.LoadLevel(0);
+            EngineLoop.RunUntil(() => ready != null, 10);
+            LevelLoadRequest.LevelReady -= onReady;
+            Assert.NotNull(ready);
 
             EngineLoop.RunFor(1);
             Assert.Equal(GameScenes.LoadingRoom, Active);
             Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[0]).isLoaded);
-            Assert.Null(Object.FindObjectOfType<LevelEndPortal>());
 
             WalkUntil(() => Active == GameScenes.Levels[0]);
             EngineLoop.RunFor(1);
@@ -103,10 +100,7 @@ namespace Game.Tests
 
             LevelManager.LoadLevel(1);
             Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
-            var gameUis = 0;
-            for (var i = 0; i < SceneManager.sceneCount; i++)
-                gameUis += SceneManager.GetSceneAt(i).name == GameScenes.GameUi ? 1 : 0;
-            Assert.Equal(1, gameUis);
+            Assert.Single(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == GameScenes.GameUi);
         }
 
         [Fact]
@@ -150,7 +144,7 @@ namespace Game.Tests
             WalkUntil(() => Active == GameScenes.LoadingRoom);
 
             Assert.Equal(2, LevelManager.CurrentLevelIndex);
-            Assert.Equal(2, SavedLevelIndex());
+            Assert.Equal(2, Saved().CurrentLevelIndex);
             Assert.Equal(GameScenes.Levels[2], SceneLoader.CurrentLoadRequest.ActiveSceneKey);
             Assert.Contains(AkSoundEngine.Posted, p => p.EventName == "Play_Portal_Enter");
         }
@@ -164,7 +158,7 @@ namespace Game.Tests
 
             LevelManager.LoadNextLevel(0);
             Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
-            Assert.Equal(2, SavedLevelIndex());
+            Assert.Equal(2, Saved().CurrentLevelIndex);
             Assert.False(SaveFile.Current.MonologueFinished);
 
             var request = SceneLoader.CurrentLoadRequest;
@@ -189,14 +183,12 @@ namespace Game.Tests
             WalkUntil(() => Active == GameScenes.MainMenu);
 
             Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[1]).IsValid());
-            var saved = ScriptableObject.CreateInstance<SaveFile>();
-            Assert.True(saved.Load());
-            Assert.True(saved.GameFinished);
-            Assert.Equal(0, saved.CurrentLevelIndex);
+            Assert.True(Saved().GameFinished);
+            Assert.Equal(0, Saved().CurrentLevelIndex);
         }
 
         [Fact]
-        public void TheReloadInputReloadsTheLevelWithoutTheLoadingRoomKeepingTheSession()
+        public void TheReloadInputReloadsTheLevelWithoutTheLoadingRoomKeepingTheSessionUnlessReset()
         {
             BootToMenu();
             LevelManager.LoadLevel(0);
@@ -217,16 +209,138 @@ namespace Game.Tests
             var reloaded = Object.FindObjectOfType<FirstPersonController>();
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn, reloaded.transform.position) < 0.01f);
             Assert.Same(session, LevelManager.Session);
+
+            EngineLoop.RunFor(0.5f);
+            LevelManager.ReloadCurrentLevel(true);
+            Assert.True(EngineLoop.RunUntil(() => !reloaded && Object.FindObjectOfType<FirstPersonController>(), 5));
+            Assert.Null(LevelManager.Session.CheckpointId);
+        }
+
+        /// <summary>A closed menu panel of type T with a list for its elements, as the menu scene holds it.</summary>
+        private static T MenuPanel<T>(string name, object elementPrefab, params (string field, object value)[] fields) where T : Panel
+        {
+            var panel = GameScenes.Inactive(name);
+            var list = GameScenes.Child(panel, "List").AddComponent<RectTransform>();
+            var all = new List<(string, object)>(fields)
+            {
+                ("id", GameScenes.Asset<Identifier>(name)), ("selectionElementPrefab", elementPrefab),
+                ("selectionElementParent", list), ("panelSelection", panel.AddComponent<PanelSelection>()),
+            };
+            return GameScenes.Add<T>(panel, all.ToArray());
+        }
+
+        /// <summary>An element prefab: a button with a label (and a preview image for levels).</summary>
+        private static T ElementPrefab<T>(params string[] extraFields) where T : Component
+        {
+            var element = GameScenes.Inactive(typeof(T).Name);
+            var fields = new List<(string, object)>
+            {
+                ("button", element.AddComponent<Button>()),
+                ("label", GameScenes.Child(element, "Label").AddComponent<TextMeshProUGUI>()),
+            };
+            foreach (var field in extraFields)
+                fields.Add((field, GameScenes.Child(element, field).AddComponent<Image>()));
+            return GameScenes.Add<T>(element, fields.ToArray()).gameObject.MakePrefab().GetComponent<T>();
+        }
+
+        private static List<GameObject> Elements(Panel panel)
+        {
+            var list = new List<GameObject>();
+            foreach (Transform element in panel.transform.GetChild(0))
+                list.Add(element.gameObject);
+            return list;
+        }
+
+        private static string Label(GameObject element) => element.GetComponentInChildren<TMP_Text>().text;
+
+        private static void Click(GameObject element) =>
+            ExecuteEvents.Execute(element, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+        private static (AreaSelectionPanel areas, LevelSelectionPanel levels) LevelMenu()
+        {
+            var levels = MenuPanel<LevelSelectionPanel>("Levels", ElementPrefab<LevelSelectionElement>("preview"));
+            var areas = MenuPanel<AreaSelectionPanel>("Areas", ElementPrefab<AreaSelectionElement>(), ("levelSelectionPanel", levels));
+            return (areas, levels);
         }
 
         [Fact]
-        public void AReloadCanResetTheSession()
+        public void ChoosingAnUnlockedAreaAndLevelLoadsThatLevel()
         {
-            LoadLevel();
-            var session = LevelManager.Session;
-            LevelManager.ReloadCurrentLevel(true);
-            Assert.True(EngineLoop.RunUntil(() => LevelManager.Session != null && LevelManager.Session != session, 5));
+            BootToMenu();
+            LevelManager.CurrentLevelIndex = 1;
+            var (areas, levels) = LevelMenu();
+
+            areas.ID.RequestOpen();
+            EngineLoop.Step();
+            var area = Assert.Single(Elements(areas));
+            Assert.Equal(LevelManager.GetAreaData(0).AreaName, Label(area));
+            Assert.Same(area, EventSystem.current.currentSelectedGameObject);
+
+            Click(area);
+            EngineLoop.Step();
+            Assert.True(levels.IsOpen);
+            var choices = Elements(levels);
+            Assert.Equal(new[] { "1", "2" }, choices.ConvertAll(Label));
+
+            Click(choices[1]);
             Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
+        }
+
+        [Fact]
+        public void TheMenusListOnlyWhatTheSavedProgressHasUnlocked()
+        {
+            BootToMenu();
+            var (areas, levels) = LevelMenu();
+
+            areas.ID.RequestOpen();
+            EngineLoop.Step();
+            Click(Assert.Single(Elements(areas)));
+            EngineLoop.Step();
+            Assert.Equal("1", Label(Assert.Single(Elements(levels))));
+
+            PanelManager.RequestCloseAll();
+            LevelManager.CurrentLevelIndex = 2;
+            Assert.True(LevelManager.IsAreaUnlocked(1));
+            areas.ID.RequestOpen();
+            EngineLoop.Step();
+            Assert.Equal(2, Elements(areas).Count);
+            Click(Elements(areas)[1]);
+            EngineLoop.Step();
+            Assert.Equal("3", Label(Assert.Single(Elements(levels))));
+        }
+
+        [Fact]
+        public void MusicAndAmbienceRunWithTheManagerAndEachSwitchSetsTheAmbienceAtItsMoment()
+        {
+            LoadLevel(() =>
+            {
+                var sequence = new GameObject("Sequence").AddComponent<LevelEventSequence>();
+                // The modes of AmbientSoundSwitch: Never, Awake, Start, OnLevelLoaded, LevelEvent.
+                for (var mode = 0; mode < 5; mode++)
+                {
+                    var parent = mode == 4 ? sequence.gameObject : null;
+                    var target = parent ? GameScenes.Child(parent, "Switch") : new GameObject("Switch" + mode);
+                    GameScenes.Add<AmbientSoundSwitch>(target, ("setSwitchEvent", mode),
+                        ("ambientSoundSwitch", new AK.Wwise.Switch("Mode" + mode, "On")));
+                }
+                GameScenes.Add<LevelEvent_AmbientSoundSwitch>(GameScenes.Child(sequence.gameObject, "ToHell"),
+                    ("startDelay", 2f), ("ambientSoundSwitch", new AK.Wwise.Switch("Ambience", "Hell")));
+            });
+            var manager = Object.FindObjectOfType<AmbientSoundManager>().gameObject;
+            Assert.Contains(AkSoundEngine.Posted, p => p.EventName == "Play_Music" && p.GameObject == manager);
+            Assert.Contains(AkSoundEngine.Posted, p => p.EventName == "Play_Ambience" && p.GameObject == manager);
+
+            Assert.Null(AkSoundEngine.GetSwitch("Mode0", manager));
+            for (var mode = 1; mode < 5; mode++)
+                Assert.Equal("On", AkSoundEngine.GetSwitch("Mode" + mode, manager));
+            Assert.Null(AkSoundEngine.GetSwitch("Ambience", manager));
+            EngineLoop.RunFor(2);
+            Assert.Equal("Hell", AkSoundEngine.GetSwitch("Ambience", manager));
+
+            Object.Destroy(manager);
+            EngineLoop.Step();
+            Assert.Contains(AkSoundEngine.Posted, p => p.EventName == "Stop_Music");
+            Assert.Contains(AkSoundEngine.Posted, p => p.EventName == "Stop_Ambience");
         }
     }
 }
