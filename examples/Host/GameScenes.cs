@@ -98,10 +98,14 @@ namespace Host
                 ("image", fadeObject.GetComponent<Image>()), ("duration", 0.25f));
             Add<TransitionManager>(transitions, ("DefaultTransition", fade));
 
-            var subtitles = new GameObject("Subtitles", typeof(CanvasGroup), typeof(Image), typeof(TextMeshProUGUI));
-            var visual = Add<SubtitleVisual>(subtitles, ("layoutCanvasGroup", subtitles.GetComponent<CanvasGroup>()),
-                ("HideCanvasGroup", subtitles.GetComponent<CanvasGroup>()), ("text", subtitles.GetComponent<TextMeshProUGUI>()),
-                ("letterbox", subtitles.GetComponent<Image>()));
+            // The credits fade the outer group; lines and the subtitle option act on the letterbox inside it.
+            var subtitles = new GameObject("Subtitles", typeof(CanvasGroup));
+            var letterbox = new GameObject("Letterbox", typeof(CanvasGroup), typeof(Image));
+            letterbox.transform.SetParent(subtitles.transform);
+            var text = Child(letterbox, "Text").AddComponent<TextMeshProUGUI>();
+            var visual = Add<SubtitleVisual>(subtitles, ("layoutCanvasGroup", letterbox.GetComponent<CanvasGroup>()),
+                ("HideCanvasGroup", subtitles.GetComponent<CanvasGroup>()), ("text", text),
+                ("letterbox", letterbox.GetComponent<Image>()));
             Add<SubtitlePlayer>(subtitles, ("visuals", visual));
 
             Add<AmbientSoundManager>(new GameObject("AmbientSoundManager"), ("musicPlayEvent", new Event("Play_Music")),
