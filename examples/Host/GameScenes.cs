@@ -34,6 +34,8 @@ namespace Host
         public static ScriptableTag PlayerTag { get; private set; }
         public static ScriptableTag SpawnTag { get; private set; }
         public static LevelDatabaseAsset LevelDatabase { get; private set; }
+        /// <summary>The tag the swap beam knows barriers by.</summary>
+        public static ScriptableTag BarrierTag { get; private set; }
 
         /// <summary>
         /// Creates the assets the scenes share and registers every scene builder. Call it after
@@ -43,6 +45,7 @@ namespace Host
         {
             PlayerTag = Asset<ScriptableTag>("Player");
             SpawnTag = Asset<ScriptableTag>("PlayerSpawnPosition");
+            BarrierTag = Asset<ScriptableTag>("Barrier");
             var areas = new List<AreaData>
             {
                 Area("area_1", Level(Levels[0], true), Level(Levels[1], false)),
@@ -127,6 +130,9 @@ namespace Host
         private static FirstPersonController PlayerPrefab()
         {
             var player = Inactive("Player");
+            var capsule = player.AddComponent<CapsuleCollider>();
+            var body = player.AddComponent<Rigidbody>();
+            body.isKinematic = true;
             var movement = player.AddComponent<CharacterMovement>();
             var head = new GameObject("CameraTarget");
             head.transform.SetParent(player.transform);
@@ -138,7 +144,8 @@ namespace Host
             Add<PortableObjectPicker>(player, ("characterMovement", movement), ("head", head.transform), ("interactionLayers", interaction));
             Add<PlayerInteractionController>(player, ("interactionLayers", interaction));
             Add<PlayerStatus>(player);
-            var swapable = Add<SwapablePlayer>(player, ("firstPersonController", controller), ("curve", AnimationCurve.Linear(0, 0, 1, 1)));
+            var swapable = Add<SwapablePlayer>(player, ("firstPersonController", controller), ("curve", AnimationCurve.Linear(0, 0, 1, 1)),
+                ("swapPositionTarget", body), ("playerColliders", new Collider[] { capsule }));
             var swapInput = new GameObject("SwapInput");
             swapInput.transform.SetParent(player.transform);
             Add<SwapInput>(swapInput, ("player", new SerializableInterface<ISwapable>(swapable)));
@@ -152,8 +159,10 @@ namespace Host
             var cam = cameraObject.AddComponent<Camera>();
             Add<MainCamera>(cameraObject, ("cam", cam));
             var aimAssist = cameraObject.AddComponent<AimAssist>();
-            var firstPersonCamera = Add<FirstPersonCamera>(cameraObject, ("aimAssist", aimAssist),
-                ("virtualCamera", cameraObject.AddComponent<CinemachineVirtualCamera>()));
+            var virtualCamera = cameraObject.AddComponent<CinemachineVirtualCamera>();
+            var firstPersonCamera = Add<FirstPersonCamera>(cameraObject, ("aimAssist", aimAssist), ("virtualCamera", virtualCamera));
+            Add<PlayerSwapCameraEffects>(cameraObject, ("camera", virtualCamera),
+                ("FOVOffset", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 10), new Keyframe(1, 0))));
             var source = new SerializableInterface<IRaycastSource>(firstPersonCamera);
 
             var hands = Child(cameraObject, "Hands");
@@ -162,11 +171,38 @@ namespace Host
             Add<PlayerHandAnimator>(hands, ("animator", hands.AddComponent<Animator>()));
             Add<PlayerHandVFX>(hands, ("playerHandRenderer", handRenderer), ("loseSelectionVFX", hands.AddComponent<ParticleSystem>()),
                 ("swapCollectionEmissionCurve", AnimationCurve.Linear(0, 0, 1, 1)));
-            Add<SwapBeamVFX>(Child(cameraObject, "SwapBeam"), ("raycastSource", source), ("beamStartPosition", hands.transform));
+            Add<SwapBeamVFX>(Child(cameraObject, "SwapBeam"), ("raycastSource", source), ("beamStartPosition", hands.transform),
+                ("beamPrefab", BeamPrefab()), ("swapBeamHit", Particles("SwapBeamHit").gameObject), ("barrierTag", BarrierTag),
+                ("beamFireEvent", new Event("Play_Beam_Fire")), ("beamHitEvent", new Event("Play_Beam_Hit")));
             var crosshair = Child(cameraObject, "Crosshair");
             Add<CrosshairAnimator>(crosshair, ("raycastSource", source), ("crosshairImage", crosshair.AddComponent<Image>()),
                 ("interactionLayers", Asset<LayerMaskAsset>("CrosshairLayers").SetField("mask", (LayerMask)(~0))));
             return cameraObject.MakePrefab().GetComponent<FirstPersonCamera>();
+        }
+
+        /// <summary>One shot of the swap beam: a smooth background line and a jittered foreground line with particles.</summary>
+        private static GameObject BeamPrefab()
+        {
+            var beam = Inactive("SwapBeamShot");
+            var background = Child(beam, "Background").AddComponent<LineRenderer>();
+            background.sharedMaterial = new Material((Shader)null);
+            var foreground = Child(beam, "Foreground").AddComponent<LineRenderer>();
+            foreground.sharedMaterial = new Material((Shader)null);
+            var visuals = new SwapBeamVisual[]
+            {
+                Add<SwapBeamBackgroundVisual>(background.gameObject, ("lineRenderer", background), ("alphaCurve", AnimationCurve.Linear(0, 0, 1, 1))),
+                Add<SwapBeamForegroundVisual>(foreground.gameObject, ("lineRenderer", foreground), ("beamParticle", Particles("BeamParticle"))),
+            };
+            Add<SwapBeam>(beam, ("swapBeamVisuals", visuals));
+            return beam.MakePrefab();
+        }
+
+        private static ParticleSystem Particles(string name)
+        {
+            var particles = Inactive(name);
+            var system = particles.AddComponent<ParticleSystem>();
+            particles.MakePrefab();
+            return system;
         }
 
         private static GameObject SwapSystemPrefab()
@@ -174,7 +210,12 @@ namespace Host
             var system = Inactive("SwapSystem");
             var mediator = system.AddComponent<SwapMediator>();
             Add<PlayerSwapRules>(system, ("swapMediator", mediator));
-            system.AddComponent<SelectionMediator>();
+            var selection = system.AddComponent<SelectionMediator>();
+            // The selection rules SelectionMediator.Initialize collects from its object.
+            Add<SelectionDelayRule>(system, ("selectionMediator", selection), ("delayBeforeSelect", 0.2f), ("delayBeforeDeselect", 0.2f));
+            Add<SelectionOfSwapObjectsRule>(system, ("swapMediator", mediator));
+            system.AddComponent<SelectionOfRespawningObjectsRule>();
+            system.AddComponent<BombSelectionRules>();
             return system.MakePrefab();
         }
 
