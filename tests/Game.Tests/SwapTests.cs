@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Prinetix.Swaperoo;
@@ -13,7 +14,10 @@ namespace Game.Tests
         private const string ObjectSwapKey = "<Mouse>/rightButton";
 
         /// <summary>A 1 x 2 x 1 pillar standing on the floor, its body its own transform, as a level's swapable would be.</summary>
-        private static Swapable Pillar(string name, Vector3 floorPosition, bool playerSwapable = false, bool reswapable = false)
+        private static Swapable Pillar(string name, Vector3 floorPosition, bool playerSwapable = false, bool reswapable = false) =>
+            Pillar<Swapable>(name, floorPosition, playerSwapable, reswapable);
+
+        private static T Pillar<T>(string name, Vector3 floorPosition, bool playerSwapable = false, bool reswapable = false) where T : Swapable
         {
             var pillar = new GameObject(name);
             pillar.transform.position = floorPosition + Vector3.up;
@@ -21,8 +25,19 @@ namespace Game.Tests
             box.size = new Vector3(1, 2, 1);
             var body = pillar.AddComponent<Rigidbody>();
             body.isKinematic = true;
-            return GameScenes.Add<Swapable>(pillar, ("swapPositionTarget", body), ("swapOffsetCollider", box),
+            return GameScenes.Add<T>(pillar, ("swapPositionTarget", body), ("swapOffsetCollider", box),
                 ("playerSwapable", playerSwapable), ("reswapable", reswapable));
+        }
+
+        /// <summary>A barrier trigger standing on the floor, tagged as a barrier.</summary>
+        private static T Barrier<T>(Vector3 floorPosition, Vector3 size) where T : Barrier
+        {
+            var barrier = new GameObject(typeof(T).Name);
+            barrier.transform.position = floorPosition + Vector3.up * (size.y / 2);
+            GameScenes.Trigger(barrier, size);
+            GameScenes.Add<ScriptableTags>(barrier, ("tags", new List<ScriptableTag> { GameScenes.BarrierTag }));
+            return GameScenes.Add<T>(barrier, ("collider", barrier.GetComponent<BoxCollider>()),
+                ("reliableTrigger", barrier.AddComponent<ReliableTrigger>()), ("playerTag", GameScenes.PlayerTag));
         }
 
         private static void Press(string key)
@@ -91,6 +106,159 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(target, player.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + Vector3.up, pillar.transform.position) < 0.01f);
             Assert.Equal(fieldOfView, lens.m_Lens.FieldOfView, 3);
+        }
+
+        [Fact]
+        public void APlayerSwapIsRefusedForAnObjectMostlyAcrossASwapBarrier()
+        {
+            SwapBarrier barrier = null;
+            Swapable pillar = null;
+            var across = GameScenes.LevelSpawn + new Vector3(0, 0, 4.3f);
+            var player = LoadLevel(() =>
+            {
+                barrier = Barrier<SwapBarrier>(GameScenes.LevelSpawn + new Vector3(0, 0, 4), new Vector3(10, 2, 0.2f));
+                // Its near face sticks through the barrier towards the player; its centre lies beyond.
+                Pillar("Plain", across);
+                pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(6, 0, 1), playerSwapable: true);
+            });
+            // An object that does not allow player swaps is never swapped with.
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+
+            // Swapped into the barrier, the pillar becomes one of its contacts.
+            Press(ObjectSwapKey);
+            Turn(80.54f);
+            Press(ObjectSwapKey);
+            Turn(-80.54f);
+            EngineLoop.RunFor(0.5f);
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(across + Vector3.up, pillar.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+
+            barrier.DisableBarrier();
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(across, player.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void CrossingAnUnmarkBarrierStripsMarksAndBlocksPlayerSwapsFromInside()
+        {
+            Swapable pillar = null;
+            var player = LoadLevel(() =>
+            {
+                pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, 5), playerSwapable: true);
+                Barrier<UnmarkBarrier>(GameScenes.LevelSpawn + new Vector3(0, 0, -2.5f), new Vector3(10, 2, 2));
+            });
+            var selection = Object.FindObjectOfType<SelectionMediator>();
+            var handEffect = Object.FindObjectOfType<PlayerHandVFX>().GetComponent<ParticleSystem>();
+            Press(ObjectSwapKey);
+            Assert.True(selection.IsSelected(pillar));
+
+            InputDriver.Press("<Keyboard>/s");
+            Assert.True(EngineLoop.RunUntil(() => player.transform.position.z < -2, 3));
+            InputDriver.Release("<Keyboard>/s");
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(0, selection.SelectionCount);
+            Assert.True(handEffect.isPlaying);
+
+            var inside = player.transform.position;
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(inside, player.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void AMarkedObjectIsUnmarkedByAimingAtItAgainOnceTheDelayHasPassed()
+        {
+            Swapable pillar = null;
+            LoadLevel(() => pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, 5)));
+            var selection = Object.FindObjectOfType<SelectionMediator>();
+
+            Press(ObjectSwapKey);
+            Press(ObjectSwapKey);
+            Assert.True(selection.IsSelected(pillar));
+
+            EngineLoop.RunFor(0.2f);
+            Press(ObjectSwapKey);
+            Assert.False(selection.IsSelected(pillar));
+            // The select delay now holds it unmarked for a moment, too.
+            Press(ObjectSwapKey);
+            Assert.False(selection.IsSelected(pillar));
+        }
+
+        [Fact]
+        public void ObjectsInARunningSwapCanNeitherBeMarkedNorSwappedWithThePlayer()
+        {
+            Swapable a = null;
+            var player = LoadLevel(() =>
+            {
+                var settings = GameScenes.Asset<ObjectSwapSettings>("SlowSwap");
+                settings.SelectDelay = 0.5f;
+                settings.Duration = 0.5f;
+                settings.CurvePrepareSwap = settings.CurveFinalizeSwap = AnimationCurve.Linear(0, 0, 1, 1);
+                a = Pillar("A", GameScenes.LevelSpawn + new Vector3(0, 0, 5), playerSwapable: true).SetField("VFXSettings", settings);
+                Pillar("B", GameScenes.LevelSpawn + new Vector3(5, 0, 5));
+            });
+            var selection = Object.FindObjectOfType<SelectionMediator>();
+            Press(ObjectSwapKey);
+            Turn(45);
+            Press(ObjectSwapKey);
+            Turn(-45);
+            EngineLoop.RunFor(0.2f);
+
+            Press(ObjectSwapKey);
+            Assert.False(selection.IsSelected(a));
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(3);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), a.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void ABombAboutToBlowOrALowBombWithAReswapableCannotBeMarked()
+        {
+            SwapCounterBomb spent = null, low = null;
+            LoadLevel(() =>
+            {
+                Pillar("Reswapable", GameScenes.LevelSpawn + new Vector3(0, 0, 5), reswapable: true);
+                spent = Pillar<SwapCounterBomb>("Spent", GameScenes.LevelSpawn + new Vector3(5, 0, 5)).SetField("startCounter", 0);
+                low = Pillar<SwapCounterBomb>("Low", GameScenes.LevelSpawn + new Vector3(-5, 0, 5)).SetField("startCounter", 1);
+            });
+            var selection = Object.FindObjectOfType<SelectionMediator>();
+
+            Turn(45);
+            Press(ObjectSwapKey);
+            Assert.False(selection.IsSelected(spent));
+            Turn(-45);
+            Press(ObjectSwapKey);
+            Assert.Equal(1, selection.SelectionCount);
+            Turn(-45);
+            Press(ObjectSwapKey);
+            // Marking the low bomb would have made a pair and cleared the marks for a swap.
+            Assert.Equal(1, selection.SelectionCount);
+        }
+
+        [Fact]
+        public void ReswapableObjectsSwapBackAfterTheReswapTime()
+        {
+            Swapable a = null, b = null;
+            LoadLevel(() =>
+            {
+                a = Pillar("A", GameScenes.LevelSpawn + new Vector3(0, 0, 5), reswapable: true);
+                b = Pillar("B", GameScenes.LevelSpawn + new Vector3(5, 0, 5));
+            });
+            Press(ObjectSwapKey);
+            Turn(45);
+            Press(ObjectSwapKey);
+
+            EngineLoop.RunFor(9);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), a.transform.position) < 0.01f);
+            EngineLoop.RunFor(2);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 1, 5), a.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), b.transform.position) < 0.01f);
         }
     }
 }
