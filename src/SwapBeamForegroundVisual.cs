@@ -28,9 +28,9 @@ namespace Prinetix.Swaperoo
             for (int i = 0; i < positionCount; i++)
             {
                 var position = lineRenderer.GetPosition(i);
-                // When inverted, the index runs from positionCount down to 1, not from count minus
-                // 1 down to 0.
-                var particleProgressIndex = invert ? positionCount - i : i;
+                // When inverted, the index runs from count minus 1 down to 0, mirroring the forward
+                // sweep.
+                var particleProgressIndex = invert ? positionCount - 1 - i : i;
                 // Delays span the first half of the duration. With 10 points and 0.2 s, point 5
                 // waits 0.05 s.
                 var delay = (particleProgressIndex / (float)positionCount) * duration * 0.5f;

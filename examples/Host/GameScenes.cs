@@ -169,13 +169,16 @@ namespace Host
             var handRenderer = hands.AddComponent<SkinnedMeshRenderer>();
             handRenderer.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
             Add<PlayerHandAnimator>(hands, ("animator", hands.AddComponent<Animator>()));
+            var collectVolume = Child(cameraObject, "SwapPowerCollectVolume").AddComponent<UnityEngine.Rendering.Volume>();
+            collectVolume.weight = 0;
             Add<PlayerHandVFX>(hands, ("playerHandRenderer", handRenderer), ("loseSelectionVFX", hands.AddComponent<ParticleSystem>()),
-                ("swapCollectionEmissionCurve", AnimationCurve.Linear(0, 0, 1, 1)));
+                ("swapCollectionEmissionCurve", AnimationCurve.Linear(0, 0, 1, 1)), ("swapPowerCollectVolume", collectVolume),
+                ("swapPowerReceivePivot", hands.transform), ("swapPowerCollectSoundEvent", new Event("Play_SwapPower_Collect")));
             Add<SwapBeamVFX>(Child(cameraObject, "SwapBeam"), ("raycastSource", source), ("beamStartPosition", hands.transform),
                 ("beamPrefab", BeamPrefab()), ("swapBeamHit", Particles("SwapBeamHit").gameObject), ("barrierTag", BarrierTag),
                 ("beamFireEvent", new Event("Play_Beam_Fire")), ("beamHitEvent", new Event("Play_Beam_Hit")));
             var crosshair = Child(cameraObject, "Crosshair");
-            Add<CrosshairAnimator>(crosshair, ("raycastSource", source), ("crosshairImage", crosshair.AddComponent<Image>()),
+            Add<CrosshairAnimator>(crosshair, ("raycastSource", source), ("crosshairImage", crosshair.AddComponent<Image>()), ("swapableHoverColor", Color.cyan),
                 ("interactionLayers", Asset<LayerMaskAsset>("CrosshairLayers").SetField("mask", (LayerMask)(~0))));
             return cameraObject.MakePrefab().GetComponent<FirstPersonCamera>();
         }

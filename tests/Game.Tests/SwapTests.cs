@@ -84,6 +84,7 @@ namespace Game.Tests
 
             Assert.Equal(0, selection.SelectionCount);
             Assert.True(Posted("Play_Deselect"));
+            Assert.False(highlight.enabled);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), a.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 1, 5), b.transform.position) < 0.01f);
         }
@@ -259,6 +260,172 @@ namespace Game.Tests
             EngineLoop.RunFor(2);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 1, 5), a.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), b.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void SwapInputIsOffAfterTheLevelLoadsUntilTheDisablerTurnsItBackOn()
+        {
+            SwapInputDisabler disabler = null;
+            var player = LoadLevel(() =>
+            {
+                Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, 5), playerSwapable: true);
+                disabler = new GameObject("SwapInputDisabler").AddComponent<SwapInputDisabler>();
+            });
+            var crosshair = (UnityEngine.UI.Image)Object.FindObjectOfType<CrosshairAnimator>().GetField("crosshairImage");
+            Assert.False(crosshair.enabled);
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+
+            disabler.EnableSwapInputDelayed(1);
+            EngineLoop.RunFor(0.9f);
+            Assert.False(crosshair.enabled);
+            EngineLoop.RunFor(0.2f);
+            Assert.True(crosshair.enabled);
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 0, 5), player.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void TheSwapPowerButtonCollectsThePowerAndItsAchievementEndsAGameNotStartedThroughSteam()
+        {
+            GameObject button = null;
+            SwapInputDisabler disabler = null;
+            LoadLevel(() =>
+            {
+                disabler = new GameObject("SwapInputDisabler").AddComponent<SwapInputDisabler>();
+                button = new GameObject("SwapPowerButton");
+                button.transform.position = GameScenes.LevelSpawn + new Vector3(0, 1.6f, 2);
+                button.AddComponent<BoxCollider>();
+                var collect = GameScenes.Add<SwapPowerCollectButton>(button, ("pulseLength", 0.1f),
+                    ("visualEffect", button.AddComponent<UnityEngine.VFX.VisualEffect>()));
+                var power = new GameObject("SwapPower");
+                var burst = GameScenes.Child(power, "CollectBurst");
+                burst.AddComponent<UnityEngine.VFX.Utility.VFXPropertyBinder>();
+                burst.SetActive(false);
+                var animation = GameScenes.Add<SwapPowerCollectionAnimation>(power, ("collectButton", button),
+                    ("swapInputDisabler", disabler), ("collectableAnimator", power.AddComponent<Animator>()),
+                    ("swapPowerCollect", burst.AddComponent<UnityEngine.VFX.VisualEffect>()),
+                    ("achievement", GameScenes.Asset<AchievementAsset>("SwapPower")));
+                GameScenes.Add<SignalReceiver>(power, ("signalEmitters", new List<SignalEmitter> { collect }), ("activationCondition", 1),
+                    ("response", new TNRD.SerializableInterface<ISignalResponse>(animation)));
+            });
+            var hands = (Animator)Object.FindObjectOfType<PlayerHandAnimator>().GetField("animator");
+
+            Press("<Keyboard>/e");
+
+            Assert.False(button.activeSelf);
+            Assert.True(hands.GetBool("CollectSwapPower"));
+            Assert.True(Posted("Play_SwapPower_Collect"));
+            Assert.NotNull(disabler.GetField("waitRoutine"));
+            // Steam refuses: the game was not started through it, so SteamManager quits before swap input returns.
+            Assert.True(EngineLoop.QuitRequested);
+            Assert.False(Object.FindObjectOfType<SwapInput>(true).enabled);
+        }
+
+        [Fact]
+        public void MarkingFiresTheBeamTintsTheCrosshairAndLightsTheHand()
+        {
+            GameObject reswapIndicator = null, playerSwapIndicator = null;
+            LoadLevel(() =>
+            {
+                var pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, 5), playerSwapable: true);
+                reswapIndicator = GameScenes.Child(pillar.gameObject, "ReswapIndicator");
+                playerSwapIndicator = GameScenes.Child(pillar.gameObject, "PlayerSwapIndicator");
+                GameScenes.Add<SwapableVisualIndicators>(pillar.gameObject, ("swapable", pillar),
+                    ("reswapableIndicator", reswapIndicator), ("playerSwapIndicator", playerSwapIndicator));
+                var wall = new GameObject("Wall");
+                wall.transform.position = GameScenes.LevelSpawn + new Vector3(-5, 1, 5);
+                wall.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+            });
+            var crosshair = (UnityEngine.UI.Image)Object.FindObjectOfType<CrosshairAnimator>().GetField("crosshairImage");
+            var hands = Object.FindObjectOfType<PlayerHandVFX>();
+            var beams = Object.FindObjectOfType<SwapBeamVFX>().transform;
+            Assert.False(reswapIndicator.activeSelf);
+            Assert.True(playerSwapIndicator.activeSelf);
+            Assert.Equal(Color.cyan, crosshair.color);
+
+            Press(ObjectSwapKey);
+            EngineLoop.RunFor(0.3f);
+            var line = beams.GetChild(0).GetComponentInChildren<LineRenderer>();
+            Assert.True(line.positionCount > 1);
+            Assert.Equal(hands.transform.position, line.GetPosition(0));
+            Assert.True(Posted("Play_Beam_Fire"));
+            Assert.True(((Animator)hands.GetComponent<PlayerHandAnimator>().GetField("animator")).GetBool("Select"));
+            Assert.Equal(1, hands.GetComponent<SkinnedMeshRenderer>().sharedMaterials[1].GetFloat("_SelectedProgress"));
+
+            // A shot at something that cannot be swapped sparks where it hits.
+            Turn(-45);
+            Assert.Equal(Color.white, crosshair.color);
+            Press(ObjectSwapKey);
+            Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "SwapBeamHit(Clone)");
+            Assert.True(Posted("Play_Beam_Hit"));
+            EngineLoop.RunFor(3);
+            Assert.Equal(0, beams.childCount);
+        }
+
+        [Fact]
+        public void AnUnmarkBeamSweepsItsParticlesBackFromTheTarget()
+        {
+            LoadLevel(() => Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, -9)));
+            Turn(180);
+            Press(ObjectSwapKey);
+            EngineLoop.RunFor(0.2f);
+            int marked = BeamParticleDelays().Length;
+
+            Press(ObjectSwapKey);
+
+            var delays = BeamParticleDelays().Skip(marked).ToArray();
+            int count = delays.Length;
+            Assert.True(count > 2);
+            // Mirrored from the marking shot: the point at the target fires first, the one at the hand last.
+            Assert.Equal(0, delays[count - 1]);
+            Assert.Equal((count - 1) / (float)count * 0.1f, delays[0], 4);
+        }
+
+        private static float[] BeamParticleDelays() => Object.FindObjectsOfType<ParticleSystem>()
+            .Where(p => p.name == "BeamParticle(Clone)").Select(p => p.main.startDelay.constant).ToArray();
+
+        [Fact]
+        public void BarriersRippleWhereTheBeamHitsAndWrapTheObjectsInside()
+        {
+            Swapable inside = null, outside = null;
+            Barrier barrier = null;
+            LoadLevel(() =>
+            {
+                barrier = Barrier<Barrier>(GameScenes.LevelSpawn + new Vector3(0, 0, 4), new Vector3(10, 2, 0.2f));
+                barrier.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+                var feedback = GameScenes.Inactive("BarrierFeedback");
+                feedback.AddComponent<MeshFilter>();
+                feedback.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+                GameScenes.Add<BarrierHitFeedback>(barrier.gameObject, ("objectSwapSettings", GameScenes.Asset<ObjectSwapSettings>("Swap")),
+                    ("BarrierFeedback", feedback.MakePrefab()), ("soundEvent", new AK.Wwise.Event("Play_Barrier_Hit")));
+                var wrapper = GameScenes.Inactive("Wrapper");
+                var wrapRenderer = wrapper.AddComponent<MeshRenderer>();
+                wrapRenderer.sharedMaterial = new Material((Shader)null);
+                GameScenes.Add<BarrierWrapper>(wrapper, ("filter", wrapper.AddComponent<MeshFilter>()), ("meshRenderer", wrapRenderer));
+                GameScenes.Add<BarrierWrapperManager>(barrier.gameObject, ("wrappingPrefab", wrapper.MakePrefab()),
+                    ("reliableTrigger", barrier.GetComponent<ReliableTrigger>()));
+                inside = Pillar("Inside", GameScenes.LevelSpawn + new Vector3(3, 0, 4.3f));
+                outside = Pillar("Outside", GameScenes.LevelSpawn + new Vector3(6, 0, 1));
+            });
+            Assert.NotNull(inside.GetComponentInChildren<BarrierWrapper>());
+
+            Press(ObjectSwapKey);
+            var ripple = barrier.transform.GetChild(0).GetComponent<MeshRenderer>().material;
+            Assert.Equal(new Vector4(10, 1.6f, 3.9f, 0), ripple.GetVector("_FeedbackPosition"));
+            Assert.True(Posted("Play_Barrier_Hit"));
+            Assert.DoesNotContain(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "SwapBeamHit(Clone)");
+
+            Turn(38.29f);
+            Press(ObjectSwapKey);
+            Turn(42.25f);
+            Press(ObjectSwapKey);
+            EngineLoop.RunFor(1);
+            Assert.Null(inside.GetComponentInChildren<BarrierWrapper>());
+            Assert.NotNull(outside.GetComponentInChildren<BarrierWrapper>());
+            Assert.Equal(0, barrier.transform.childCount);
         }
     }
 }
