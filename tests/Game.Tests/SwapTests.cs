@@ -118,7 +118,7 @@ namespace Game.Tests
             var player = LoadLevel(() =>
             {
                 barrier = Barrier<SwapBarrier>(GameScenes.LevelSpawn + new Vector3(0, 0, 4), new Vector3(10, 2, 0.2f));
-                // Its near face sticks through the barrier towards the player; its centre lies beyond.
+                // A pillar at "across" shows its near face in front of the barrier; its centre lies beyond.
                 Pillar("Plain", across);
                 pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(6, 0, 1), playerSwapable: true);
             });
