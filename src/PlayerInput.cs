@@ -116,7 +116,7 @@ namespace Prinetix.Swaperoo
             if (!instance.TryGetBinding(actionName, bindingIndex, out InputAction action))
                 return;
 
-            string persistentKey = GetPersistentKey(action, action.bindings[bindingIndex]);
+            string persistentKey = GetPersistentKey(action, bindingIndex);
             // Nothing is reset unless an override was saved for this binding.
             if (!PlayerPrefs.HasKey(persistentKey)) 
                 return;
@@ -193,13 +193,14 @@ namespace Prinetix.Swaperoo
 
         private static void SaveBindingOverride(InputAction action)
         {
-            foreach (InputBinding binding in action.bindings)
+            for (int bindingIndex = 0; bindingIndex < action.bindings.Count; ++bindingIndex)
             {
+                InputBinding binding = action.bindings[bindingIndex];
                 // Only bindings with an override are saved; others keep their default path.
                 if (binding.overridePath == null)
                     continue;
 
-                PlayerPrefs.SetString(GetPersistentKey(action, binding), binding.overridePath);
+                PlayerPrefs.SetString(GetPersistentKey(action, bindingIndex), binding.overridePath);
             }
         }
 
@@ -209,7 +210,7 @@ namespace Prinetix.Swaperoo
             {
                 for (int bindingIndex = 0; bindingIndex < action.bindings.Count; ++bindingIndex)
                 {
-                    string persistentKey = GetPersistentKey(action, action.bindings[bindingIndex]);
+                    string persistentKey = GetPersistentKey(action, bindingIndex);
                     // Bindings without a saved key keep their default path.
                     if (PlayerPrefs.HasKey(persistentKey))
                     {
@@ -221,11 +222,11 @@ namespace Prinetix.Swaperoo
         }
 
         /// <summary>
-        /// Key is map name + action name + binding name with no separator, so unnamed bindings of
-        /// one action share a key.
+        /// Key is map name + action name + binding index with no separator; binding names are
+        /// empty outside composites, so only the index tells an action's bindings apart.
         /// </summary>
-        private static string GetPersistentKey(InputAction action, InputBinding binding) =>
-            action.actionMap.name + action.name + binding.name;
+        private static string GetPersistentKey(InputAction action, int bindingIndex) =>
+            action.actionMap.name + action.name + bindingIndex;
 
         private static Vector2 GetLookInput()
         {

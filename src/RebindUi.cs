@@ -13,12 +13,12 @@ namespace Prinetix.Swaperoo
         /// Looks the action up by name through PlayerInput, so the rebind acts on PlayerInput's own
         /// controls instance.
         /// </summary>
-        private void Rebind()
+        public void Rebind()
         {
             PlayerInput.Rebind(inputActionReference.action.name, bindingIndex, excludeMouse);
         }
 
-        private void ResetBinding()
+        public void ResetBinding()
         {
             PlayerInput.ResetBinding(inputActionReference.action.name, bindingIndex);
         }

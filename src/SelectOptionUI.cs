@@ -1,4 +1,3 @@
-using Prinetix.LionLocalization;
 using TMPro;
 using TNRD;
 using UnityEngine;
@@ -70,13 +69,14 @@ namespace Prinetix.Swaperoo
         {
             var option = optionProvider.Value.GetOption(index);
             
-            var displayNameKey = optionProvider.Value.GetOptionDisplayName(index);
+            // The provider hands back display text, already localized where it needs to be.
+            var displayName = optionProvider.Value.GetOptionDisplayName(index);
             
             // Applying before recording the index means an exception in Apply leaves
             // currentOptionIndex at the old value.
             option.Apply();
             currentOptionIndex = index;
-            UpdateDisplay(displayNameKey, index);
+            UpdateDisplay(displayName, index);
         }
         
         private void Initialize()
@@ -85,9 +85,9 @@ namespace Prinetix.Swaperoo
             SelectOption(index);
         }
 
-        private void UpdateDisplay(string displayNameKey, int optionIndex)
+        private void UpdateDisplay(string displayName, int optionIndex)
         {
-            optionDisplay.text = Localization.GetString(displayNameKey);
+            optionDisplay.text = displayName;
         }
         
         private void SaveOptionIndex(int index)
