@@ -29,15 +29,10 @@ namespace Prinetix.Swaperoo {
 
 		void Update() {
 			// Finishing requires the position to fall below scrollFinishedValue, so the credits
-			// must scroll downward.
-			if (scrollRect.verticalNormalizedPosition < scrollFinishedValue) {
+			// must scroll downward; a skip finishes them at once.
+			if (scrollRect.verticalNormalizedPosition < scrollFinishedValue || skipAction.WasPressed()) {
 				// Deactivating stops further Updates, so the load is requested only once.
 				gameObject.SetActive(false);
-				LoadFinishedLoadRequest();
-			}
-
-			// A skip can fire on several frames and call Load again each time.
-			if (skipAction.WasPressed()) {
 				LoadFinishedLoadRequest();
 			}
 		}
