@@ -118,7 +118,7 @@ namespace Game.Tests
         {
             BootToMenu();
             var visual = Object.FindObjectOfType<SubtitleVisual>();
-            var text = visual.GetComponent<TextMeshProUGUI>();
+            var text = (TextMeshProUGUI)visual.GetField("text");
             var fonts = new[] { GameScenes.Asset<TMP_FontAsset>("Serif"), GameScenes.Asset<TMP_FontAsset>("Sans") };
             var materials = new List<Material> { new Material((Shader)null), new Material((Shader)null) };
             var menu = Menu();
@@ -137,8 +137,8 @@ namespace Game.Tests
             foreach (var choice in new[] { font, size, shown, letterbox, caps })
                 Click(Arrow(choice, "Right"));
             Assert.Equal((fonts[1], materials[1], 40f), (text.font, text.fontSharedMaterial, text.fontSize));
-            Assert.False(visual.gameObject.activeSelf);
-            Assert.False(visual.GetComponent<Image>().enabled);
+            Assert.False(((CanvasGroup)visual.GetField("layoutCanvasGroup")).gameObject.activeSelf);
+            Assert.False(((Image)visual.GetField("letterbox")).enabled);
             Assert.True(RuntimeOptions.TryGetOption("TextCaps", out Option<bool> capsOption) && !capsOption.Value);
             Assert.Equal("Off", Label(caps));
         }
@@ -148,7 +148,7 @@ namespace Game.Tests
         {
             LoadLevel();
             var camera = Object.FindObjectOfType<FirstPersonCamera>();
-            var letterbox = Object.FindObjectOfType<SubtitleVisual>().GetComponent<Image>();
+            var letterbox = (Image)Object.FindObjectOfType<SubtitleVisual>().GetField("letterbox");
             var menu = Menu();
             var fov = Slider<FieldOfViewSlider>(menu, "fov", 0);
             var sensitivity = Slider<FloatOptionSlider>(menu, "sensitivity", -1, 100).SetField("optionId", "CameraSensitivity");
