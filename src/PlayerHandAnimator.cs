@@ -55,6 +55,7 @@ namespace Prinetix.Swaperoo
             swapInput.ObjectSwapInputReceived -= OnObjectSwapInputReceived;
             SwapPowerCollectionAnimation.SwapPowerCollected -= OnSwapPowerCollected;
             UnmarkBarrier.DeselectedSwapable -= OnLoseSelection;
+            PlayerStatus.PlayerDeath -= OnDeath;
         }
 
         public void Initialize(PortableObjectPicker portableObjectPicker, SwapMediator swapMediator, SwapInput swapInput, bool mirror)
@@ -70,6 +71,7 @@ namespace Prinetix.Swaperoo
             swapInput.ObjectSwapInputReceived += OnObjectSwapInputReceived;
             SwapPowerCollectionAnimation.SwapPowerCollected += OnSwapPowerCollected;
             UnmarkBarrier.DeselectedSwapable += OnLoseSelection;
+            PlayerStatus.PlayerDeath += OnDeath;
 
             // A negative X scale mirrors the hands for the other side.
             Vector3 scale = new Vector3(mirror ? -1 : 1, 1, 1);
@@ -81,7 +83,7 @@ namespace Prinetix.Swaperoo
         private void OnObjectPickedUp() => animator.SetBool(holdingFlagHash, true);
         private void OnObjectDropped() => animator.SetBool(holdingFlagHash, false);
 
-        private void OnDeath() => animator.SetTrigger(deathTriggerHash);
+        private void OnDeath(PlayerStatus.DeathCause cause) => animator.SetTrigger(deathTriggerHash);
         private void OnInteracted() => animator.SetTrigger(selectTriggerHash); 
         private void OnLoseSelection() => animator.SetTrigger(loseSelectionTriggerHash);
         private void OnSwapPowerCollected() => animator.SetTrigger(swapPowerCollectHash);

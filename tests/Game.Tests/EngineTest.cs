@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using Host;
@@ -23,6 +24,8 @@ namespace Game.Tests
             ResetStatic(typeof(SceneLoader), "<CurrentLoadRequest>k__BackingField", "previousLoadRequest", "isLoading");
             ResetStatic(typeof(LevelManager), "<Session>k__BackingField");
             ResetStatic(typeof(SaveFile), "<Current>k__BackingField");
+            foreach (var field in new[] { "currentOptions", "optionChangedListeners" })
+                ((IDictionary)typeof(RuntimeOptions).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(EngineLoop.PersistentDataPath);
         }

@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EasyCharacterMovement;
+using Host;
+using Prinetix.Swaperoo;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class PlayerTests : EngineTest
+    {
+        /// <summary>Loads a level; player is first applied to the player prefab, whose death achievement is set as in the game.</summary>
+        private static FirstPersonController Load(Action<GameObject> player = null, Action content = null) => LoadLevel(() =>
+        {
+            var prefab = ((Component)Object.FindObjectOfType<LevelSetup>().GetField("playerPrefab")).gameObject;
+            prefab.GetComponent<PlayerStatus>().SetField("deathAchievement", GameScenes.Asset<AchievementAsset>("Death"));
+            player?.Invoke(prefab);
+            content?.Invoke();
+        });
+
+        private static float Peak(FirstPersonController player, float seconds)
+        {
+            float peak = float.MinValue;
+            for (float t = 0; t < seconds; t += Time.fixedDeltaTime)
+            {
+                EngineLoop.Step();
+                peak = Mathf.Max(peak, player.transform.position.y);
+            }
+            return peak;
+        }
+
+        [Fact]
+        public void MoveInputWalksAlongTheCameraYawAndJumpRisesToJumpHeight()
+        {
+            var player = Load();
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(90, 0));
+            EngineLoop.RunFor(0.1f);
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(1f);
+            InputDriver.Release("<Keyboard>/w");
+            EngineLoop.RunFor(1f);
+
+            Vector3 walked = player.transform.position - GameScenes.LevelSpawn;
+            Assert.InRange(walked.x, 3.5f, 5f);
+            Assert.InRange(Mathf.Abs(walked.z) + Mathf.Abs(walked.y), 0, 0.01f);
+
+            InputDriver.Tap("<Keyboard>/space");
+            Assert.InRange(Peak(player, 1.5f), 0.95f, 1.1f);
+            Assert.Equal(0, player.transform.position.y, 3);
+            Assert.True(player.GetComponent<CharacterMovement>().isGrounded);
+        }
+
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(6, false)]
+        public void AJumpStartsOnlyWithinCoyoteTimeAfterLeavingTheGround(int stepsAfterLeaving, bool jumps)
+        {
+            var player = Load();
+            player.SetPositionAndRotation(GameScenes.LevelSpawn + new Vector3(0, 0, -9.3f), Quaternion.identity);
+            InputDriver.Press("<Keyboard>/s");
+            var movement = player.GetComponent<CharacterMovement>();
+            Assert.True(EngineLoop.RunUntil(() => !movement.isGrounded, 2));
+            InputDriver.Release("<Keyboard>/s");
+            for (int i = 0; i < stepsAfterLeaving; i++)
+                EngineLoop.Step();
+
+            InputDriver.Tap("<Keyboard>/space");
+            Assert.Equal(jumps, Peak(player, 0.4f) > 0.3f);
+            EngineLoop.RunFor(1.5f);
+            Assert.True(player.transform.position.y < -4f, "falls with gravity off the floor");
+        }
+
+        /// <summary>A solid 2 x 1 x 2 block whose top is at height 1, ahead of the spawn.</summary>
+        private static GameObject Block(string name)
+        {
+            var block = new GameObject(name);
+            block.transform.position = GameScenes.LevelSpawn + new Vector3(0, 0.5f, 3);
+            block.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
+            return block;
+        }
+
+        private static void StandOn(FirstPersonController player, GameObject block)
+        {
+            player.SetPositionAndRotation(block.transform.position + Vector3.up * 0.5f, Quaternion.identity);
+            EngineLoop.RunFor(0.1f);
+            Assert.True(player.GetComponent<CharacterMovement>().isGrounded);
+        }
+
+        [Fact]
+        public void AJumpFromAMovingPortableObjectIsRefused()
+        {
+            var player = Load(content: () =>
+            {
+                var block = Block("Crate");
+                var body = block.AddComponent<Rigidbody>();
+                body.useGravity = false;
+                GameScenes.Add<PortableObject>(block, ("rigidbody", body), ("visualsGameObject", block));
+            });
+            var crate = Object.FindObjectOfType<PortableObject>();
+            StandOn(player, crate.gameObject);
+
+            crate.Rigidbody.velocity = new Vector3(0.2f, 0, 0);
+            InputDriver.Tap("<Keyboard>/space");
+            Assert.InRange(Peak(player, 0.3f), 0.99f, 1.01f);
+
+            crate.Rigidbody.velocity = Vector3.zero;
+            InputDriver.Tap("<Keyboard>/space");
+            Assert.True(Peak(player, 0.3f) > 1.5f);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheGroundIsRiddenUnlessItIsBeingSwapped(bool swapping)
+        {
+            var player = Load(content: () =>
+            {
+                var block = Block("Platform");
+                var body = block.AddComponent<Rigidbody>();
+                body.isKinematic = true;
+                GameScenes.Add<Swapable>(block, ("swapPositionTarget", body));
+            });
+            var platform = Object.FindObjectOfType<Swapable>();
+            StandOn(player, platform.gameObject);
+            if (swapping)
+                platform.StartCoroutine(platform.PrepareSwap());
+            EngineLoop.Step();
+
+            platform.transform.position += new Vector3(0.5f, 0, 0);
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(swapping ? 10f : 10.5f, player.transform.position.x, 2);
+        }
+
+        private static T Slider<T>(string saveId, params (string, object)[] fields) where T : SavedSlider
+        {
+            var go = new GameObject(saveId);
+            var slider = go.AddComponent<UnityEngine.UI.Slider>();
+            slider.maxValue = 120;
+            go.SetActive(false);
+            var saved = GameScenes.Add<T>(go, ("saveFileIdentifier", saveId), ("slider", slider),
+                ("sliderValueDisplay", go.AddComponent<TMPro.TextMeshProUGUI>()));
+            foreach (var (field, value) in fields)
+                saved.SetField(field, value);
+            go.SetActive(true);
+            return saved;
+        }
+
+        [Fact]
+        public void LookInputTurnsTheCameraScaledBySensitivityAndTheSliderSetsTheFieldOfView()
+        {
+            Load(content: () =>
+            {
+                Slider<FieldOfViewSlider>("FieldOfView");
+                Slider<FloatOptionSlider>("CameraSensitivity", ("optionId", "CameraSensitivity"), ("defaultValue", 50));
+            });
+            var camera = Object.FindObjectOfType<FirstPersonCamera>();
+            var lens = camera.GetComponent<Cinemachine.CinemachineVirtualCamera>();
+            Assert.Equal(60, lens.m_Lens.FieldOfView);
+
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(40, 10));
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(20, camera.Yaw, 3);
+            Assert.Equal(-5, camera.Pitch, 3);
+            Assert.Equal(Quaternion.Euler(-5, 20, 0), camera.transform.rotation);
+
+            Object.FindObjectOfType<FieldOfViewSlider>().GetComponent<UnityEngine.UI.Slider>().value = 90;
+            Assert.Equal(90, lens.m_Lens.FieldOfView);
+        }
+
+        [Fact]
+        public void PitchIsClampedAndYawWrapsAround()
+        {
+            Load();
+            var camera = Object.FindObjectOfType<FirstPersonCamera>();
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(170, 500));
+            EngineLoop.Step();
+            EngineLoop.Step();
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(20, 0));
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(-90, camera.Pitch);
+            Assert.Equal(-170, camera.Yaw, 3);
+        }
+
+        [Fact]
+        public void InvertOptionsAppliedThroughRuntimeOptionsFlipTheLookAxes()
+        {
+            Load();
+            var camera = Object.FindObjectOfType<FirstPersonCamera>();
+            new Option<bool>("InvertCameraXAxis", true).Apply();
+            new Option<bool>("InvertCameraYAxis", true).Apply();
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(30, 10));
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(-30, camera.Yaw, 3);
+            Assert.Equal(10, camera.Pitch, 3);
+        }
+
+        [Fact]
+        public void AimAssistPullsTowardAnAimBoxOnceItsOptionIsOn()
+        {
+            var aimBoxTag = GameScenes.Asset<ScriptableTag>("AimBox");
+            Load(content: () =>
+            {
+                var prefab = (Component)Object.FindObjectOfType<LevelSetup>().GetField("cameraPrefab");
+                prefab.GetComponent<AimAssist>().SetField("aimBoxTag", aimBoxTag).SetField("aimAssistLayerMask", (LayerMask)(1 << 5));
+                var box = new GameObject("AimBox") { layer = 5 };
+                box.transform.position = GameScenes.LevelSpawn + new Vector3(0.6f, 1.6f, 30);
+                GameScenes.Trigger(box, new Vector3(2, 2, 0.2f));
+                GameScenes.Add<ScriptableTags>(box, ("tags", new List<ScriptableTag> { aimBoxTag }));
+            });
+            var camera = Object.FindObjectOfType<FirstPersonCamera>();
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(0.3f);
+            Assert.Equal(0, camera.Yaw);
+
+            new Option<bool>("AimAssist", true).Apply();
+            EngineLoop.RunFor(0.3f);
+            Assert.True(camera.Yaw > 0.05f, $"turned right toward the box: {camera.Yaw}");
+            Assert.Equal(0, camera.Pitch, 3);
+        }
+
+        private static readonly List<PlayerStatus.DeathCause> deaths = new();
+
+        private static void OnDeath(PlayerStatus.DeathCause cause) => deaths.Add(cause);
+
+        /// <summary>Loads a level; the player prefab gets the death sounds and the given extra components, and deaths are recorded.</summary>
+        private static FirstPersonController LoadWithDeaths(Action<GameObject> player, Action content = null)
+        {
+            deaths.Clear();
+            PlayerStatus.PlayerDeath -= OnDeath;
+            PlayerStatus.PlayerDeath += OnDeath;
+            return Load(prefab =>
+            {
+                prefab.GetComponent<PlayerStatus>().SetField("killInstantSoundEvent", new AK.Wwise.Event("Play_Death_Instant"))
+                    .SetField("killOverTimeSoundEvent", new AK.Wwise.Event("Play_Death_OverTime"));
+                player?.Invoke(prefab);
+            }, content);
+        }
+
+        private static float Health => (float)Object.FindObjectOfType<PlayerStatus>().GetField("currentHealth");
+
+        private static object HealthState => Object.FindObjectOfType<PlayerStatus>().GetField("healthState");
+
+        private static bool Posted(string eventName) => AkSoundEngine.Posted.Any(e => e.EventName == eventName);
+
+        private static void SentryTarget(GameObject player, float killTime) =>
+            GameScenes.Add<PlayerSentryTarget>(player, ("sentryTargetPosition", player.GetComponent<FirstPersonController>().CameraTarget),
+                ("playerKillTime", killTime));
+
+        /// <summary>A sentry behind the spawn whose range reaches the spawn.</summary>
+        private static void Sentry(float range)
+        {
+            var sentry = new GameObject("Sentry");
+            sentry.transform.position = GameScenes.LevelSpawn + new Vector3(0, 1.6f, -2);
+            var sphere = sentry.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            sphere.radius = range;
+            GameScenes.Add<Sentry>(sentry, ("targetLayers", (LayerMask)(~0)), ("beamOrigin", sentry.transform), ("selfCollider", sphere));
+        }
+
+        private static DeathVoiceOverController.DeathCauseWwiseEventLookup Lines(PlayerStatus.DeathCause cause, string line) =>
+            new DeathVoiceOverController.DeathCauseWwiseEventLookup().SetField("entries",
+                new[] { new LookupTable<PlayerStatus.DeathCause, AK.Wwise.Event>.Entry { Key = cause, Value = new AK.Wwise.Event(line) } });
+
+        [Fact]
+        public void ASentryBeamKillsThePlayerOverTimeAndTheDeathReachesHandsAndVoiceOver()
+        {
+            LoadWithDeaths(player => SentryTarget(player, 0.5f), () =>
+            {
+                Sentry(6);
+                GameScenes.Add<DeathVoiceOverController>(new GameObject("DeathVoiceOver"), ("environment", DeathVoiceOverController.Environment.Sky),
+                    ("skyEvents", Lines(PlayerStatus.DeathCause.Sentry, "VO_Sky_Death_Sentry")));
+            });
+            Assert.Equal(new[] { PlayerStatus.DeathCause.Sentry }, deaths);
+            Assert.Equal(0, Health);
+            Assert.True(Posted("Play_Death_OverTime"));
+            Assert.False(Posted("Play_Death_Instant"));
+            Assert.True(Object.FindObjectOfType<PlayerHandAnimator>().GetComponent<Animator>().GetBool("Death"));
+            Assert.True(Posted("VO_Sky_Death_Sentry"));
+        }
+
+        [Fact]
+        public void HealthRecoversAfterADelayOnceTheSentryLosesThePlayer()
+        {
+            LoadWithDeaths(player => SentryTarget(player, 2f), () => Sentry(3));
+            Assert.InRange(Health, 60, 90);
+            InputDriver.Press("<Keyboard>/w");
+            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "InRecoveryDelay", 1));
+            float hurt = Health;
+            InputDriver.Release("<Keyboard>/w");
+            EngineLoop.RunFor(0.9f);
+            Assert.Equal(hurt, Health);
+            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "Healthy", 1.5f));
+            Assert.Equal(100, Health);
+            Assert.Empty(deaths);
+        }
+
+        [Fact]
+        public void ABombDetonatingNextToThePlayerKillsInstantly()
+        {
+            LoadWithDeaths(player => player.AddComponent<PlayerBombTarget>(), () =>
+            {
+                var bomb = new GameObject("Bomb") { layer = 2 };
+                bomb.transform.position = GameScenes.LevelSpawn + new Vector3(1.5f, 0.5f, 0);
+                var sphere = bomb.AddComponent<SphereCollider>();
+                sphere.radius = 0.3f;
+                GameScenes.Add<BossfightBomb>(bomb, ("collider", sphere), ("effectRadius", 3f), ("effectLayers", (LayerMask)1),
+                    ("blockingLayers", (LayerMask)1), ("startDetonationTimerOnEnable", true), ("detonationTime", 2f));
+            });
+            Assert.Empty(deaths);
+            EngineLoop.RunFor(2f);
+            Assert.Equal(new[] { PlayerStatus.DeathCause.Bomb }, deaths);
+            Assert.True(Posted("Play_Death_Instant"));
+        }
+
+        [Fact]
+        public void ThePlayerDiesByFallingOnlyOnceOutOfEveryLevelZone()
+        {
+            var zoneTag = GameScenes.Asset<ScriptableTag>("LevelZone");
+            var player = LoadWithDeaths(prefab => GameScenes.Add<PlayerLevelZoneTarget>(prefab, ("levelZoneTag", zoneTag)), () =>
+            {
+                foreach (var (centre, size) in new[] { (new Vector3(0, 1, 0), new Vector3(40, 6, 40)), (Vector3.zero, new Vector3(2, 6, 2)) })
+                {
+                    var zone = new GameObject("LevelZone");
+                    zone.transform.position = GameScenes.LevelSpawn + centre;
+                    GameScenes.Trigger(zone, size);
+                    GameScenes.Add<ScriptableTags>(zone, ("tags", new List<ScriptableTag> { zoneTag }));
+                }
+            });
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(0.8f);
+            InputDriver.Release("<Keyboard>/w");
+            EngineLoop.RunFor(0.5f);
+            Assert.Empty(deaths);
+
+            player.SetPositionAndRotation(GameScenes.LevelSpawn + new Vector3(0, 0, -9.3f), Quaternion.identity);
+            InputDriver.Press("<Keyboard>/s");
+            Assert.True(EngineLoop.RunUntil(() => deaths.Count > 0, 3));
+            Assert.Equal(new[] { PlayerStatus.DeathCause.Fall }, deaths);
+            Assert.InRange(player.transform.position.y, -4.6f, -4f);
+        }
+
+        [Theory]
+        [InlineData(DeathVoiceOverController.Environment.Hell, PlayerStatus.DeathCause.Fall, "VO_Hell_Fall")]
+        [InlineData(DeathVoiceOverController.Environment.Sky, PlayerStatus.DeathCause.Fall, "VO_Sky_Fall")]
+        [InlineData(DeathVoiceOverController.Environment.Sky, PlayerStatus.DeathCause.Bomb, null)]
+        [InlineData(DeathVoiceOverController.Environment.None, PlayerStatus.DeathCause.Fall, null)]
+        public void TheDeathLineIsPickedByEnvironmentThenCause(DeathVoiceOverController.Environment environment,
+            PlayerStatus.DeathCause cause, string line)
+        {
+            LoadWithDeaths(null, () => GameScenes.Add<DeathVoiceOverController>(new GameObject("DeathVoiceOver"),
+                ("environment", environment), ("skyEvents", Lines(PlayerStatus.DeathCause.Fall, "VO_Sky_Fall")),
+                ("hellEvents", Lines(PlayerStatus.DeathCause.Fall, "VO_Hell_Fall")), ("bossEvents", Lines(PlayerStatus.DeathCause.Fall, "VO_Boss_Fall"))));
+            PlayerStatus.Kill(cause);
+            Assert.Equal(line, AkSoundEngine.Posted.Select(e => e.EventName).SingleOrDefault(name => name.StartsWith("VO_")));
+        }
+
+        [Fact]
+        public void DeathIsFinal()
+        {
+            LoadWithDeaths(null);
+            PlayerStatus.Kill(PlayerStatus.DeathCause.Fall);
+            PlayerStatus.Kill(PlayerStatus.DeathCause.Bomb);
+            PlayerStatus.KillOverTime(0.5f, PlayerStatus.DeathCause.Sentry);
+            EngineLoop.RunFor(3f);
+            Assert.Equal(new[] { PlayerStatus.DeathCause.Fall }, deaths);
+            Assert.Equal(0, Health);
+            Assert.Equal(1, AkSoundEngine.Posted.Count(e => e.EventName.StartsWith("Play_Death")));
+        }
+    }
+}
