@@ -11,12 +11,22 @@ namespace Prinetix.Swaperoo {
 		/// </summary>
 		public void ReloadLevel() {
 			PanelManager.RequestClose(ID);
+			Resume();
 			LevelManager.ReloadCurrentLevel(false);
 		}
 
 		public void ReturnToMainMenu() {
 			ClosePanel();
+			Resume();
 			mainMenuRequest.Load();
+		}
+
+		/// <summary>
+		/// Undoes what DeathFeedback did on death: time runs at normal speed and gameplay input is on again.
+		/// </summary>
+		private static void Resume() {
+			Time.timeScale = 1f;
+			PlayerInput.SetGameplayInputMap(true);
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Prinetix.Swaperoo
         private void OnObjectPickedUp() => animator.SetBool(holdingFlagHash, true);
         private void OnObjectDropped() => animator.SetBool(holdingFlagHash, false);
 
-        private void OnDeath(PlayerStatus.DeathCause cause) => animator.SetTrigger(deathTriggerHash);
+        private void OnDeath(PlayerStatus.DeathCause _) => animator.SetTrigger(deathTriggerHash);
         private void OnInteracted() => animator.SetTrigger(selectTriggerHash); 
         private void OnLoseSelection() => animator.SetTrigger(loseSelectionTriggerHash);
         private void OnSwapPowerCollected() => animator.SetTrigger(swapPowerCollectHash);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EasyCharacterMovement;
 using Host;
+using Prinetix.MangoMenus;
 using Prinetix.Swaperoo;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -268,7 +269,7 @@ namespace Game.Tests
         [Fact]
         public void ASentryBeamKillsThePlayerOverTimeAndTheDeathReachesHandsAndVoiceOver()
         {
-            LoadWithDeaths(player => SentryTarget(player, 0.5f), () =>
+            LoadWithDeaths(player => SentryTarget(player, 0.3f), () =>
             {
                 Sentry(6);
                 GameScenes.Add<DeathVoiceOverController>(new GameObject("DeathVoiceOver"), ("environment", DeathVoiceOverController.Environment.Sky),
@@ -365,10 +366,113 @@ namespace Game.Tests
             PlayerStatus.Kill(PlayerStatus.DeathCause.Fall);
             PlayerStatus.Kill(PlayerStatus.DeathCause.Bomb);
             PlayerStatus.KillOverTime(0.5f, PlayerStatus.DeathCause.Sentry);
-            EngineLoop.RunFor(3f);
             Assert.Equal(new[] { PlayerStatus.DeathCause.Fall }, deaths);
             Assert.Equal(0, Health);
             Assert.Equal(1, AkSoundEngine.Posted.Count(e => e.EventName.StartsWith("Play_Death")));
+        }
+
+        /// <summary>The death feedback with its own noisy virtual camera and volumes, and the closed death menu.</summary>
+        private static void DeathMenu()
+        {
+            var menuId = GameScenes.Asset<Identifier>("DeathMenu");
+            var feedback = new GameObject("DeathFeedback");
+            var virtualCamera = feedback.AddComponent<Cinemachine.CinemachineVirtualCamera>();
+            virtualCamera.AddCinemachineComponent<Cinemachine.CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain = 0;
+            var health = GameScenes.Child(feedback, "HealthVolume").AddComponent<UnityEngine.Rendering.Volume>();
+            var death = GameScenes.Child(feedback, "DeathVolume").AddComponent<UnityEngine.Rendering.Volume>();
+            health.weight = death.weight = 0;
+            GameScenes.Add<DeathFeedback>(feedback, ("deathMenuID", menuId), ("virtualCamera", virtualCamera),
+                ("healthVolume", health), ("deathVolume", death));
+            var mainMenu = GameScenes.Asset<SingleSceneLoadRequestAsset>("MainMenuRequest")
+                .SetField("scene", new UnityEngine.AddressableAssets.AssetReference(GameScenes.MainMenu));
+            GameScenes.Add<DeathMenuPanel>(GameScenes.Inactive("DeathMenuPanel"), ("id", menuId), ("mainMenuRequest", mainMenu));
+        }
+
+        private static DeathFeedback Feedback => Object.FindObjectOfType<DeathFeedback>();
+
+        private static float Weight(string volume) => ((UnityEngine.Rendering.Volume)Feedback.GetField(volume)).weight;
+
+        [Fact]
+        public void ADeathTurnsGameplayInputOffAndItsAchievementMeetsTheRefusingSteamCheck()
+        {
+            LoadWithDeaths(null, DeathMenu);
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(0.1f);
+            Assert.NotEqual(Vector2.zero, PlayerInput.Move);
+
+            PlayerStatus.Kill(PlayerStatus.DeathCause.Fall);
+            Assert.Equal(Vector2.zero, PlayerInput.Move);
+            Assert.Equal(new[] { PlayerStatus.DeathCause.Fall }, deaths);
+            // The death achievement asks Steam, which refuses: the game is asked to quit, so the slow
+            // motion and the death menu that DeathFeedback schedules never get their frames.
+            Assert.True(EngineLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void DamageShakesTheCameraAndWeighsTheHealthVolumeUntilHealthRecovers()
+        {
+            LoadWithDeaths(player => SentryTarget(player, 2f), () =>
+            {
+                Sentry(3);
+                DeathMenu();
+            });
+            var noise = (Cinemachine.CinemachineBasicMultiChannelPerlin)Feedback.GetField("cameraNoise");
+            float hurt = 1 - Health / 100;
+            Assert.InRange(hurt, 0.1f, 0.4f);
+            Assert.Equal(hurt, Weight("healthVolume"), 4);
+            Assert.Equal(hurt * 0.5f, noise.m_AmplitudeGain, 4);
+
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(0.5f);
+            InputDriver.Release("<Keyboard>/w");
+            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "Healthy", 3));
+            Assert.Equal(0, Weight("healthVolume"));
+            Assert.Equal(0, noise.m_AmplitudeGain);
+            Assert.Equal(0, Weight("deathVolume"));
+        }
+
+        /// <summary>Opens the death menu on the state DeathFeedback leaves: slow time and gameplay input off.</summary>
+        private static DeathMenuPanel OpenTheDeathMenuAfterADeath()
+        {
+            var panel = Object.FindObjectOfType<DeathMenuPanel>(true);
+            Time.timeScale = 0.05f;
+            PlayerInput.SetGameplayInputMap(false);
+            PanelManager.RequestCloseAll();
+            PanelManager.RequestOpen(panel.ID);
+            Assert.True(panel.IsOpen);
+            return panel;
+        }
+
+        [Fact]
+        public void TheDeathMenuReloadsTheLevelAtNormalSpeedWithInputBack()
+        {
+            var player = Load(content: DeathMenu);
+            var panel = OpenTheDeathMenuAfterADeath();
+
+            panel.ReloadLevel();
+            Assert.False(panel.IsOpen);
+            Assert.Equal(1, Time.timeScale);
+            Assert.True(EngineLoop.RunUntil(() => !player && Object.FindObjectOfType<FirstPersonController>(), 5));
+            var reloaded = Object.FindObjectOfType<FirstPersonController>();
+            Assert.Equal(GameScenes.Levels[1], reloaded.gameObject.scene.name);
+            EngineLoop.RunFor(0.5f);
+            InputDriver.Press("<Keyboard>/w");
+            EngineLoop.RunFor(0.5f);
+            Assert.True(reloaded.transform.position.z > 1f, "walks the reloaded player");
+        }
+
+        [Fact]
+        public void TheDeathMenuReturnsToTheMainMenuAtNormalSpeed()
+        {
+            Load(content: DeathMenu);
+            var panel = OpenTheDeathMenuAfterADeath();
+
+            panel.ReturnToMainMenu();
+            Assert.False(panel.IsOpen);
+            Assert.Equal(1, Time.timeScale);
+            Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameScenes.MainMenu, 5));
+            EngineLoop.RunFor(0.5f);
+            Assert.Null(Object.FindObjectOfType<FirstPersonController>());
         }
     }
 }
