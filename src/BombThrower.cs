@@ -88,6 +88,7 @@ namespace Prinetix.Swaperoo
                     bomb.Rigidbody.AddForce(vector, ForceMode.VelocityChange);
                     throwSoundEvent.Post(gameObject);
                     bomb.StartDetonationTimer(bombDetonationTime);
+                    throwingBomb = null;
                 }
                 
                 yield return new WaitForSeconds(spawnCooldown);

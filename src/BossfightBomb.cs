@@ -92,8 +92,9 @@ namespace Prinetix.Swaperoo
             {
                 if (bombTarget.DetonateOnCollision)
                 {
-                    // Contact can only shorten the fuse, never lengthen a running one.
-                    float detonationDelay = Mathf.Min(timer, bombTarget.CollisionDetonationDelay);
+                    // Contact can only shorten the fuse, never lengthen a running one; without a
+                    // running fuse the target's delay is used.
+                    float detonationDelay = detonationTimerStarted ? Mathf.Min(timer, bombTarget.CollisionDetonationDelay) : bombTarget.CollisionDetonationDelay;
                     if (detonationTimerStarted)
                     {
                         timer = detonationDelay;

@@ -19,9 +19,9 @@ namespace Prinetix.Swaperoo
 
 
         /// <summary>
-        /// The target is always active, so the change event has nothing to store.
+        /// Keeps the sentries that listen; the target is always active, so it is not raised.
         /// </summary>
-        public event Action<ISentryTarget> ActiveTargetStatusChanged { add { } remove { } }
+        public event Action<ISentryTarget> ActiveTargetStatusChanged;
 
         public bool IsActiveTarget => true;
         public Vector3 Position => sentryTargetPosition.position;

@@ -31,11 +31,11 @@ namespace Prinetix.Swaperoo
         public event Action<PortableObject> Dropped;
         public event Action<PortableObject> DropForced;
         public event Action<float> SentryHitHeatUpdated;
-        public event Action<ISentryTarget> ActiveTargetStatusChanged
-        {
-            add { }// interface stuff that stays empty until we need it
-            remove { } // interface stuff that stays empty until we need it
-        }
+        /// <summary>
+        /// Keeps the sentries that listen; raised when IsActiveTarget changes, which it does not
+        /// for a portable object.
+        /// </summary>
+        public event Action<ISentryTarget> ActiveTargetStatusChanged;
 
         public bool IsActiveTarget => false;
 

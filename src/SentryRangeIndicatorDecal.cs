@@ -47,6 +47,9 @@ namespace Prinetix.Swaperoo
             // Both arrays are persistent and sized once, so raycastResolution must not change
             // after Start; they are released in OnDestroy.
             raycastHits = new NativeArray<RaycastHit>(raycastResolution, Allocator.Persistent, NativeArrayOptions.ClearMemory);
+
+            // The range is drawn once the resources are ready.
+            Render();
         }
 
         private void OnDestroy()
@@ -207,10 +210,10 @@ namespace Prinetix.Swaperoo
                 }
 
                 // Draw the texture from the center to the adjusted end point
-                xDir = (xDir * Width + Width) / 2;
+                xDir = (xDir * (Width - 1) + Width) / 2;
                 // This maps the −1..1 direction to texture coordinates; with width 256, x = −1
-                // gives 0 and x = 1 gives 256. That last value is one past the final column.
-                yDir = (yDir * Height + Height) / 2;
+                // gives 0.5 and x = 1 gives 255.5, so a full-range line ends in the final column.
+                yDir = (yDir * (Height - 1) + Height) / 2;
 
                 DrawLine(Result, Width, new Vector2(Width / 2f, Height / 2f), new Vector2(xDir, yDir), Color);
             }
