@@ -60,8 +60,9 @@ namespace Prinetix.Swaperoo
             
             timer -= Time.deltaTime;
 
-            // Falls from 1 to 0 as the timer runs down and drives the warning sound frequency.
-            float normalizedValue = timer / detonationTime;
+            // Falls from 1 to 0 as the timer runs down and drives the warning sound frequency; a
+            // zero fuse (a target without delay) is at 0 at once.
+            float normalizedValue = detonationTime > 0 ? timer / detonationTime : 0;
             warnFrequencyRtpc.SetValue(gameObject, normalizedValue);
 
             if (timer <= 0)
@@ -92,16 +93,16 @@ namespace Prinetix.Swaperoo
             {
                 if (bombTarget.DetonateOnCollision)
                 {
-                    // Contact can only shorten the fuse, never lengthen a running one; without a
-                    // running fuse the target's delay is used.
-                    float detonationDelay = detonationTimerStarted ? Mathf.Min(timer, bombTarget.CollisionDetonationDelay) : bombTarget.CollisionDetonationDelay;
+                    // Contact can only shorten the fuse, never lengthen a running one.
+                    float detonationDelay = Mathf.Min(timer, bombTarget.CollisionDetonationDelay);
                     if (detonationTimerStarted)
                     {
                         timer = detonationDelay;
                     }
                     else
                     {
-                        StartDetonationTimer(detonationDelay);
+                        // Without a running fuse the timer is still 0, so the target's delay is used.
+                        StartDetonationTimer(bombTarget.CollisionDetonationDelay);
                     }
                 }
             }
