@@ -60,8 +60,9 @@ namespace Prinetix.Swaperoo
             
             timer -= Time.deltaTime;
 
-            // Falls from 1 to 0 as the timer runs down and drives the warning sound frequency.
-            float normalizedValue = timer / detonationTime;
+            // Falls from 1 to 0 as the timer runs down and drives the warning sound frequency; a
+            // zero fuse (a target without delay) is at 0 at once.
+            float normalizedValue = detonationTime > 0 ? timer / detonationTime : 0;
             warnFrequencyRtpc.SetValue(gameObject, normalizedValue);
 
             if (timer <= 0)
@@ -100,7 +101,8 @@ namespace Prinetix.Swaperoo
                     }
                     else
                     {
-                        StartDetonationTimer(detonationDelay);
+                        // Without a running fuse the timer is still 0, so the target's delay is used.
+                        StartDetonationTimer(bombTarget.CollisionDetonationDelay);
                     }
                 }
             }
