@@ -118,8 +118,11 @@ namespace UnityEngine
                 if (c is T t) results.Add(t);
         }
 
+        /// <summary>The object itself is always searched, as Unity does; its children only while active unless asked.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            T own = GetComponent<T>();
+            if (own != null) return own;
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
         }
