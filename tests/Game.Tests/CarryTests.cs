@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using Host;
 using Prinetix.Swaperoo;
 using TNRD;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using Event = AK.Wwise.Event;
 using static Host.GameScenes;
 
 namespace Game.Tests
@@ -16,14 +18,14 @@ namespace Game.Tests
         private static readonly Vector3 Ahead = LevelSpawn + new Vector3(0, 1.6f, 2);
 
         /// <summary>A floating box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
-        private static PortableObject Box(Vector3 position, float mass = 2)
+        private static PortableObject Box(Vector3 position)
         {
             var box = Inactive("Box");
             box.transform.position = position;
             box.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
             var body = box.AddComponent<Rigidbody>();
             body.useGravity = false;
-            body.mass = mass;
+            body.mass = 2;
             return Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", Child(box, "Visuals")),
                 ("pickedUpPhysicMaterial", new PhysicMaterial()));
         }
@@ -33,6 +35,58 @@ namespace Game.Tests
             var box = Box(position);
             box.gameObject.SetActive(true);
             return box;
+        }
+
+        private static MeshRenderer Renderer(GameObject gameObject)
+        {
+            var renderer = gameObject.AddComponent<MeshRenderer>();
+            renderer.sharedMaterial = new Material((Shader)null);
+            return renderer;
+        }
+
+        /// <summary>
+        /// A respawner with its flash, and its template: a swapable box that (if asked) rises out of
+        /// it and plays a sound when replaced.
+        /// </summary>
+        private static Respawner RespawnerWithBox(Vector3 position, bool rises = true)
+        {
+            var flash = new GameObject("Respawner");
+            flash.transform.position = position;
+            Add<RespawnerAnimation>(flash, ("baseRenderer", Renderer(flash)),
+                ("wavesRenderer", Renderer(Child(flash, "Waves"))), ("vfx", flash.AddComponent<ParticleSystem>()),
+                ("soundEvent", new Event("Play_Respawn")), ("emissionCurve", AnimationCurve.Linear(0, 0, 1, 1)));
+
+            var box = Box(position + Vector3.up);
+            if (rises)
+            {
+                var renderer = Renderer(box.gameObject);
+                renderer.localBounds = new Bounds(Vector3.zero, new Vector3(0.5f, 0.5f, 0.5f));
+                Add<RespawnObjectAnimation>(box.gameObject, ("swapableRigidbody", box.Rigidbody), ("meshRenderer", renderer));
+            }
+            var swapable = Add<Swapable>(box.gameObject, ("swapPositionTarget", box.Rigidbody));
+            Add<RespawnAudioTrigger>(box.gameObject, ("respawnable", new SerializableInterface<IRespawnable>(swapable)),
+                ("audioEvent", new Event("Play_Despawn")));
+            box.gameObject.SetActive(true);
+            return Add<Respawner>(flash, ("respawnableTemplate", new SerializableInterface<IRespawnable>(swapable)));
+        }
+
+        private static bool WasPosted(string eventName) => AkSoundEngine.Posted.Any(e => e.EventName == eventName);
+
+        /// <summary>The camera's swap beam needs a beam to fire when an object is marked.</summary>
+        private static void GiveSwapBeam()
+        {
+            var beam = Inactive("SwapBeam");
+            beam.AddComponent<SwapBeam>();
+            Object.FindObjectOfType<SwapBeamVFX>().SetField("beamPrefab", beam.MakePrefab());
+        }
+
+        private static GameObject Zone(Vector3 position, Vector3 size, ScriptableTag tag)
+        {
+            var zone = new GameObject("LevelZone");
+            zone.transform.position = position;
+            Trigger(zone, size);
+            Add<ScriptableTags>(zone, ("tags", new List<ScriptableTag> { tag }));
+            return zone;
         }
 
         private static void PressPickUp()
@@ -60,8 +114,7 @@ namespace Game.Tests
             {
                 box = Box(Ahead);
                 var visual = Child(box.gameObject, "Glow");
-                glow = visual.AddComponent<MeshRenderer>();
-                glow.sharedMaterial = new Material((Shader)null);
+                glow = Renderer(visual);
                 Add<PortableObjectEmissionAnimation>(visual, ("meshRenderer", glow));
                 box.gameObject.SetActive(true);
             });
@@ -186,9 +239,7 @@ namespace Game.Tests
                 Add<Swapable>(other.gameObject, ("swapPositionTarget", other.Rigidbody));
             });
             var picker = player.GetComponent<PortableObjectPicker>();
-            var beam = Inactive("SwapBeam");
-            beam.AddComponent<SwapBeam>();
-            Object.FindObjectOfType<SwapBeamVFX>().SetField("beamPrefab", beam.MakePrefab());
+            GiveSwapBeam();
             PressPickUp();
             box.gameObject.SetActive(false);
             Assert.False(box.IsPickedUp || picker.IsCarrying);
@@ -212,6 +263,126 @@ namespace Game.Tests
             Assert.False(swapable.Swapping);
             Assert.True(Vector3.Distance(LevelSpawn + new Vector3(2, 1.6f, 0), box.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(heldAt, other.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void ARespawnerSpawnsOnLoadAndASignalReplacesTheCopy()
+        {
+            Respawner respawner = null;
+            Vector3 floor = LevelSpawn + new Vector3(3, 0, 4);
+            LoadLevel(() =>
+            {
+                respawner = RespawnerWithBox(floor);
+                var button = new GameObject("Button");
+                button.transform.position = Ahead;
+                button.AddComponent<BoxCollider>();
+                var signal = Add<SignalButton>(button, ("pulseLength", 0.1f));
+                Add<SignalReceiver>(button, ("signalEmitters", new List<SignalEmitter> { signal }),
+                    ("activationCondition", 1), ("response", new SerializableInterface<ISignalResponse>(respawner)));
+            });
+            var template = (Swapable)((SerializableInterface<IRespawnable>)respawner.GetField("respawnableTemplate")).Value;
+            Assert.False(template.gameObject.activeSelf);
+            var first = Object.FindObjectsOfType<Swapable>().Single(s => s is not SwapablePlayer);
+            Assert.True(first.Respawning && first.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(respawner.GetComponent<ParticleSystem>().isPlaying && WasPosted("Play_Respawn"));
+
+            // The copy rises out of the respawner until its lowest point is on the floor, then physics takes over.
+            EngineLoop.RunFor(1.5f);
+            Assert.False(first.Respawning || first.GetComponent<Rigidbody>().isKinematic);
+            Assert.Null(first.transform.parent);
+            Assert.True(Vector3.Distance(floor + new Vector3(0, 0.25f, 0), first.transform.position) < 0.01f);
+
+            GameObject second = null;
+            respawner.Spawned += copy => second = copy;
+            PressPickUp();
+            Assert.NotNull(second);
+            Assert.NotSame(first.gameObject, second);
+            Assert.True(WasPosted("Play_Despawn"));
+            Assert.False(first.gameObject.activeSelf);
+            EngineLoop.RunFor(1);
+            Assert.True(first == null);
+            Assert.True(second.activeSelf && template != null);
+        }
+
+        [Fact]
+        public void ARespawnDeselectsAndDropsTheOldCopyWhichVanishesAtOnceWithoutADespawnAnimation()
+        {
+            Respawner respawner = null;
+            var player = LoadLevel(() => respawner = RespawnerWithBox(Ahead, rises: false));
+            GiveSwapBeam();
+            var old = Object.FindObjectsOfType<Swapable>().Single(s => s is not SwapablePlayer);
+            InputDriver.Tap("<Mouse>/rightButton");
+            EngineLoop.RunFor(0.1f);
+            var selection = Object.FindObjectOfType<SelectionMediator>();
+            Assert.True(selection.IsSelected(old));
+            PressPickUp();
+            Assert.True(player.GetComponent<PortableObjectPicker>().IsCarrying);
+
+            respawner.OnSignalResponseChanged(true);
+            Assert.False(selection.IsSelected(old) || old.gameObject.activeSelf);
+            Assert.True(old.Respawning);
+            Assert.False(player.GetComponent<PortableObjectPicker>().IsCarrying);
+            EngineLoop.RunFor(1.1f);
+            Assert.True(old == null);
+            var copy = Object.FindObjectsOfType<Swapable>().Single(s => s is not SwapablePlayer);
+            Assert.True(Vector3.Distance(Ahead, copy.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void AnObjectLeavingEveryLevelZoneIsNoticedUnlessItIsRisingFromARespawner()
+        {
+            PortableObject box = null;
+            GameObject level = null;
+            var achievement = Asset<AchievementAsset>("ThrowOut");
+            LoadLevel(() =>
+            {
+                var zoneTag = Asset<ScriptableTag>("LevelZone");
+                level = Zone(LevelSpawn, new Vector3(20, 10, 20), zoneTag);
+                Zone(Ahead, new Vector3(1, 1, 1), zoneTag);
+                box = ActiveBox(Ahead);
+                Add<PortableObjectLevelZoneTarget>(box.gameObject, ("levelZoneTag", zoneTag), ("achievement", achievement));
+                var respawner = RespawnerWithBox(LevelSpawn + new Vector3(3, 0, 4));
+                var template = ((SerializableInterface<IRespawnable>)respawner.GetField("respawnableTemplate")).Value as Swapable;
+                Add<PortableObjectLevelZoneTarget>(template.gameObject, ("levelZoneTag", zoneTag), ("achievement", achievement),
+                    ("respawnAnimation", template.GetComponent<RespawnObjectAnimation>()));
+            });
+            // The big zone goes while the copy still rises and the box stands in the small one: nothing is noticed.
+            level.transform.position += new Vector3(0, 100, 0);
+            EngineLoop.RunFor(0.1f);
+            Assert.Null(Object.FindObjectOfType<SteamManager>());
+
+            // The box falls out of the last zone: the achievement is asked of Steam, whose stand-in refuses and quits.
+            box.Rigidbody.useGravity = true;
+            Assert.True(EngineLoop.RunUntil(() => EngineLoop.QuitRequested, 2));
+            Assert.NotNull(Object.FindObjectOfType<SteamManager>());
+        }
+
+        [Fact]
+        public void LevelEventsWaitingForAPickUpFinishWhenItHappens()
+        {
+            GameObject done = null;
+            Respawner respawner = null;
+            LoadLevel(() =>
+            {
+                // Before the respawner, so the respawnable wait hears the spawn on load.
+                var sequence = new GameObject("Sequence").AddComponent<LevelEventSequence>();
+                var box = ActiveBox(Ahead);
+                respawner = RespawnerWithBox(LevelSpawn + new Vector3(2, 1.6f, 0), rises: false);
+                done = new GameObject("Done");
+                done.SetActive(false);
+                Add<LevelEvent_WaitForPortablePickUp>(Child(sequence.gameObject, "WaitForBox"), ("portableObject", box));
+                Add<LevelEvent_WaitForRespawnablePickUp>(Child(sequence.gameObject, "WaitForCopy"), ("respawner", respawner));
+                Add<LevelEvent_SetActiveGameObject>(Child(sequence.gameObject, "Done"), ("targetActiveState", true),
+                    ("gameObjects", new[] { done }));
+            });
+            // A copy replaced before its wait starts: the wait takes the newest one.
+            respawner.OnSignalResponseChanged(true);
+            PressPickUp();
+            PressPickUp();
+            Turn(90);
+            Assert.False(done.activeSelf);
+            PressPickUp();
+            Assert.True(done.activeSelf);
         }
     }
 }
