@@ -147,12 +147,13 @@ namespace Host
             var interaction = Asset<LayerMaskAsset>("InteractionLayers").SetField("mask", (LayerMask)(~0));
             Add<PortableObjectPicker>(player, ("characterMovement", movement), ("head", head.transform), ("interactionLayers", interaction));
             Add<PlayerInteractionController>(player, ("interactionLayers", interaction));
-            Add<PlayerStatus>(player);
+            Add<PlayerStatus>(player, ("deathAchievement", Asset<AchievementAsset>("Death")));
             var swapable = Add<SwapablePlayer>(player, ("firstPersonController", controller), ("curve", AnimationCurve.Linear(0, 0, 1, 1)),
                 ("swapPositionTarget", body), ("playerColliders", new Collider[] { capsule }));
             var swapInput = new GameObject("SwapInput");
             swapInput.transform.SetParent(player.transform);
-            Add<SwapInput>(swapInput, ("player", new SerializableInterface<ISwapable>(swapable)));
+            Add<SwapInput>(swapInput, ("player", new SerializableInterface<ISwapable>(swapable)),
+                ("eyeHitAchievement", Asset<AchievementAsset>("EyeHit")));
             return controller.gameObject.MakePrefab().GetComponent<FirstPersonController>();
         }
 

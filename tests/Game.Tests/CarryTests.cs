@@ -72,14 +72,6 @@ namespace Game.Tests
 
         private static bool WasPosted(string eventName) => AkSoundEngine.Posted.Any(e => e.EventName == eventName);
 
-        /// <summary>The camera's swap beam needs a beam to fire when an object is marked.</summary>
-        private static void GiveSwapBeam()
-        {
-            var beam = Inactive("SwapBeam");
-            beam.AddComponent<SwapBeam>();
-            Object.FindObjectOfType<SwapBeamVFX>().SetField("beamPrefab", beam.MakePrefab());
-        }
-
         private static GameObject Zone(Vector3 position, Vector3 size, ScriptableTag tag)
         {
             var zone = new GameObject("LevelZone");
@@ -239,7 +231,6 @@ namespace Game.Tests
                 Add<Swapable>(other.gameObject, ("swapPositionTarget", other.Rigidbody));
             });
             var picker = player.GetComponent<PortableObjectPicker>();
-            GiveSwapBeam();
             PressPickUp();
             box.gameObject.SetActive(false);
             Assert.False(box.IsPickedUp || picker.IsCarrying);
@@ -309,7 +300,6 @@ namespace Game.Tests
         {
             Respawner respawner = null;
             var player = LoadLevel(() => respawner = RespawnerWithBox(Ahead, rises: false));
-            GiveSwapBeam();
             var old = Object.FindObjectsOfType<Swapable>().Single(s => s is not SwapablePlayer);
             InputDriver.Tap("<Mouse>/rightButton");
             EngineLoop.RunFor(0.1f);

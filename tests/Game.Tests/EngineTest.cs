@@ -20,14 +20,21 @@ namespace Game.Tests
     {
         protected EngineTest()
         {
+            Restart();
+            EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(EngineLoop.PersistentDataPath);
+        }
+
+        /// <summary>A new start of the game: the engine and the game's statics are fresh; files stay.</summary>
+        protected static void Restart()
+        {
             EngineLoop.Reset();
             ResetStatic(typeof(SceneLoader), "<CurrentLoadRequest>k__BackingField", "previousLoadRequest", "isLoading");
             ResetStatic(typeof(LevelManager), "<Session>k__BackingField");
             ResetStatic(typeof(SaveFile), "<Current>k__BackingField");
+            ResetStatic(typeof(VoiceOverPlayer), "<IsPlaying>k__BackingField", "currentlyPlayingId");
             foreach (var field in new[] { "currentOptions", "optionChangedListeners" })
                 ((IDictionary)typeof(RuntimeOptions).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-            EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(EngineLoop.PersistentDataPath);
         }
 
         /// <summary>Boots through the host's scenes until the main menu is active.</summary>
@@ -70,7 +77,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            EngineLoop.Reset();
+            Restart();
         }
     }
 }

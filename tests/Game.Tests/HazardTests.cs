@@ -146,22 +146,8 @@ namespace Game.Tests
         protected static PlayerStatus.HealthState Health(FirstPersonController player) =>
             (PlayerStatus.HealthState)player.GetComponent<PlayerStatus>().GetField("healthState");
 
-        /// <summary>
-        /// Loads a level holding what content builds, with what the host's player and camera prefabs
-        /// leave empty and these jobs reach filled in: the achievement assets and the swap beam's prefabs.
-        /// </summary>
-        protected static FirstPersonController Level(System.Action content = null) => LoadLevel(() =>
-        {
-            var setup = Object.FindObjectOfType<LevelSetup>();
-            var player = (FirstPersonController)setup.GetField("playerPrefab");
-            player.GetComponent<PlayerStatus>().SetField("deathAchievement", Asset<AchievementAsset>("Death"));
-            player.GetComponentInChildren<SwapInput>(true).SetField("eyeHitAchievement", Asset<AchievementAsset>("EyeHit"));
-            var beam = Inactive("Beam");
-            beam.AddComponent<SwapBeam>();
-            ((FirstPersonCamera)setup.GetField("cameraPrefab")).GetComponentInChildren<SwapBeamVFX>(true)
-                .SetField("beamPrefab", beam.MakePrefab()).SetField("swapBeamHit", Inactive("BeamHit").MakePrefab());
-            content?.Invoke();
-        });
+        /// <summary>Loads a level holding what content builds.</summary>
+        protected static FirstPersonController Level(System.Action content = null) => LoadLevel(content);
 
         /// <summary>Aims the player's camera at the target, then clicks the object-swap button.</summary>
         protected static void Click(Component target)

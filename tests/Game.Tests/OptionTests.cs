@@ -26,7 +26,6 @@ namespace Game.Tests
 
         public OptionTests()
         {
-            ClearRuntimeOptions();
             EngineLoop.Logged += OnLogged;
             Localization.SetString("options.off", "en", "Off");
             Localization.SetString("options.on", "en", "On");
@@ -36,7 +35,6 @@ namespace Game.Tests
         {
             EngineLoop.Logged -= OnLogged;
             EngineLoop.Platform = RuntimePlatform.LinuxPlayer;
-            ClearRuntimeOptions();
             Dispose();
         }
 
@@ -381,21 +379,5 @@ namespace Game.Tests
 
         private static void Click(Button button) => ExecuteEvents.Execute(button.gameObject,
             new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
-        /// <summary>A new start of the game: the engine and the game's statics are fresh; files stay.</summary>
-        private static void Restart()
-        {
-            EngineLoop.Reset();
-            var statics = BindingFlags.Static | BindingFlags.NonPublic;
-            typeof(SceneLoader).GetField("<CurrentLoadRequest>k__BackingField", statics).SetValue(null, null);
-            typeof(SceneLoader).GetField("previousLoadRequest", statics).SetValue(null, null);
-            typeof(SceneLoader).GetField("isLoading", statics).SetValue(null, false);
-            typeof(SaveFile).GetField("<Current>k__BackingField", statics).SetValue(null, null);
-            typeof(LevelManager).GetField("<Session>k__BackingField", statics).SetValue(null, null);
-            ClearRuntimeOptions();
-        }
-
-        private static void ClearRuntimeOptions() =>
-            ((IDictionary)typeof(RuntimeOptions).GetField("currentOptions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 }

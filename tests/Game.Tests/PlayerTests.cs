@@ -14,11 +14,10 @@ namespace Game.Tests
 {
     public class PlayerTests : EngineTest
     {
-        /// <summary>Loads a level; player is first applied to the player prefab, whose death achievement is set as in the game.</summary>
+        /// <summary>Loads a level; player is first applied to the player prefab.</summary>
         private static FirstPersonController Load(Action<GameObject> player = null, Action content = null) => LoadLevel(() =>
         {
             var prefab = ((Component)Object.FindObjectOfType<LevelSetup>().GetField("playerPrefab")).gameObject;
-            prefab.GetComponent<PlayerStatus>().SetField("deathAchievement", GameScenes.Asset<AchievementAsset>("Death"));
             player?.Invoke(prefab);
             content?.Invoke();
         });

@@ -26,7 +26,6 @@ namespace Game.Tests
 
         public VoiceOverTests()
         {
-            ResetStatics();
             VoiceOverPlayer.VoiceOverPlayed += OnPlayed;
             VoiceOverPlayer.VoiceOverStopped += OnStopped;
             VoiceOverPlayer.PlayPositionChanged += positions.Add;
@@ -38,19 +37,11 @@ namespace Game.Tests
             VoiceOverPlayer.VoiceOverStopped -= OnStopped;
             VoiceOverPlayer.PlayPositionChanged -= positions.Add;
             Dispose();
-            ResetStatics();
         }
 
         private void OnPlayed(string name) => log.Add((name, Time.time));
 
         private void OnStopped() => log.Add(("stopped", Time.time));
-
-        private static void ResetStatics()
-        {
-            typeof(VoiceOverPlayer).GetProperty("IsPlaying").SetValue(null, false);
-            typeof(VoiceOverPlayer).GetField("currentlyPlayingId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0u);
-            ((System.Collections.IDictionary)typeof(RuntimeOptions).GetField("currentOptions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        }
 
         /// <summary>A level event sequence holding the given events in order.</summary>
         private static GameObject Sequence<T>(params GameObject[] events) where T : LevelEventSequence
