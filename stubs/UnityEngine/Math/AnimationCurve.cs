@@ -64,44 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => KeyList.Count;
-
-        public Keyframe this[int index] => KeyList[index];
-
-        /// <summary>Adds a key keeping the keys sorted; returns its index, or -1 when a key already has that time.</summary>
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < KeyList.Count && KeyList[index].time < key.time)
-            {
-                index++;
-            }
-            if (index < KeyList.Count && KeyList[index].time == key.time)
-            {
-                return -1;
-            }
-            KeyList.Insert(index, key);
-            return index;
-        }
-
-        /// <summary>Adds a key whose tangent follows its neighbours (the slope between them; flat for a lone key).</summary>
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0)
-            {
-                return index;
-            }
-            Keyframe before = KeyList[Math.Max(index - 1, 0)];
-            Keyframe after = KeyList[Math.Min(index + 1, KeyList.Count - 1)];
-            float span = after.time - before.time;
-            float slope = span > 0f ? (after.value - before.value) / span : 0f;
-            KeyList[index] = new Keyframe(time, value, slope, slope);
-            return index;
-        }
-
-        public void RemoveKey(int index) => KeyList.RemoveAt(index);
-
         public float Evaluate(float time)
         {
             int count = KeyList.Count;
@@ -157,11 +119,6 @@ namespace UnityEngine
             }
             float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
     }
 }

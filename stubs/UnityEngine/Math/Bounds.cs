@@ -29,12 +29,6 @@ namespace UnityEngine
             set => m_Extents = value * 0.5f;
         }
 
-        public Vector3 extents
-        {
-            get => m_Extents;
-            set => m_Extents = value;
-        }
-
         public Vector3 min
         {
             get => m_Center - m_Extents;
@@ -54,84 +48,6 @@ namespace UnityEngine
         }
 
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-
-        public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            Vector3 otherLo = other.min;
-            Vector3 otherHi = other.max;
-            return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
-        }
-
-        /// <summary>The point itself when inside, else the nearest point on the box.</summary>
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-        /// <summary>Slab test; distance along the ray (0 when it starts inside).</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            distance = 0f;
-            float near = float.NegativeInfinity;
-            float far = float.PositiveInfinity;
-            Vector3 lo = min;
-            Vector3 hi = max;
-            for (int axis = 0; axis < 3; axis++)
-            {
-                float origin = ray.origin[axis];
-                float direction = ray.direction[axis];
-                if (Math.Abs(direction) < 1e-12f)
-                {
-                    if (origin < lo[axis] || origin > hi[axis])
-                    {
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo[axis] - origin) / direction;
-                float t2 = (hi[axis] - origin) / direction;
-                if (t1 > t2)
-                {
-                    (t1, t2) = (t2, t1);
-                }
-                near = Math.Max(near, t1);
-                far = Math.Min(far, t2);
-                if (near > far || far < 0f)
-                {
-                    return false;
-                }
-            }
-            distance = Math.Max(near, 0f);
-            return true;
-        }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
         public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
@@ -163,8 +79,6 @@ namespace UnityEngine
             set => m_Direction = value.normalized;
         }
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
@@ -184,15 +98,6 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
         }
-
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public float x
         {
@@ -218,16 +123,6 @@ namespace UnityEngine
             set => m_Height = value;
         }
 
-        public Vector2 position
-        {
-            get => new Vector2(m_XMin, m_YMin);
-            set
-            {
-                m_XMin = value.x;
-                m_YMin = value.y;
-            }
-        }
-
         public Vector2 size
         {
             get => new Vector2(m_Width, m_Height);
@@ -238,7 +133,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
         public Vector2 min => new Vector2(xMin, yMin);
         public Vector2 max => new Vector2(xMax, yMax);
 
@@ -275,13 +169,6 @@ namespace UnityEngine
             get => m_Height + m_YMin;
             set => m_Height = value - m_YMin;
         }
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
 
         public bool Equals(Rect other) => m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
         public override bool Equals(object other) => other is Rect r && Equals(r);

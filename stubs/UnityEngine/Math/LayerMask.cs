@@ -10,12 +10,6 @@ namespace UnityEngine
 
         [SerializeField] private int m_Mask;
 
-        public int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
         public static implicit operator LayerMask(int intVal)
@@ -40,19 +34,6 @@ namespace UnityEngine
             return names;
         }
 
-        /// <summary>
-        /// Not a Unity API: in Unity user layers are named in the project settings; here the host
-        /// or a test names them. An empty name or null clears the layer's name.
-        /// </summary>
-        public static void SetLayerName(int layer, string name)
-        {
-            if (layer < 0 || layer >= layerNames.Length)
-            {
-                throw new ArgumentOutOfRangeException(nameof(layer), "Layer numbers go from 0 to 31.");
-            }
-            layerNames[layer] = name ?? "";
-        }
-
         /// <summary>The layer's name, or "" when it has none.</summary>
         public static string LayerToName(int layer)
         {
@@ -67,25 +48,6 @@ namespace UnityEngine
                 return -1;
             }
             return Array.IndexOf(layerNames, layerName);
-        }
-
-        /// <summary>The mask with the bits of the named layers set; unknown names are skipped.</summary>
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null)
-            {
-                throw new ArgumentNullException(nameof(layerNames));
-            }
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
 
         public override string ToString() => "LayerMask(" + m_Mask + ")";

@@ -66,7 +66,6 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
         /// <summary>Translation, then rotation, then scale applied to a point: M = T * R * S.</summary>
         public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale)
@@ -80,12 +79,6 @@ namespace UnityEngine
                 new Vector4(forward.x, forward.y, forward.z, 0f),
                 new Vector4(position.x, position.y, position.z, 1f));
         }
-
-        public static Matrix4x4 Translate(Vector3 vector) => TRS(vector, Quaternion.identity, Vector3.one);
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-        public static Matrix4x4 Scale(Vector3 vector) => TRS(Vector3.zero, Quaternion.identity, vector);
-
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
@@ -103,57 +96,6 @@ namespace UnityEngine
                 }
             }
             return result;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
-        /// <summary>Transforms a point with the full projective matrix (divides by w).</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector4 v = this * new Vector4(point.x, point.y, point.z, 1f);
-            float w = v.w == 0f ? 1f : v.w;
-            return new Vector3(v.x / w, v.y / w, v.z / w);
-        }
-
-        /// <summary>Transforms a point with the affine part only.</summary>
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        /// <summary>Transforms a direction (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 result = default;
-                for (int row = 0; row < 4; row++)
-                {
-                    for (int column = 0; column < 4; column++)
-                    {
-                        result[column, row] = this[row, column];
-                    }
-                }
-                return result;
-            }
         }
 
         /// <summary>General inverse by Gauss-Jordan elimination; the zero matrix when singular.</summary>
@@ -216,9 +158,6 @@ namespace UnityEngine
                 return result;
             }
         }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
 
         public bool Equals(Matrix4x4 other)
         {

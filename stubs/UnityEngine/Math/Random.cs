@@ -1,5 +1,4 @@
 // Stand-in for Unity's math types (UnityEngine.Random): random numbers from System.Random so the game's code can run without the engine.
-using System;
 
 namespace UnityEngine
 {
@@ -24,52 +23,6 @@ namespace UnityEngine
                 return minInclusive;
             }
             return generator.Next(minInclusive, maxExclusive);
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f)
-                    {
-                        return p;
-                    }
-                }
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = insideUnitSphere;
-                    float sqr = p.sqrMagnitude;
-                    if (sqr > 1e-4f)
-                    {
-                        return p / (float)Math.Sqrt(sqr);
-                    }
-                }
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f)
-                    {
-                        return p;
-                    }
-                }
-            }
         }
     }
 }
