@@ -29,11 +29,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) => m_Type1 = requiredComponent2;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) => m_Type2 = requiredComponent3;
     }
 }
 
@@ -60,7 +57,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
         public void RemoveListener(UnityAction call) => listeners?.Remove(call);
-        public void RemoveAllListeners() => listeners?.Clear();
 
         public void Invoke()
         {
@@ -76,7 +72,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => (listeners ??= new List<UnityAction<T0>>()).Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners?.Remove(call);
-        public void RemoveAllListeners() => listeners?.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -107,7 +102,6 @@ namespace UnityEngine.Animations
         private bool active;
 
         public float weight { get; set; } = 1f;
-        public int sourceCount => sources.Count;
 
         public bool constraintActive
         {
@@ -134,8 +128,6 @@ namespace UnityEngine.Animations
             sources.Add(source);
             return sources.Count - 1;
         }
-
-        public ConstraintSource GetSource(int index) => sources[index];
 
         internal override void OnComponentAdded() => all.Add(this);
 

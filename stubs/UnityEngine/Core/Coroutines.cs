@@ -29,30 +29,10 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) => waitTime = time;
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.rt + waitTime;
-                if (Time.rt + 1e-6 < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     /// <summary>Unity's handle on a scene activation (SceneInstance.ActivateAsync); done once the loop completes it.</summary>
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0.9f;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal void Finish()

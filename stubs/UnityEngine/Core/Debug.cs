@@ -14,7 +14,6 @@ namespace UnityEngine
     public interface ILogger
     {
         LogType filterLogType { get; set; }
-        bool logEnabled { get; set; }
         bool IsLogTypeAllowed(LogType logType);
     }
 
@@ -46,9 +45,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context = null) => Write(LogType.Warning, message, context);
         public static void LogError(object message, Object context = null) => Write(LogType.Error, message, context);
         public static void LogException(Exception exception, Object context = null) => Write(LogType.Exception, exception, context);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
         /// <summary>Nothing is drawn; the line is only counted.</summary>
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) => LinesDrawn++;
@@ -59,7 +55,6 @@ namespace UnityEngine
     {
         public static string persistentDataPath => EngineLoop.PersistentDataPath;
         public static RuntimePlatform platform => EngineLoop.Platform;
-        public static bool isPlaying => true;
 
         /// <summary>False only for prefab assets and other objects outside the running world.</summary>
         public static bool IsPlaying(Object obj) => obj switch

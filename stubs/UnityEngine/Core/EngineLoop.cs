@@ -9,18 +9,15 @@ namespace UnityEngine
 {
     public class Time
     {
-        internal static double t, ut, rt, ft, acc;
+        internal static double t, ut, ft, acc;
         internal static float dt, udt;
         internal static bool inFixed;
 
         public static float time => (float)(inFixed ? ft : t);
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledTime => (float)ut;
         public static float unscaledDeltaTime => udt;
-        public static float fixedTime => (float)ft;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup => (float)rt;
         public static int frameCount { get; internal set; }
     }
 
@@ -71,7 +68,6 @@ namespace UnityEngine
             Time.dt = frame * Time.timeScale;
             Time.t += Time.dt;
             Time.ut += frame;
-            Time.rt += frame;
             Time.frameCount++;
 
             foreach (var s in scheduled.ToArray())
@@ -148,7 +144,7 @@ namespace UnityEngine
             completions.Clear();
             scheduled.Clear();
             SceneManager.Clear();
-            Time.t = Time.ut = Time.rt = Time.ft = Time.acc = 0;
+            Time.t = Time.ut = Time.ft = Time.acc = 0;
             Time.dt = Time.udt = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;

@@ -36,7 +36,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => activeSelf0;
         public bool activeInHierarchy => activeSelf0 && (transformField.parentField == null ? !asset : transformField.parentField.go.activeInHierarchy);
         public Scene scene => new Scene(transformField.root.go.sceneData);
@@ -62,8 +61,7 @@ namespace UnityEngine
                 return t;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)CreateLike(type);
             FillSerializedDefaults(c);
             c.go = this;
@@ -171,13 +169,10 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go?.transformField;
-        public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string tag) => go.tag == tag;
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => go.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
@@ -222,11 +217,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null) Coroutines.Stop(this, routine, null);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null) Coroutines.Stop(this, null, routine);
         }
 
         public void StopAllCoroutines() => Coroutines.Stop(this, null, null);

@@ -79,7 +79,6 @@ namespace UnityEngine.SceneManagement
         public int handle => data?.handle ?? 0;
         public bool isLoaded => data != null && data.loaded;
         public bool IsValid() => data != null && !data.unloaded;
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -92,8 +91,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) => data == other.data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
     }
 
     public class SceneManager
@@ -156,19 +153,15 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     internal sealed class Op
     {
         internal object result;
         internal bool done, released;
-        internal AsyncOperationStatus status;
         internal readonly List<(Delegate key, Action call)> completed = new List<(Delegate, Action)>();
 
-        internal void Complete(object value, bool ok)
+        internal void Complete(object value)
         {
             result = value;
-            status = ok ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             done = true;
             // As in Unity, Completed callbacks run after the loaded objects have had their Start.
             EngineLoop.completions.Add(() =>
@@ -195,11 +188,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone => op != null && op.done;
         public bool IsValid() => op != null && !op.released;
-        public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
         /// <summary>As in Unity, reading the result of an invalid (never started or released) handle throws.</summary>
         public TObject Result => !IsValid() ? throw new Exception("Attempting to use an invalid operation handle")
             : op.result is TObject r ? r : default;
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
@@ -210,7 +201,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public object Current => null;
         public bool MoveNext() => !IsDone;
         public void Reset() { }
-        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.op);
     }
 
     public struct AsyncOperationHandle : IEnumerator
@@ -219,10 +209,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationHandle(Op op) => this.op = op;
 
         public bool IsDone => op != null && op.done;
-        public bool IsValid() => op != null && !op.released;
-        public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
-        public object Result => op?.result;
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle> Completed
         {
@@ -276,7 +262,6 @@ namespace UnityEngine.AddressableAssets
         public AssetReference(string key) => m_AssetGUID = key;
 
         public virtual object RuntimeKey => m_AssetGUID;
-        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
         public override string ToString() => "[" + m_AssetGUID + "]";
     }
 
@@ -285,7 +270,7 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle InitializeAsync()
         {
             var op = new Op();
-            EngineLoop.Schedule(() => op.Complete(null, true));
+            EngineLoop.Schedule(() => op.Complete(null));
             return new AsyncOperationHandle(op);
         }
 
@@ -301,7 +286,7 @@ namespace UnityEngine.AddressableAssets
                 if (!SceneCatalog.Contains(name))
                 {
                     Debug.LogError($"InvalidKeyException: No Location found for Key={name}");
-                    op.Complete(default(SceneInstance), false);
+                    op.Complete(default(SceneInstance));
                     return;
                 }
                 if (loadMode == LoadSceneMode.Single)
@@ -309,7 +294,7 @@ namespace UnityEngine.AddressableAssets
                 var data = new SceneData(name);
                 if (activateOnLoad) SceneCatalog.Build(data);
                 if (loadMode == LoadSceneMode.Single && activateOnLoad) SceneManager.active = data;
-                op.Complete(new SceneInstance { data = data }, true);
+                op.Complete(new SceneInstance { data = data });
             });
             return new AsyncOperationHandle<SceneInstance>(op);
         }
@@ -322,7 +307,7 @@ namespace UnityEngine.AddressableAssets
             if (!handle.IsValid())
             {
                 Debug.LogError("Addressables.UnloadSceneAsync: the scene handle is not valid.");
-                op.Complete(default(SceneInstance), false);
+                op.Complete(default(SceneInstance));
                 return new AsyncOperationHandle<SceneInstance>(op);
             }
             EngineLoop.Schedule(() =>
@@ -330,7 +315,7 @@ namespace UnityEngine.AddressableAssets
                 var instance = handle.Result;
                 if (instance.data != null && !instance.data.unloaded) SceneManager.Unload(instance.data);
                 if (autoReleaseHandle) load.released = true;
-                op.Complete(instance, true);
+                op.Complete(instance);
             });
             return new AsyncOperationHandle<SceneInstance>(op);
         }

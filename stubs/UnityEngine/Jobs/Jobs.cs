@@ -1,21 +1,10 @@
 // Stand-in for Unity's job system (Unity.Jobs) and Burst attributes (Unity.Burst): scheduling a job runs it at
 // once on the calling thread, so every handle is already complete.
 using System;
-using Unity.Collections;
 
 namespace Unity.Jobs
 {
-    public interface IJob
-    {
-        void Execute();
-    }
-
     public interface IJobParallelFor
-    {
-        void Execute(int index);
-    }
-
-    public interface IJobFor
     {
         void Execute(int index);
     }
@@ -26,25 +15,6 @@ namespace Unity.Jobs
         public bool IsCompleted => true;
 
         public void Complete() { }
-
-        public static void ScheduleBatchedJobs() { }
-
-        public static JobHandle CombineDependencies(JobHandle job0, JobHandle job1) => default;
-
-        public static JobHandle CombineDependencies(JobHandle job0, JobHandle job1, JobHandle job2) => default;
-
-        public static JobHandle CombineDependencies(NativeArray<JobHandle> jobs) => default;
-    }
-
-    public static class IJobExtensions
-    {
-        public static JobHandle Schedule<T>(this T jobData, JobHandle dependsOn = default) where T : struct, IJob
-        {
-            jobData.Execute();
-            return default;
-        }
-
-        public static void Run<T>(this T jobData) where T : struct, IJob => jobData.Execute();
     }
 
     public static class IJobParallelForExtensions
@@ -57,27 +27,6 @@ namespace Unity.Jobs
         }
 
         public static void Run<T>(this T jobData, int arrayLength) where T : struct, IJobParallelFor
-        {
-            for (int i = 0; i < arrayLength; i++) jobData.Execute(i);
-        }
-    }
-
-    public static class IJobForExtensions
-    {
-        public static JobHandle Schedule<T>(this T jobData, int arrayLength, JobHandle dependency) where T : struct, IJobFor
-        {
-            Run(jobData, arrayLength);
-            return default;
-        }
-
-        public static JobHandle ScheduleParallel<T>(this T jobData, int arrayLength, int innerloopBatchCount, JobHandle dependency)
-            where T : struct, IJobFor
-        {
-            Run(jobData, arrayLength);
-            return default;
-        }
-
-        public static void Run<T>(this T jobData, int arrayLength) where T : struct, IJobFor
         {
             for (int i = 0; i < arrayLength; i++) jobData.Execute(i);
         }
@@ -104,6 +53,5 @@ namespace Unity.Burst
 
         public FloatMode FloatMode { get; set; }
         public FloatPrecision FloatPrecision { get; set; }
-        public bool CompileSynchronously { get; set; }
     }
 }

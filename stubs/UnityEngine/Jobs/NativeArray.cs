@@ -1,6 +1,6 @@
 // Stand-in for Unity's native containers (Unity.Collections): a NativeArray is a plain managed buffer so the
 // game's job code can run without the engine. Element types without references live in a byte buffer, which
-// lets Reinterpret, GetSubArray, mesh data and texture data share memory as they do in Unity.
+// lets mesh data and texture data share memory as they do in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,11 +40,6 @@ namespace Unity.Collections
             managed = Blittable ? null : new T[length];
             offset = 0;
             this.length = length;
-        }
-
-        public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator)
-        {
-            CopyFrom(array);
         }
 
         /// <summary>A view on existing bytes (mesh data, texture data).</summary>
@@ -101,38 +96,6 @@ namespace Unity.Collections
             for (int i = 0; i < length; i++) array[i] = this[i];
         }
 
-        public void CopyFrom(T[] array)
-        {
-            if (array.Length != length) throw new ArgumentException("Source and destination lengths differ.");
-            for (int i = 0; i < length; i++) this[i] = array[i];
-        }
-
-        public void CopyFrom(NativeArray<T> array)
-        {
-            if (array.Length != length) throw new ArgumentException("Source and destination lengths differ.");
-            for (int i = 0; i < length; i++) this[i] = array[i];
-        }
-
-        public NativeArray<T> GetSubArray(int start, int length)
-        {
-            if (start < 0 || length < 0 || start + length > this.length) throw new ArgumentOutOfRangeException(nameof(start));
-            var sub = this;
-            sub.offset = offset + (managed != null ? start : start * Size);
-            sub.length = length;
-            return sub;
-        }
-
-        public NativeArray<U> Reinterpret<U>() where U : struct => Reinterpret<U>(Size);
-
-        public NativeArray<U> Reinterpret<U>(int expectedTypeSize) where U : struct
-        {
-            if (raw == null) throw new InvalidOperationException($"{typeof(T)} cannot be reinterpreted.");
-            if (expectedTypeSize != Size) throw new InvalidOperationException($"Type {typeof(T)} is {Size} bytes, not {expectedTypeSize}.");
-            int newSize = Unsafe.SizeOf<U>();
-            if (length * Size % newSize != 0) throw new InvalidOperationException($"Length does not fit into {typeof(U)}.");
-            return new NativeArray<U>(raw, offset, length * Size / newSize);
-        }
-
         public IEnumerator<T> GetEnumerator()
         {
             for (int i = 0; i < length; i++) yield return this[i];
@@ -140,10 +103,4 @@ namespace Unity.Collections
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
-}
-
-namespace Unity.Collections.LowLevel.Unsafe
-{
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class NativeDisableContainerSafetyRestrictionAttribute : Attribute { }
 }

@@ -3,16 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum PhysicMaterialCombine { Average, Minimum, Multiply, Maximum }
-
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
-        public float bounciness;
-        public PhysicMaterialCombine frictionCombine;
-        public PhysicMaterialCombine bounceCombine;
-    }
+    public class PhysicMaterial : Object { }
 
     /// <summary>
     /// A collider's shape in world space: an oriented box (centre c, rotation q, half extents h) or a
@@ -172,15 +163,6 @@ namespace UnityEngine
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
-        public Bounds bounds
-        {
-            get
-            {
-                Shape s = GetShape();
-                return s.ok ? new Bounds((s.lo + s.hi) * 0.5f, s.hi - s.lo) : new Bounds(transform.position, Vector3.zero);
-            }
-        }
-
         internal override void OnComponentAdded() => Physics.Init();
 
         internal abstract Shape GetShape();
@@ -251,7 +233,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
 
         internal override Shape GetShape() => sharedMesh == null ? default : BoxShape(sharedMesh.bounds.center, sharedMesh.bounds.size);
     }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public Collider collider;
 
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public int colliderInstanceID => collider != null ? collider.GetInstanceID() : 0;
     }
 
@@ -34,8 +33,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public Rigidbody rigidbody { get; }
         public Vector3 relativeVelocity { get; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct QueryParameters
@@ -185,22 +182,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Nearest(ray.origin, ray.direction, 0, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Nearest(origin, direction, 0, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Nearest(start, end - start, 0, (end - start).magnitude, layerMask, queryTriggerInteraction, out hitInfo);
-
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Nearest(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Cast(ray.origin, ray.direction, 0, maxDistance, layerMask, queryTriggerInteraction).ToArray();
 
         /// <summary>Writes up to results.Length hits in no particular order and returns how many.</summary>
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,

@@ -48,34 +48,6 @@ namespace UnityEngine.Splines
         public int Count => m_Knots.Count;
         public IEnumerable<BezierKnot> Knots => m_Knots.ToArray();
 
-        public bool Closed
-        {
-            get => m_Closed;
-            set
-            {
-                m_Closed = value;
-                lengths = null;
-            }
-        }
-
-        public BezierKnot this[int index]
-        {
-            get => m_Knots[index];
-            set => SetKnot(index, value);
-        }
-
-        public void Add(BezierKnot item)
-        {
-            m_Knots.Add(item);
-            lengths = null;
-        }
-
-        public void Clear()
-        {
-            m_Knots.Clear();
-            lengths = null;
-        }
-
         /// <summary>Tangent modes are not modelled, so the knot is taken as given whichever tangent leads.</summary>
         public void SetKnot(int index, BezierKnot value, BezierTangent main = BezierTangent.Out)
         {
@@ -147,14 +119,5 @@ namespace UnityEngine.Splines
                 else m_Splines[0] = value;
             }
         }
-
-        public IReadOnlyList<Spline> Splines
-        {
-            get => m_Splines;
-            set => m_Splines = new List<Spline>(value);
-        }
-
-        /// <summary>The point at fraction t of the first spline, in world space.</summary>
-        public float3 EvaluatePosition(float t) => transform.TransformPoint(Spline.EvaluatePosition(t));
     }
 }
