@@ -1,14 +1,10 @@
 // Stand-in for TextMeshPro (TMPro): text components keep their text, font, size, material and colour as records
 // so the game's UI code can run without the engine. Nothing is laid out or drawn.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
-
     public class TMP_FontAsset : ScriptableObject
     {
         /// <summary>The font's default material.</summary>
@@ -21,7 +17,6 @@ namespace TMPro
         [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected float m_fontSize = 36f;
-        private bool ownMaterial;
 
         public virtual string text
         {
@@ -38,7 +33,6 @@ namespace TMPro
             {
                 m_fontAsset = value;
                 m_sharedMaterial = value != null ? value.material : null;
-                ownMaterial = false;
             }
         }
 
@@ -49,26 +43,6 @@ namespace TMPro
             set
             {
                 m_sharedMaterial = value;
-                ownMaterial = false;
-            }
-        }
-
-        /// <summary>This text's own material: the shared one is copied on first access.</summary>
-        public Material fontMaterial
-        {
-            get
-            {
-                if (!ownMaterial && fontSharedMaterial != null)
-                {
-                    m_sharedMaterial = new Material(fontSharedMaterial);
-                    ownMaterial = true;
-                }
-                return m_sharedMaterial;
-            }
-            set
-            {
-                m_sharedMaterial = value;
-                ownMaterial = true;
             }
         }
 
@@ -76,20 +50,6 @@ namespace TMPro
         {
             get => m_fontSize;
             set => m_fontSize = value;
-        }
-
-        public FontStyles fontStyle { get; set; }
-        public bool enableAutoSizing { get; set; }
-
-        public float alpha
-        {
-            get => color.a;
-            set
-            {
-                Color c = color;
-                c.a = value;
-                color = c;
-            }
         }
     }
 
