@@ -11,38 +11,22 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] protected Material m_Material;
 
         public virtual Color color
         {
             get => m_Color;
             set => m_Color = value;
         }
-
-        public virtual Material material
-        {
-            get => m_Material;
-            set => m_Material = value;
-        }
-
-        public bool raycastTarget { get; set; } = true;
     }
 
     public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite
         {
             get => m_Sprite;
             set => m_Sprite = value;
-        }
-
-        public float fillAmount
-        {
-            get => m_FillAmount;
-            set => m_FillAmount = Mathf.Clamp01(value);
         }
     }
 
@@ -60,8 +44,7 @@ namespace UnityEngine.UI
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
-        IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IMoveHandler
     {
         private static readonly List<Selectable> Enabled = new List<Selectable>();
 
@@ -88,11 +71,6 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Not a Unity API: the states a real Selectable would show through its transition.</summary>
-        public bool isPointerInside { get; private set; }
-        public bool isPointerDown { get; private set; }
-        public bool hasSelection { get; private set; }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -102,7 +80,6 @@ namespace UnityEngine.UI
         protected override void OnDisable()
         {
             Enabled.Remove(this);
-            isPointerInside = isPointerDown = hasSelection = false;
             base.OnDisable();
         }
 
@@ -117,13 +94,6 @@ namespace UnityEngine.UI
                 if (group.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
         }
 
         public virtual Selectable FindSelectableOnLeft() => Find(Navigation.Mode.Horizontal, m_Navigation.selectOnLeft, Vector3.left);
@@ -171,20 +141,6 @@ namespace UnityEngine.UI
             };
             if (target != null && target.IsActive()) eventData.selectedObject = target.gameObject;
         }
-
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
-                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData) => isPointerDown = false;
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
-        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
-        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -231,7 +187,6 @@ namespace UnityEngine.UI
             set => m_OnValueChanged = value;
         }
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
 
@@ -240,14 +195,6 @@ namespace UnityEngine.UI
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         /// <summary>Clamped to the range and rounded for whole numbers; listeners hear only real changes.</summary>
         protected virtual void Set(float input, bool sendCallback = true)
@@ -283,25 +230,11 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-        public Vector2 velocity { get; set; }
 
         private RectTransform ViewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 
-        /// <summary>0 at the left/bottom end of the content, 1 at the right/top.</summary>
-        public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(value, 0); }
+        /// <summary>0 at the bottom end of the content, 1 at the top.</summary>
         public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(value, 1); }
-
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set
-            {
-                SetNormalized(value.x, 0);
-                SetNormalized(value.y, 1);
-            }
-        }
 
         // Content's and view's extents along an axis, in the view's local space.
         private void Extents(int axis, out float contentMin, out float contentSize, out float viewMin, out float viewSize)
