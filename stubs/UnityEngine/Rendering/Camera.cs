@@ -8,35 +8,10 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] private float m_FieldOfView = 60f;
-        [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private bool m_Orthographic;
         [SerializeField] private float m_OrthographicSize = 5f;
-        [SerializeField] private int m_CullingMask = -1;
         private float? aspectOverride;
 
-        /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (var camera in FindObjectsOfType<Camera>())
-                {
-                    if (!camera.isActiveAndEnabled) continue;
-                    if (camera.CompareTag("MainCamera")) return camera;
-                    first ??= camera;
-                }
-                return first;
-            }
-        }
-
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -70,20 +45,6 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-
-        /// <summary>A ray from the near plane through the viewport point.</summary>
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            Vector2 half = HalfExtents;
-            Vector3 offset = new Vector3((position.x * 2f - 1f) * half.x, (position.y * 2f - 1f) * half.y, 1f);
-            Quaternion rotation = transform.rotation;
-            if (m_Orthographic)
-                return new Ray(transform.position + rotation * new Vector3(offset.x, offset.y, m_NearClipPlane), rotation * Vector3.forward);
-            return new Ray(transform.position + rotation * (offset * m_NearClipPlane), rotation * offset.normalized);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position) =>
-            ViewportPointToRay(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
     }
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
@@ -92,8 +53,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-
-        public override string ToString() => $"{width} x {height}";
     }
 
     /// <summary>The display; its size and modes are records the host may change.</summary>
@@ -126,14 +85,6 @@ namespace UnityEngine
         public static int height { get; private set; }
         public static FullScreenMode fullScreenMode { get; set; }
 
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
-
-        public static Resolution currentResolution => new Resolution { width = width, height = height };
-
         /// <summary>Copies of the display's modes, smallest first.</summary>
         public static Resolution[] resolutions => (Resolution[])available.Clone();
 
@@ -146,9 +97,6 @@ namespace UnityEngine
             Screen.height = height;
             fullScreenMode = fullscreenMode;
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen) =>
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public static class QualitySettings

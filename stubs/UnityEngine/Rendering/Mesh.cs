@@ -110,9 +110,6 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
         public IndexFormat indexFormat { get; set; }
-        public int vertexCount => m_Vertices.Length;
-        /// <summary>Set by MarkDynamic; only a hint to a real engine.</summary>
-        public bool isDynamic { get; private set; }
 
         private static T[] Copy<T>(T[] a) => a == null ? Array.Empty<T>() : (T[])a.Clone();
 
@@ -148,26 +145,11 @@ namespace UnityEngine
             }
         }
 
-        public void MarkDynamic() => isDynamic = true;
-
         public void SetVertices(List<Vector3> inVertices) => m_Vertices = inVertices.ToArray();
-        public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
         public void SetNormals(List<Vector3> inNormals) => m_Normals = inNormals.ToArray();
-        public void SetNormals(Vector3[] inNormals) => normals = inNormals;
-        public void SetTangents(List<Vector4> inTangents) => m_Tangents = inTangents.ToArray();
-        public void SetTangents(Vector4[] inTangents) => tangents = inTangents;
-        public void SetColors(List<Color> inColors) => m_Colors = inColors.ToArray();
-        public void SetColors(Color[] inColors) => colors = inColors;
         public void SetUVs(int channel, List<Vector2> uvs) => m_UVs[channel] = uvs.ToArray();
-        public void SetUVs(int channel, Vector2[] uvs) => m_UVs[channel] = Copy(uvs);
 
         public SubMeshDescriptor GetSubMesh(int index) => m_SubMeshes[index];
-
-        public void SetSubMesh(int index, SubMeshDescriptor desc, MeshUpdateFlags flags = MeshUpdateFlags.Default)
-        {
-            m_SubMeshes[index] = desc;
-            if ((flags & MeshUpdateFlags.DontRecalculateBounds) == 0) RecalculateBounds();
-        }
 
         public void SetSubMeshes(SubMeshDescriptor[] desc, MeshUpdateFlags flags = MeshUpdateFlags.Default) =>
             SetSubMeshes(new List<SubMeshDescriptor>(desc), flags);
@@ -187,9 +169,6 @@ namespace UnityEngine
             for (int i = 0; i < result.Length; i++) result[i] = m_Indices[d.indexStart + i] + d.baseVertex;
             return result;
         }
-
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true, int baseVertex = 0) =>
-            SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, baseVertex);
 
         public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true, int baseVertex = 0) =>
             SetIndices(triangles.ToArray(), MeshTopology.Triangles, submesh, calculateBounds, baseVertex);
@@ -272,37 +251,6 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        /// <summary>Tangents from the first UV set along u, with w = ±1 for the bitangent's side.</summary>
-        public void RecalculateTangents()
-        {
-            Vector2[] uv0 = m_UVs[0];
-            if (uv0 == null || uv0.Length != m_Vertices.Length) return;
-            var tan = new Vector3[m_Vertices.Length];
-            var bit = new Vector3[m_Vertices.Length];
-            foreach (var (a, b, c) in Triangles())
-            {
-                Vector3 e1 = m_Vertices[b] - m_Vertices[a], e2 = m_Vertices[c] - m_Vertices[a];
-                Vector2 d1 = uv0[b] - uv0[a], d2 = uv0[c] - uv0[a];
-                float det = d1.x * d2.y - d2.x * d1.y;
-                float r = Mathf.Abs(det) < 1e-12f ? 0f : 1f / det;
-                Vector3 t = (e1 * d2.y - e2 * d1.y) * r, s = (e2 * d1.x - e1 * d2.x) * r;
-                foreach (int i in new[] { a, b, c })
-                {
-                    tan[i] += t;
-                    bit[i] += s;
-                }
-            }
-            var result = new Vector4[m_Vertices.Length];
-            for (int i = 0; i < result.Length; i++)
-            {
-                Vector3 n = i < m_Normals.Length ? m_Normals[i] : Vector3.zero;
-                Vector3 t = (tan[i] - n * Vector3.Dot(n, tan[i])).normalized;
-                float w = Vector3.Dot(Vector3.Cross(n, t), bit[i]) < 0f ? -1f : 1f;
-                result[i] = new Vector4(t.x, t.y, t.z, w);
-            }
-            m_Tangents = result;
-        }
-
         /// <summary>Buffers written through MeshData before they are applied to a mesh.</summary>
         internal sealed class DataStore
         {
@@ -320,9 +268,6 @@ namespace UnityEngine
             internal readonly DataStore store;
 
             internal MeshData(DataStore store) => this.store = store;
-
-            public int vertexCount => store.vertexCount;
-            public IndexFormat indexFormat => store.indexFormat;
 
             public void SetVertexBufferParams(int vertexCount, NativeArray<VertexAttributeDescriptor> attributes) =>
                 SetVertexBufferParams(vertexCount, attributes.ToArray());
@@ -376,8 +321,6 @@ namespace UnityEngine
                 store.subMeshes[index] = desc;
                 store.subMeshFlags[index] = flags;
             }
-
-            public SubMeshDescriptor GetSubMesh(int index) => store.subMeshes[index];
         }
 
         public struct MeshDataArray : IDisposable

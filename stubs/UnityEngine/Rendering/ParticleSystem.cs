@@ -9,8 +9,6 @@ namespace UnityEngine
 
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
 
-    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-
     public enum ParticleSystemShapeType
     {
         Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, ConeVolume = 8, Circle = 10, SingleSidedEdge = 12,
@@ -32,10 +30,7 @@ namespace UnityEngine
         [SerializeField] private bool m_Loop = true;
         [SerializeField] private MinMaxCurve m_StartDelay;
         [SerializeField] private MinMaxCurve m_StartLifetime = 5f;
-        [SerializeField] private MinMaxGradient m_StartColor = Color.white;
         [SerializeField] private float m_SimulationSpeed = 1f;
-        [SerializeField] private bool m_EmissionEnabled = true;
-        [SerializeField] private MinMaxCurve m_RateOverTime = 10f;
         [SerializeField] private bool m_ShapeEnabled = true;
         [SerializeField] private ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         [SerializeField] private MeshRenderer m_ShapeMeshRenderer;
@@ -43,13 +38,11 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool isEmitting { get; private set; }
         public bool isPaused { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
         /// <summary>Seconds since the system started, past its start delay.</summary>
         public float time { get; set; }
         private float delayLeft;
 
         public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren) =>
@@ -77,22 +70,6 @@ namespace UnityEngine
                 ps.isEmitting = false;
                 ps.isPaused = false;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.Finish();
-            }
-        }
-
-        public void Pause(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                if (ps.isPlaying) ps.isPaused = true;
-            }
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                if (!ps.isEmitting) ps.Finish();
             }
         }
 
@@ -140,21 +117,7 @@ namespace UnityEngine
             private readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) => this.ps = ps;
 
-            public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
-            public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
             public MinMaxCurve startDelay { get => ps.m_StartDelay; set => ps.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => ps.m_StartLifetime; set => ps.m_StartLifetime = value; }
-            public MinMaxGradient startColor { get => ps.m_StartColor; set => ps.m_StartColor = value; }
-            public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
-        }
-
-        public struct EmissionModule
-        {
-            private readonly ParticleSystem ps;
-            internal EmissionModule(ParticleSystem ps) => this.ps = ps;
-
-            public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
         }
 
         public struct ShapeModule
@@ -190,31 +153,6 @@ namespace UnityEngine
             }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-        }
-
-        [Serializable]
-        public struct MinMaxGradient
-        {
-            public MinMaxGradient(Color color) : this(color, color) => mode = ParticleSystemGradientMode.Color;
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                mode = ParticleSystemGradientMode.TwoColors;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public ParticleSystemGradientMode mode { get; set; }
-            public Color colorMin { get; set; }
-            public Color colorMax { get; set; }
-
-            public Color color
-            {
-                get => colorMax;
-                set => colorMin = colorMax = value;
-            }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

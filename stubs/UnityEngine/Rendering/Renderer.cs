@@ -107,18 +107,7 @@ namespace UnityEngine
         internal override Mesh BoundsMesh => TryGetComponent(out MeshFilter filter) ? filter.sharedMesh : null;
     }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        [SerializeField] private Mesh m_Mesh;
-
-        public Mesh sharedMesh
-        {
-            get => m_Mesh;
-            set => m_Mesh = value;
-        }
-
-        internal override Mesh BoundsMesh => m_Mesh;
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {
@@ -182,14 +171,6 @@ namespace UnityEngine
             set => Array.Resize(ref m_Positions, Math.Max(0, value));
         }
 
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-
         public void SetPosition(int index, Vector3 position)
         {
             if ((uint)index >= (uint)m_Positions.Length) throw new IndexOutOfRangeException($"Position index {index} is out of bounds.");
@@ -200,15 +181,6 @@ namespace UnityEngine
         {
             if ((uint)index >= (uint)m_Positions.Length) throw new IndexOutOfRangeException($"Position index {index} is out of bounds.");
             return m_Positions[index];
-        }
-
-        public void SetPositions(Vector3[] positions) => m_Positions = (Vector3[])positions.Clone();
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
         }
     }
 }

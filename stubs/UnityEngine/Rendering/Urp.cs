@@ -6,8 +6,6 @@ namespace UnityEngine.Rendering
 {
     public class Volume : MonoBehaviour
     {
-        public bool isGlobal = true;
-        public float priority;
         public float weight = 1f;
     }
 }
@@ -17,9 +15,6 @@ namespace UnityEngine.Rendering.Universal
     public class DecalProjector : MonoBehaviour
     {
         [SerializeField] private Material m_Material;
-        [SerializeField] private Vector3 m_Size = new Vector3(1f, 1f, 1f);
-        [SerializeField] private Vector3 m_Offset = new Vector3(0f, 0f, 0.5f);
-        [SerializeField] private float m_FadeFactor = 1f;
         private bool owned;
 
         /// <summary>
@@ -43,17 +38,10 @@ namespace UnityEngine.Rendering.Universal
                 owned = false;
             }
         }
-
-        public Vector3 size { get => m_Size; set => m_Size = value; }
-        public Vector3 pivot { get => m_Offset; set => m_Offset = value; }
-        public float fadeFactor { get => m_FadeFactor; set => m_FadeFactor = Mathf.Clamp01(value); }
     }
-
-    public enum CameraRenderType { Base = 0, Overlay = 1 }
 
     public class UniversalAdditionalCameraData : MonoBehaviour
     {
-        public CameraRenderType renderType { get; set; }
         public List<Camera> cameraStack { get; } = new List<Camera>();
     }
 

@@ -91,7 +91,8 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }    }
+        }
+    }
 
     public class EventSystem : UIBehaviour
     {
