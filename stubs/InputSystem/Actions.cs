@@ -33,7 +33,6 @@ namespace UnityEngine.InputSystem
         public string action { get; set; }
         public bool isComposite { get; set; }
         public bool isPartOfComposite { get; set; }
-        public Guid id { get; set; }
         public string effectivePath => overridePath ?? path;
 
         public override string ToString() => $"{action}:{effectivePath}";
@@ -46,7 +45,6 @@ namespace UnityEngine.InputSystem
         private Vector2 value;
         private bool pressed;
         private long pressFrame = -1;
-        private long releaseFrame = -1;
         private long performFrame = -1;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
@@ -57,9 +55,7 @@ namespace UnityEngine.InputSystem
                 AddBinding(binding);
         }
 
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
-        public event Action<CallbackContext> canceled;
 
         public string name { get; }
         public Guid id { get; } = Guid.NewGuid();
@@ -68,18 +64,9 @@ namespace UnityEngine.InputSystem
         public IReadOnlyList<InputBinding> bindings => bindingList.AsReadOnly();
         public InputActionPhase phase { get; private set; }
         public bool enabled => phase != InputActionPhase.Disabled;
-        public InputControl activeControl { get; private set; }
         public bool triggered => IsThisFrame(ref performFrame);
 
         public bool WasPressedThisFrame() => IsThisFrame(ref pressFrame);
-        public bool WasReleasedThisFrame() => IsThisFrame(ref releaseFrame);
-        public bool WasPerformedThisFrame() => IsThisFrame(ref performFrame);
-
-        public bool IsPressed()
-        {
-            InputSystem.Sync();
-            return pressed;
-        }
 
         public bool IsInProgress()
         {
@@ -112,8 +99,6 @@ namespace UnityEngine.InputSystem
         {
             if (!enabled)
                 return;
-            if (phase == InputActionPhase.Started || phase == InputActionPhase.Performed)
-                Raise(InputActionPhase.Canceled, canceled);
             Deactivate();
         }
 
@@ -123,18 +108,18 @@ namespace UnityEngine.InputSystem
             phase = InputActionPhase.Disabled;
             value = Vector2.zero;
             pressed = false;
-            pressFrame = releaseFrame = performFrame = -1;
+            pressFrame = performFrame = -1;
         }
 
         public void AddBinding(string path, string interactions = null, string processors = null, string groups = null)
         {
-            bindingList.Add(new InputBinding { path = path, name = "", groups = groups, action = name, id = Guid.NewGuid() });
+            bindingList.Add(new InputBinding { path = path, name = "", groups = groups, action = name });
         }
 
         /// <summary>Only 2DVector composites: parts named up, down, left and right.</summary>
         public CompositeSyntax AddCompositeBinding(string composite)
         {
-            bindingList.Add(new InputBinding { path = composite, name = composite, isComposite = true, action = name, id = Guid.NewGuid() });
+            bindingList.Add(new InputBinding { path = composite, name = composite, isComposite = true, action = name });
             return new CompositeSyntax(this);
         }
 
@@ -151,7 +136,7 @@ namespace UnityEngine.InputSystem
             {
                 action.bindingList.Add(new InputBinding
                 {
-                    path = binding, name = name, groups = groups, isPartOfComposite = true, action = action.name, id = Guid.NewGuid()
+                    path = binding, name = name, groups = groups, isPartOfComposite = true, action = action.name
                 });
                 return this;
             }
@@ -171,9 +156,8 @@ namespace UnityEngine.InputSystem
         {
             Vector2 old = value;
             bool wasPressed = pressed;
-            value = ComputeValue(out InputControl control);
+            value = ComputeValue();
             pressed = value.magnitude >= 0.5f;
-            activeControl = control ?? activeControl;
 
             if (quiet)
             {
@@ -184,26 +168,18 @@ namespace UnityEngine.InputSystem
             }
 
             long now = InputSystem.frame;
-            if (pressed != wasPressed)
-            {
-                if (pressed)
-                    pressFrame = now;
-                else
-                    releaseFrame = now;
-            }
+            if (pressed && !wasPressed)
+                pressFrame = now;
 
             bool buttonLike = type == InputActionType.Button;
             if (buttonLike ? pressed && !wasPressed : value != old && value != Vector2.zero)
             {
-                if (buttonLike || old == Vector2.zero)
-                    Raise(InputActionPhase.Started, started);
                 performFrame = now;
                 Raise(InputActionPhase.Performed, performed);
                 phase = buttonLike ? InputActionPhase.Performed : InputActionPhase.Started;
             }
             else if (buttonLike ? wasPressed && !pressed : value != old)
             {
-                Raise(InputActionPhase.Canceled, canceled);
                 phase = InputActionPhase.Waiting;
             }
         }
@@ -222,10 +198,9 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>The strongest of the bindings wins; a composite combines its parts.</summary>
-        private Vector2 ComputeValue(out InputControl strongest)
+        private Vector2 ComputeValue()
         {
             Vector2 best = Vector2.zero;
-            strongest = null;
             for (int i = 0; i < bindingList.Count; i++)
             {
                 InputBinding binding = bindingList[i];
@@ -233,12 +208,11 @@ namespace UnityEngine.InputSystem
                     continue;
 
                 Vector2 candidate = Vector2.zero;
-                InputControl control = null;
                 if (binding.isComposite)
                 {
                     for (int part = i + 1; part < bindingList.Count && bindingList[part].isPartOfComposite; part++)
                     {
-                        float amount = Strongest(bindingList[part].effectivePath, ref control).magnitude;
+                        float amount = Strongest(bindingList[part].effectivePath).magnitude;
                         candidate += amount * bindingList[part].name.ToLowerInvariant() switch
                         {
                             "up" => Vector2.up,
@@ -253,28 +227,22 @@ namespace UnityEngine.InputSystem
                 }
                 else
                 {
-                    candidate = Strongest(binding.effectivePath, ref control);
+                    candidate = Strongest(binding.effectivePath);
                 }
 
                 if (candidate.magnitude > best.magnitude)
-                {
                     best = candidate;
-                    strongest = control;
-                }
             }
             return best;
         }
 
-        private static Vector2 Strongest(string path, ref InputControl strongest)
+        private static Vector2 Strongest(string path)
         {
             Vector2 best = Vector2.zero;
             foreach (InputControl control in InputSystem.Controls(path))
             {
                 if (control.value.magnitude > best.magnitude)
-                {
                     best = control.value;
-                    strongest = control;
-                }
             }
             return best;
         }
@@ -293,14 +261,6 @@ namespace UnityEngine.InputSystem
             }
 
             public InputAction action { get; }
-            public InputControl control => action.activeControl;
-            public InputActionPhase phase => action.phase;
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
-
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
-            public bool ReadValueAsButton() => action.IsPressed();
         }
     }
 
@@ -315,8 +275,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public Guid id { get; } = Guid.NewGuid();
-        public InputActionAsset asset { get; internal set; }
-        public IReadOnlyList<InputAction> actions => actionList.AsReadOnly();
         public bool enabled => actionList.Exists(action => action.enabled);
 
         public void Enable() => actionList.ForEach(action => action.Enable());
@@ -342,15 +300,12 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputActionMap> maps = new();
 
-        public IReadOnlyList<InputActionMap> actionMaps => maps.AsReadOnly();
-        public bool enabled => maps.Exists(map => map.enabled);
-
         public void Enable() => maps.ForEach(map => map.Enable());
         public void Disable() => maps.ForEach(map => map.Disable());
 
         public InputActionMap AddActionMap(string name)
         {
-            InputActionMap map = new InputActionMap(name) { asset = this };
+            InputActionMap map = new InputActionMap(name);
             maps.Add(map);
             return map;
         }

@@ -22,7 +22,6 @@ namespace UnityEngine.InputSystem
         internal static readonly Keyboard keyboard = new Keyboard();
         internal static readonly Mouse mouse = new Mouse();
         private static readonly InputDevice[] deviceList = { keyboard, mouse, new Gamepad(), new DualShockGamepad() };
-        internal static Gamepad currentGamepad = (Gamepad)deviceList[2];
 
         private static readonly List<Change> pending = new();
         internal static readonly List<InputAction> enabledActions = new();
@@ -38,8 +37,6 @@ namespace UnityEngine.InputSystem
 
         /// <summary>Raised for every processed control change, before actions see it.</summary>
         public static event Action<InputEventPtr, InputDevice> onEvent;
-
-        public static IReadOnlyList<InputDevice> devices => deviceList;
 
         /// <summary>The current frame, distinct across engine resets (frame stamps of old runs never match).</summary>
         internal static long frame => ((long)generation << 32) + Time.frameCount;
@@ -75,12 +72,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        internal static bool IsThisFrame(InputControl control, bool press)
-        {
-            Sync();
-            return (press ? control.pressFrame : control.releaseFrame) == frame;
-        }
-
         private static void Apply(InputControl control, Vector2 value, long now)
         {
             Vector2 old = control.value;
@@ -89,15 +80,8 @@ namespace UnityEngine.InputSystem
 
             bool wasActuated = control.isActuated;
             control.value = value;
-            if (control.isActuated != wasActuated)
-            {
-                if (wasActuated)
-                    control.releaseFrame = now;
-                else
-                    control.pressFrame = now;
-            }
-            if (control.device is Gamepad gamepad)
-                currentGamepad = gamepad;
+            if (control.isActuated && !wasActuated)
+                control.pressFrame = now;
             if (control is Vector2Control { resetsEachFrame: true } && value != Vector2.zero)
                 pending.Add(new Change { control = control, value = Vector2.zero, due = now + 1, automatic = true });
 
@@ -157,7 +141,6 @@ namespace UnityEngine.InputSystem
                 foreach (InputControl control in device.allControls)
                     control.value = Vector2.zero;
             }
-            currentGamepad = (Gamepad)deviceList[2];
             generation++;
         }
     }
@@ -181,8 +164,6 @@ namespace UnityEngine.InputSystem
         }
 
         public static void SetValue(string path, Vector2 value) => InputSystem.Queue(path, value, 1);
-
-        public static void SetValue(string path, float value) => InputSystem.Queue(path, new Vector2(value, 0f), 1);
     }
 }
 

@@ -14,12 +14,6 @@ namespace UnityEngine.InputSystem
         public static void RemoveBindingOverride(this InputAction action, int bindingIndex) =>
             action.SetOverride(bindingIndex, null);
 
-        public static void RemoveAllBindingOverrides(this InputAction action)
-        {
-            for (int i = 0; i < action.bindings.Count; i++)
-                action.SetOverride(i, null);
-        }
-
         public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex) =>
             new RebindingOperation { action = action, bindingIndex = bindingIndex };
 
@@ -34,8 +28,6 @@ namespace UnityEngine.InputSystem
             public int bindingIndex { get; internal set; }
             public InputControl selectedControl { get; private set; }
             public bool started { get; private set; }
-            public bool completed { get; private set; }
-            public bool canceled { get; private set; }
 
             /// <summary>A full path ("&lt;Mouse&gt;/leftButton") or a device layout ("Mouse") to ignore.</summary>
             public RebindingOperation WithControlsExcluding(string path)
@@ -69,7 +61,6 @@ namespace UnityEngine.InputSystem
                 if (bindingIndex < 0 || bindingIndex >= action.bindings.Count)
                     throw new ArgumentOutOfRangeException(nameof(bindingIndex));
                 started = true;
-                completed = canceled = false;
                 InputSystem.rebinds.Add(this);
                 return this;
             }
@@ -79,7 +70,6 @@ namespace UnityEngine.InputSystem
                 if (!started)
                     return;
                 Stop();
-                canceled = true;
                 onCancel?.Invoke(this);
             }
 
@@ -110,7 +100,6 @@ namespace UnityEngine.InputSystem
                 selectedControl = control;
                 action.ApplyBindingOverride(bindingIndex, $"<{control.device.baseLayout}>/{control.name}");
                 Stop();
-                completed = true;
                 onComplete?.Invoke(this);
             }
         }
