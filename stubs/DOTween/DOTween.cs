@@ -156,8 +156,6 @@ namespace DG.Tweening
 
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
 
-        public static bool IsComplete(this Tween t) => t != null && t.active && t.Completed;
-
         public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
             => t.duration > 0f ? Mathf.Clamp01((t.position - t.delay) / t.duration) : t.Completed ? 1f : 0f;
 

@@ -71,29 +71,6 @@ namespace EasyCharacterMovement
         /// <summary>The ground's rigidbody while grounded, else null.</summary>
         public Rigidbody groundRigidbody => isGrounded ? currentGround.rigidbody : null;
 
-        /// <summary>When true (default) a grounded character is kept on the ground's surface.</summary>
-        public bool constrainToGround { get; set; } = true;
-
-        public float radius
-        {
-            get => _radius;
-            set
-            {
-                _radius = value;
-                UpdateCapsule();
-            }
-        }
-
-        public float height
-        {
-            get => _height;
-            set
-            {
-                _height = value;
-                UpdateCapsule();
-            }
-        }
-
         private void Awake()
         {
             UpdateCapsule();
@@ -206,10 +183,7 @@ namespace EasyCharacterMovement
                 if (ground.isWalkable && !paused)
                 {
                     isGrounded = true;
-                    if (constrainToGround)
-                    {
-                        position.y = ground.point.y;
-                    }
+                    position.y = ground.point.y;
 
                     float into = Vector3.Dot(velocity, ground.normal);
                     if (into < 0f)

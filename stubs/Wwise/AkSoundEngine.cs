@@ -20,14 +20,11 @@ public enum AkCallbackType : uint
 
 public class AkCallbackInfo
 {
-    public object pCookie;
-    public ulong gameObjID;
 }
 
 public class AkEventCallbackInfo : AkCallbackInfo
 {
     public uint playingID;
-    public uint eventID;
 }
 
 public static class AkCallbackManager
@@ -97,17 +94,6 @@ public static class AkSoundEngine
         => rtpcs.TryGetValue((gameObject, rtpcName), out float value) ? value : float.NaN;
 
     // ---- Wwise APIs the game calls ----
-
-    internal static uint GetIDFromString(string name)
-    {
-        uint hash = 2166136261;
-        foreach (char c in name.ToLowerInvariant())
-        {
-            hash = (hash * 16777619) ^ c;
-        }
-
-        return hash;
-    }
 
     public static uint PostEvent(string eventName, GameObject gameObject)
         => PostEvent(eventName, gameObject, 0, null, null);
@@ -199,10 +185,7 @@ public static class AkSoundEngine
             {
                 var info = new AkEventCallbackInfo
                 {
-                    pCookie = posting.Cookie,
-                    gameObjID = (ulong)(long)posting.GameObject.GetInstanceID(),
                     playingID = posting.PlayingId,
-                    eventID = GetIDFromString(posting.EventName),
                 };
                 posting.Callback(posting.Cookie, AkCallbackType.AK_EndOfEvent, info);
             }

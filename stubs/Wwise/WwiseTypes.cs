@@ -53,7 +53,7 @@ namespace AK.Wwise
         }
     }
 
-    /// <summary>A game parameter: <c>new RTPC("Collision_Velocity")</c>.</summary>
+    /// <summary>A game parameter, named by its serialized field (e.g. "Collision_Velocity").</summary>
     [Serializable]
     public class RTPC
     {
@@ -61,11 +61,6 @@ namespace AK.Wwise
 
         public RTPC()
         {
-        }
-
-        public RTPC(string name)
-        {
-            this.name = name;
         }
 
         public void SetValue(GameObject gameObject, float value)
