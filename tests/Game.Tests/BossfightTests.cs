@@ -25,7 +25,7 @@ namespace Game.Tests
         /// Rain over a flat 6 x 6 area at height 8: waves of three spawns, 0.5 s apart, 2 s between
         /// waves; of two prefabs only the second has weight.
         /// </summary>
-        private static ToggleSignalEmitter Rain(float chanceOnPlayer)
+        private static ToggleSignalEmitter Rain()
         {
             var area = new GameObject("RainArea");
             area.transform.position = new Vector3(10, 8, 0);
@@ -36,17 +36,17 @@ namespace Game.Tests
             prefabs[1].Prefab.name = "Heavy";
             return Lever(Add<BombRain>(new GameObject("BombRain"), ("bombPrefabs", prefabs), ("cumulativeWeight", 1f),
                 ("spawnArea", collider), ("spawnsPerWave", 3), ("spawnCooldown", 0.5f), ("spawnCooldownVariance", 0f),
-                ("waveCooldown", 2f), ("waveCooldownVariance", 0f), ("chanceToSpawnOnPlayer", chanceOnPlayer),
+                ("waveCooldown", 2f), ("waveCooldownVariance", 0f), ("chanceToSpawnOnPlayer", 0f),
                 ("spawnOnPlayerPositionVariance", 0f), ("detonationDelay", 20f)));
         }
 
         private static BossfightBomb[] Bombs() => Object.FindObjectsOfType<BossfightBomb>();
 
         [Fact]
-        public void BombRainDropsWavesOfWeightedTimedBombsOverItsArea()
+        public void BombRainDropsWavesOfWeightedTimedBombsOverItsAreaOrInFrontOfThePlayer()
         {
             ToggleSignalEmitter lever = null;
-            Level(() => lever = Rain(0));
+            LoadLevel(() => lever = Rain());
             lever.Toggle();
             EngineLoop.RunFor(1.2f);
             int firstWave = Bombs().Length;
@@ -69,16 +69,13 @@ namespace Game.Tests
             int stopped = Bombs().Length;
             EngineLoop.RunFor(1.5f);
             Assert.Equal(stopped, Bombs().Length);
-        }
 
-        [Fact]
-        public void BombRainCanDropBombsInFrontOfThePlayer()
-        {
-            ToggleSignalEmitter lever = null;
-            Level(() => lever = Rain(1));
+            // Rain sure to fall on the player drops its bombs right in front of them.
+            var earlier = Bombs();
+            Object.FindObjectOfType<BombRain>().SetField("chanceToSpawnOnPlayer", 1f);
             lever.Toggle();
-            EngineLoop.RunFor(0.1f);
-            Assert.All(Bombs(), bomb => Assert.Equal(new Vector3(10, 8, 3), bomb.transform.position));
+            Assert.True(EngineLoop.RunUntil(() => Bombs().Length > earlier.Length, 3));
+            Assert.All(Bombs().Except(earlier), bomb => Assert.Equal(new Vector3(10, 8, 3), bomb.transform.position));
         }
 
         [Fact]
@@ -86,7 +83,7 @@ namespace Game.Tests
         {
             BombThrower thrower = null;
             ToggleSignalEmitter lever = null;
-            Level(() =>
+            LoadLevel(() =>
             {
                 var hand = new GameObject("Thrower");
                 hand.transform.position = new Vector3(10, 2, 9);
@@ -120,7 +117,7 @@ namespace Game.Tests
         [Fact]
         public void ABombTouchingThePlayerWarnsAndDetonatesAfterThePlayersDelay()
         {
-            var player = Level();
+            var player = LoadLevel();
             Add<PlayerBombTarget>(player.gameObject, ("collisionDetonationDelay", 0.5f));
             var bomb = Object.Instantiate(FuseBomb(), new Vector3(10, 1, 0.6f), Quaternion.identity);
             bomb.SetField("warnSoundStartEvent", new Event("Play_Bomb_Warn"));
@@ -137,7 +134,7 @@ namespace Game.Tests
         public void ABossfightSentryAppearsAndOpensFireAfterItsSpawnAnimation()
         {
             Sentry sentry = null;
-            var player = Level(() =>
+            var player = LoadLevel(() =>
             {
                 sentry = Sentry(new Vector3(10, 1, 6), 7);
                 sentry.enabled = false;
@@ -187,7 +184,7 @@ namespace Game.Tests
             Swapable cube = null;
             BossfightBomb bomb = null;
             var opened = Inactive("Opened");
-            Level(() =>
+            LoadLevel(() =>
             {
                 eye = Eye(explosion);
                 cube = Swapable<Swapable>("Cube", new Vector3(12, 3, 6.2f));
@@ -216,7 +213,7 @@ namespace Game.Tests
         public void TheEyeWatchesThePlayerAndFlinchesAtTheSwapBeam()
         {
             ToblasEye eye = null;
-            var player = Level(() => eye = Eye());
+            var player = LoadLevel(() => eye = Eye());
             EngineLoop.RunFor(3);
             var toPlayer = player.transform.position - eye.transform.position;
             Assert.True(Vector3.Angle(toPlayer, eye.transform.forward) < 1);

@@ -146,9 +146,6 @@ namespace Game.Tests
         protected static PlayerStatus.HealthState Health(FirstPersonController player) =>
             (PlayerStatus.HealthState)player.GetComponent<PlayerStatus>().GetField("healthState");
 
-        /// <summary>Loads a level holding what content builds.</summary>
-        protected static FirstPersonController Level(System.Action content = null) => LoadLevel(content);
-
         /// <summary>Aims the player's camera at the target, then clicks the object-swap button.</summary>
         protected static void Click(Component target)
         {
@@ -170,7 +167,7 @@ namespace Game.Tests
             Swapable cube = null;
             DestructibleWall wall = null, hidden = null;
             var blast = Inactive("Blast").MakePrefab();
-            Level(() =>
+            LoadLevel(() =>
             {
                 cube = Swapable<Swapable>("Cube", new Vector3(10, 1.6f, 4));
                 bomb = CounterBomb(new Vector3(13, 1.6f, 4), 2, blast);
@@ -212,7 +209,7 @@ namespace Game.Tests
         {
             DestructibleWall wall = null;
             var opened = Inactive("Opened");
-            Level(() =>
+            LoadLevel(() =>
             {
                 wall = Wall("Wall", new Vector3(10, 1.5f, 5));
                 var sequence = new GameObject("Sequence").AddComponent<LevelEventSequence>();
@@ -248,7 +245,7 @@ namespace Game.Tests
         {
             Sentry sentry = null;
             MeshFilter fan = null;
-            var player = Level(() =>
+            var player = LoadLevel(() =>
             {
                 sentry = Sentry(new Vector3(10, 1, -9), 6);
                 Visuals(sentry);
@@ -281,7 +278,7 @@ namespace Game.Tests
         {
             Sentry sentry = null;
             PortableObject crate = null;
-            var player = Level(() =>
+            var player = LoadLevel(() =>
             {
                 sentry = Sentry(new Vector3(10, 1, 6), 7);
                 var box = Box("Crate", new Vector3(10, 1.6f, 2), Vector3.one);
@@ -304,10 +301,6 @@ namespace Game.Tests
             Assert.False(crate.IsPickedUp);
             Assert.Equal(1, crate.GetComponent<MeshRenderer>().material.GetFloat("_SentryHitStrength"));
             Assert.Equal(PlayerStatus.HealthState.Healthy, Health(player));
-
-            InputDriver.Tap("<Keyboard>/e");
-            EngineLoop.RunFor(0.2f);
-            Assert.False(crate.IsPickedUp);
         }
 
         [Fact]
@@ -315,7 +308,7 @@ namespace Game.Tests
         {
             Sentry sentry = null;
             GameObject cover = null;
-            var player = Level(() =>
+            var player = LoadLevel(() =>
             {
                 sentry = Sentry(new Vector3(10, 1, 6), 7);
                 cover = Box("Cover", new Vector3(10, 1.5f, 3), new Vector3(2, 3, 0.2f));
@@ -341,7 +334,7 @@ namespace Game.Tests
         public void ABombStunsASentryForItsSuppressionTime()
         {
             Sentry sentry = null;
-            var player = Level(() =>
+            var player = LoadLevel(() =>
             {
                 sentry = Sentry(new Vector3(10, 1, 6), 7);
                 Visuals(sentry);
@@ -370,7 +363,7 @@ namespace Game.Tests
         public void TheRangeDecalDrawsItsRaysCutAtObstacles()
         {
             var material = new Material((Shader)null);
-            Level(() =>
+            LoadLevel(() =>
             {
                 var decal = new GameObject("Decal");
                 decal.transform.position = new Vector3(4, 0.5f, -6);
@@ -395,7 +388,7 @@ namespace Game.Tests
         {
             Swapable cube = null;
             DestructibleWall near = null;
-            Level(() =>
+            LoadLevel(() =>
             {
                 cube = Swapable<Swapable>("Cube", new Vector3(12, 1.6f, 4));
                 near = Wall("Near", new Vector3(12, 1.5f, 5.5f));

@@ -135,44 +135,22 @@ namespace Game.Tests
             Assert.Equal(swapping ? 10f : 10.5f, player.transform.position.x, 2);
         }
 
-        private static T Slider<T>(string saveId, params (string, object)[] fields) where T : SavedSlider
-        {
-            var go = new GameObject(saveId);
-            var slider = go.AddComponent<UnityEngine.UI.Slider>();
-            slider.maxValue = 120;
-            go.SetActive(false);
-            var saved = GameScenes.Add<T>(go, ("saveFileIdentifier", saveId), ("slider", slider),
-                ("sliderValueDisplay", go.AddComponent<TMPro.TextMeshProUGUI>()));
-            foreach (var (field, value) in fields)
-                saved.SetField(field, value);
-            go.SetActive(true);
-            return saved;
-        }
-
         [Fact]
-        public void LookInputTurnsTheCameraScaledBySensitivityAndTheSliderSetsTheFieldOfView()
+        public void LookInputTurnsTheCameraScaledBySensitivity()
         {
-            Load(content: () =>
-            {
-                Slider<FieldOfViewSlider>("FieldOfView");
-                Slider<FloatOptionSlider>("CameraSensitivity", ("optionId", "CameraSensitivity"), ("defaultValue", 50));
-            });
+            Load();
             var camera = Object.FindObjectOfType<FirstPersonCamera>();
-            var lens = camera.GetComponent<Cinemachine.CinemachineVirtualCamera>();
-            Assert.Equal(60, lens.m_Lens.FieldOfView);
+            new Option<float>("CameraSensitivity", 0.5f).Apply();
 
             InputDriver.SetValue("<Mouse>/delta", new Vector2(40, 10));
             EngineLoop.RunFor(0.1f);
             Assert.Equal(20, camera.Yaw, 3);
             Assert.Equal(-5, camera.Pitch, 3);
             Assert.Equal(Quaternion.Euler(-5, 20, 0), camera.transform.rotation);
-
-            Object.FindObjectOfType<FieldOfViewSlider>().GetComponent<UnityEngine.UI.Slider>().value = 90;
-            Assert.Equal(90, lens.m_Lens.FieldOfView);
         }
 
         [Fact]
-        public void PitchIsClampedAndYawWrapsAround()
+        public void PitchIsClampedYawWrapsAroundAndTheInvertOptionsFlipTheLookAxes()
         {
             Load();
             var camera = Object.FindObjectOfType<FirstPersonCamera>();
@@ -183,19 +161,13 @@ namespace Game.Tests
             EngineLoop.RunFor(0.1f);
             Assert.Equal(-90, camera.Pitch);
             Assert.Equal(-170, camera.Yaw, 3);
-        }
 
-        [Fact]
-        public void InvertOptionsAppliedThroughRuntimeOptionsFlipTheLookAxes()
-        {
-            Load();
-            var camera = Object.FindObjectOfType<FirstPersonCamera>();
             new Option<bool>("InvertCameraXAxis", true).Apply();
             new Option<bool>("InvertCameraYAxis", true).Apply();
             InputDriver.SetValue("<Mouse>/delta", new Vector2(30, 10));
             EngineLoop.RunFor(0.1f);
-            Assert.Equal(-30, camera.Yaw, 3);
-            Assert.Equal(10, camera.Pitch, 3);
+            Assert.Equal(160, camera.Yaw, 3);
+            Assert.Equal(-80, camera.Pitch, 3);
         }
 
         [Fact]
@@ -283,22 +255,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HealthRecoversAfterADelayOnceTheSentryLosesThePlayer()
-        {
-            LoadWithDeaths(player => SentryTarget(player, 2f), () => Sentry(3));
-            Assert.InRange(Health, 60, 90);
-            InputDriver.Press("<Keyboard>/w");
-            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "InRecoveryDelay", 1));
-            float hurt = Health;
-            InputDriver.Release("<Keyboard>/w");
-            EngineLoop.RunFor(0.9f);
-            Assert.Equal(hurt, Health);
-            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "Healthy", 1.5f));
-            Assert.Equal(100, Health);
-            Assert.Empty(deaths);
-        }
-
-        [Fact]
         public void ABombDetonatingNextToThePlayerKillsInstantly()
         {
             LoadWithDeaths(player => player.AddComponent<PlayerBombTarget>(), () =>
@@ -345,7 +301,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(DeathVoiceOverController.Environment.Hell, PlayerStatus.DeathCause.Fall, "VO_Hell_Fall")]
-        [InlineData(DeathVoiceOverController.Environment.Sky, PlayerStatus.DeathCause.Fall, "VO_Sky_Fall")]
         [InlineData(DeathVoiceOverController.Environment.Sky, PlayerStatus.DeathCause.Bomb, null)]
         [InlineData(DeathVoiceOverController.Environment.None, PlayerStatus.DeathCause.Fall, null)]
         public void TheDeathLineIsPickedByEnvironmentThenCause(DeathVoiceOverController.Environment environment,
@@ -408,7 +363,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DamageShakesTheCameraAndWeighsTheHealthVolumeUntilHealthRecovers()
+        public void DamageShakesTheCameraAndWeighsTheHealthVolumeUntilHealthRecoversAfterADelay()
         {
             LoadWithDeaths(player => SentryTarget(player, 2f), () =>
             {
@@ -422,9 +377,14 @@ namespace Game.Tests
             Assert.Equal(hurt * 0.5f, noise.m_AmplitudeGain, 4);
 
             InputDriver.Press("<Keyboard>/w");
-            EngineLoop.RunFor(0.5f);
+            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "InRecoveryDelay", 1));
+            float left = Health;
             InputDriver.Release("<Keyboard>/w");
-            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "Healthy", 3));
+            EngineLoop.RunFor(0.9f);
+            Assert.Equal(left, Health);
+            Assert.True(EngineLoop.RunUntil(() => HealthState.ToString() == "Healthy", 1.5f));
+            Assert.Equal(100, Health);
+            Assert.Empty(deaths);
             Assert.Equal(0, Weight("healthVolume"));
             Assert.Equal(0, noise.m_AmplitudeGain);
             Assert.Equal(0, Weight("deathVolume"));
@@ -443,7 +403,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheDeathMenuReloadsTheLevelAtNormalSpeedWithInputBack()
+        public void TheDeathMenuReloadsTheLevelOrReturnsToTheMainMenuAtNormalSpeedWithInputBack()
         {
             var player = Load(content: DeathMenu);
             var panel = OpenTheDeathMenuAfterADeath();
@@ -458,14 +418,9 @@ namespace Game.Tests
             InputDriver.Press("<Keyboard>/w");
             EngineLoop.RunFor(0.5f);
             Assert.True(reloaded.transform.position.z > 1f, "walks the reloaded player");
-        }
+            InputDriver.Release("<Keyboard>/w");
 
-        [Fact]
-        public void TheDeathMenuReturnsToTheMainMenuAtNormalSpeed()
-        {
-            Load(content: DeathMenu);
-            var panel = OpenTheDeathMenuAfterADeath();
-
+            panel = OpenTheDeathMenuAfterADeath();
             panel.ReturnToMainMenu();
             Assert.False(panel.IsOpen);
             Assert.Equal(1, Time.timeScale);

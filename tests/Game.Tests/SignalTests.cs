@@ -153,59 +153,43 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARepeaterReEmitsAfterItsDelayAndShowsTheTimeLeft()
+        public void ARepeaterReEmitsAfterItsDelayInTheDirectionsItsModeSaysAndShowsTheTimeLeft()
         {
             ToggleSignalEmitter input = null;
-            SignalRepeater repeater = null;
+            SignalRepeater repeater = null, delayOn = null, delayOff = null;
             TMP_Text text = null;
             LoadLevel(() =>
             {
                 input = Toggle();
                 repeater = GameScenes.Add<SignalRepeater>(new GameObject("Repeater"), ("delay", 1f));
+                delayOn = GameScenes.Add<SignalRepeater>(new GameObject("DelayOn"), ("delay", 1f), ("mode", 1));
+                delayOff = GameScenes.Add<SignalRepeater>(new GameObject("DelayOff"), ("delay", 1f), ("mode", 2));
                 Receiver(repeater, 1, input);
+                Receiver(delayOn, 1, input);
+                Receiver(delayOff, 1, input);
                 text = new GameObject("Label").AddComponent<TextMeshProUGUI>();
                 GameScenes.Add<SignalRepeaterVisuals>(text.gameObject, ("repeater", repeater), ("text", text));
             });
             Assert.Equal("0.0", text.text);
 
             input.Toggle();
+            Assert.False(delayOn.Emitting);
+            Assert.True(delayOff.Emitting);
             EngineLoop.RunFor(0.5f);
             Assert.False(repeater.Emitting);
             Assert.Equal("0.5", text.text);
             EngineLoop.RunFor(0.55f);
             Assert.True(repeater.Emitting);
+            Assert.True(delayOn.Emitting);
             Assert.Equal("0.0", text.text);
 
             input.Toggle();
+            Assert.False(delayOn.Emitting);
+            Assert.True(delayOff.Emitting);
             EngineLoop.RunFor(0.9f);
             Assert.True(repeater.Emitting);
             EngineLoop.RunFor(0.15f);
             Assert.False(repeater.Emitting);
-        }
-
-        [Fact]
-        public void RepeaterModesDelayOnlyTheirOwnDirection()
-        {
-            ToggleSignalEmitter input = null;
-            SignalRepeater delayOn = null, delayOff = null;
-            LoadLevel(() =>
-            {
-                input = Toggle();
-                delayOn = GameScenes.Add<SignalRepeater>(new GameObject("DelayOn"), ("delay", 1f), ("mode", 1));
-                delayOff = GameScenes.Add<SignalRepeater>(new GameObject("DelayOff"), ("delay", 1f), ("mode", 2));
-                Receiver(delayOn, 1, input);
-                Receiver(delayOff, 1, input);
-            });
-            input.Toggle();
-            Assert.False(delayOn.Emitting);
-            Assert.True(delayOff.Emitting);
-            EngineLoop.RunFor(1.05f);
-            Assert.True(delayOn.Emitting);
-
-            input.Toggle();
-            Assert.False(delayOn.Emitting);
-            Assert.True(delayOff.Emitting);
-            EngineLoop.RunFor(1.05f);
             Assert.False(delayOff.Emitting);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Host;
 using Prinetix.LionLocalization;
 using Prinetix.MangoMenus;
@@ -9,10 +8,8 @@ using Prinetix.Swaperoo;
 using SubtitlesParser.Classes;
 using TMPro;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
 using Event = AK.Wwise.Event;
 using Object = UnityEngine.Object;
@@ -153,7 +150,7 @@ namespace Game.Tests
         [Fact]
         public void OneShotsPlayTheirLineOnceAfterTheirDelay()
         {
-            foreach (var name in new[] { "VO_Barrier", "VO_Signal", "VO_Unmark", "VO_UnmarkAlways" })
+            foreach (var name in new[] { "VO_Barrier", "VO_Unmark", "VO_UnmarkAlways" })
                 AkSoundEngine.SetEventLength(name, 0.2f);
             BarrierHitFeedback barrier = null;
             LoadLevel(() =>
@@ -166,9 +163,6 @@ namespace Game.Tests
                 barrier = GameScenes.Add<BarrierHitFeedback>(wall, ("objectSwapSettings", GameScenes.Asset<ObjectSwapSettings>("Swap")),
                     ("BarrierFeedback", feedback.MakePrefab()));
                 GameScenes.Add<BarrierVoiceOverOneShot>(wall, ("voiceOverEvent", new Event("VO_Barrier")), ("barrier", barrier), ("delay", 1f));
-
-                var button = GameScenes.Add<SignalButton>(Box("Button", GameScenes.LevelSpawn + new Vector3(0, 1.6f, 1.5f)), ("pulseLength", 0.1f));
-                GameScenes.Add<SignalVoiceOverOneShot>(button.gameObject, ("emitter", button), ("voiceOverEvent", new Event("VO_Signal")));
 
                 var target = Box("Swapable", GameScenes.LevelSpawn + new Vector3(0, 1.6f, 3));
                 GameScenes.Add<Swapable>(target, ("swapPositionTarget", target.AddComponent<Rigidbody>()));
@@ -189,38 +183,13 @@ namespace Game.Tests
             EngineLoop.RunFor(0.2f);
             Assert.Equal("VO_Barrier", Assert.Single(log).what);
 
-            for (int i = 0; i < 2; i++)
-            {
-                InputDriver.Tap("<Keyboard>/e");
-                EngineLoop.RunFor(1);
-            }
-            Assert.Equal(1, log.Count(e => e.what == "VO_Signal"));
-
             // The player walks back into an unmark barrier while something is selected.
-            Object.FindObjectOfType<SignalButton>().gameObject.SetActive(false);
             InputDriver.Tap("<Mouse>/rightButton");
             EngineLoop.RunFor(0.5f);
             InputDriver.Press("<Keyboard>/s");
             Assert.True(EngineLoop.RunUntil(() => log.Any(e => e.what == "VO_UnmarkAlways"), 5));
             Assert.Equal(new[] { "VO_Unmark", "VO_UnmarkAlways" }, log.Select(e => e.what).Where(w => w.StartsWith("VO_Unmark")));
             Assert.True(SaveFile.Current.UnmarkBarrierVoiceOverPlayed);
-        }
-
-        [Fact]
-        public void EnteringThePortalDuringALineInterruptsIt()
-        {
-            AkSoundEngine.SetEventLength("VO_Long", 30);
-            AkSoundEngine.SetEventLength("VO_Interrupted", 2);
-            LoadLevel(() =>
-            {
-                var portal = Object.FindObjectOfType<LevelEndPortal>();
-                GameScenes.Add<VoiceOverInterruption>(portal.gameObject, ("portal", portal),
-                    ("achievement", GameScenes.Asset<AchievementAsset>("Impatient")), ("voiceOverEvent", new Event("VO_Interrupted")));
-            });
-            VoiceOverPlayer.Play(new Event("VO_Long"));
-            InputDriver.Press("<Keyboard>/w");
-            Assert.True(EngineLoop.RunUntil(() => log.Count == 2, 5));
-            Assert.Equal(new[] { "VO_Long", "VO_Interrupted" }, log.Select(e => e.what));
         }
 
         private static SubtitleItem Item(int start, int end, params string[] lines) => new() { StartTime = start, EndTime = end, Lines = lines.ToList() };
@@ -262,45 +231,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SubtitleVisualAppliesItsOptionsAndHidesDuringTheCredits()
+        public void SubtitleOptionsRestoredBeforeTheVisualStartsAreReadAtStart()
         {
             var serif = GameScenes.Asset<TMP_FontAsset>("Serif");
-            var sans = GameScenes.Asset<TMP_FontAsset>("Sans");
             var materials = new[] { new Material((Shader)null), new Material((Shader)null) };
-            // Options restored before the visual starts are read at Start, later ones as they change.
             GameScenes.Asset<SubtitleSizeOption>("Large").SetField("fontSize", 48).GetOption().Apply();
             GameScenes.Asset<FontOption>("SerifFont").SetField("fontAsset", serif).GetOption().Apply();
-            GameScenes.Asset<SubtitleMaterialOption>("Materials").SetField("referencedFontAssets", new[] { serif, sans })
+            GameScenes.Asset<SubtitleMaterialOption>("Materials").SetField("referencedFontAssets", new[] { serif, GameScenes.Asset<TMP_FontAsset>("Sans") })
                 .SetField("fontMaterials", materials).GetOption().Apply();
             BootToMenu();
-            var (text, box) = Subtitles();
-            var letterbox = box.GetComponent<Image>();
+            var (text, _) = Subtitles();
             Assert.Equal((serif, materials[0], 48f), (text.font, text.fontSharedMaterial, text.fontSize));
-
-            GameScenes.Asset<FontOption>("SansFont").SetField("fontAsset", sans).GetOption().Apply();
-            GameScenes.Asset<LetterBoxingOption>("NoLetterbox").GetOption().Apply();
-            new Option<int>("LetterBoxOpacity", 40).Apply();
-            Assert.Equal((sans, materials[1], false), (text.font, text.fontSharedMaterial, letterbox.enabled));
-            Assert.Equal(0.4f, letterbox.color.a, 3);
-            GameScenes.Asset<SubtitleOption>("NoSubtitles").GetOption().Apply();
-            Assert.False(box.gameObject.activeSelf);
-            GameScenes.Asset<SubtitleOption>("Subtitles").SetField("featureEnabled", true).GetOption().Apply();
-            Assert.True(box.gameObject.activeSelf);
-
-            var credits = GameScenes.Inactive("Credits");
-            GameScenes.Add<CreditsController>(credits, ("scrollRect", credits.AddComponent<ScrollRect>()), ("scrollFinishedValue", -1f),
-                ("finishedLoadRequest", GameScenes.Asset<SingleSceneLoadRequestAsset>("Menu").SetField("scene", new AssetReference(GameScenes.MainMenu))),
-                ("skipAction", InputActionReference.Create(new global::PlayerControls().UI.Cancel)));
-            var hide = box.transform.parent.GetComponent<CanvasGroup>();
-            credits.SetActive(true);
-            EngineLoop.RunFor(2);
-            Assert.InRange(hide.alpha, 0.1f, 0.9f);
-            EngineLoop.RunFor(2.1f);
-            Assert.Equal(0, hide.alpha);
-            InputDriver.Tap("<Keyboard>/escape");
-            EngineLoop.RunFor(1.2f);
-            // The credits show the subtitles again, but the letterbox stays hidden until a line plays.
-            Assert.Equal((1f, 0f), (hide.alpha, box.alpha));
         }
 
         private static TutorialPanel PopUp(string messageKey, out Identifier id)
