@@ -20,23 +20,18 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<FirstPersonController>(), 10));
             Assert.Equal(GameScenes.LoadingRoom, SceneManager.GetActiveScene().name);
             Assert.True(SceneManager.GetSceneByName(GameScenes.GameUi).isLoaded);
+            // The level waits behind the loading room until the player walks into its portal.
+            EngineLoop.RunFor(1);
+            Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[0]).isLoaded);
 
             InputDriver.Press("<Keyboard>/w");
             Assert.True(EngineLoop.RunUntil(() => !SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid(), 15));
 
             Assert.Equal(GameScenes.Levels[0], SceneManager.GetActiveScene().name);
-            var player = Object.FindObjectOfType<FirstPersonController>();
+            var player = Assert.Single(Object.FindObjectsOfType<FirstPersonController>());
             Assert.Equal(GameScenes.Levels[0], player.gameObject.scene.name);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
             Assert.Equal(0, Object.FindObjectOfType<LevelEndPortal>().GetField("levelIndex"));
-        }
-
-        [Fact]
-        public void ALevelWithoutLoadingRoomLoadsDirectly()
-        {
-            var player = LoadLevel();
-            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
-            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
         }
 
         [Fact]

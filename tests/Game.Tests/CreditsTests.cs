@@ -111,11 +111,14 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => SaveFile.Current.GameFinished, 5));
             var saved = ScriptableObject.CreateInstance<SaveFile>();
             Assert.True(saved.Load() && saved.GameFinished);
+            // The portal's own request replaces the advance to the next level: no progress is saved.
+            Assert.Equal(0, saved.CurrentLevelIndex);
             EngineLoop.RunFor(1);
             Assert.InRange(image.color.r, 0.4f, 0.6f);
             Assert.Equal(1, fade.GetComponent<CanvasGroup>().alpha);
 
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == Credits, 5));
+            Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[1]).IsValid());
             Assert.Equal(Color.black, image.color);
         }
 

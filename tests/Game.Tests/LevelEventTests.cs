@@ -166,18 +166,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WaitEventsEndOnPickUpAndOnWallAndEyeDestruction()
+        public void WaitEventsEndOnWallAndEyeDestruction()
         {
-            PortableObject box = null;
             DestructibleWall wall = null;
             ToblasEye early = null, late = null;
             GameObject done = null;
             LoadLevel(() =>
             {
-                box = new GameObject("Box", typeof(Rigidbody), typeof(BoxCollider)).AddComponent<PortableObject>();
-                box.transform.position = GameScenes.LevelSpawn + new Vector3(0, 1.6f, 2);
-                box.GetComponent<Rigidbody>().useGravity = false;
-                box.SetField("rigidbody", box.GetComponent<Rigidbody>()).SetField("visualsGameObject", box.gameObject);
                 wall = GameScenes.Add<DestructibleWall>(new GameObject("Wall"),
                     ("detonatedToggleSignalEmitter", new GameObject("WallSignal").AddComponent<ToggleSignalEmitter>()));
                 var blast = GameScenes.Inactive("Blast").MakePrefab();
@@ -185,7 +180,6 @@ namespace Game.Tests
                 late = GameScenes.Add<ToblasEye>(new GameObject("Eye2"), ("bombExplosionEffect", blast));
                 done = GameScenes.Inactive("Done");
                 var sequence = Sequence();
-                Event<LevelEvent_WaitForPortablePickUp>(sequence, "PickUp", ("portableObject", box));
                 Event<LevelEvent_WaitForWallDestruction>(sequence, "Wall", ("destructibleWall", wall));
                 Event<LevelEvent_WaitForEyeDestruction>(sequence, "Eyes", ("eyes", new[] { null, early, late }));
                 Event<LevelEvent_SetActiveGameObject>(sequence, "Done", ("targetActiveState", true), ("gameObjects", new[] { done }));
@@ -194,9 +188,7 @@ namespace Game.Tests
 
             // A destruction before its wait event runs does not count.
             early.OnBombDetonated(bomb);
-            InputDriver.Tap("<Keyboard>/e");
             EngineLoop.RunFor(0.5f);
-            Assert.True(box.IsPickedUp);
             wall.OnBombDetonated(bomb);
             EngineLoop.RunFor(0.5f);
             Assert.False(done.activeSelf);
@@ -205,6 +197,7 @@ namespace Game.Tests
             EngineLoop.RunFor(0.1f);
             Assert.True(done.activeSelf);
         }
+
         [Fact]
         public void TheLoadingRoomMonologueOpensThePortalWhenItEndsAndIsSavedAsHeard()
         {

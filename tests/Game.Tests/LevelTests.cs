@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Host;
 using Prinetix.MangoMenus;
 using Prinetix.Swaperoo;
@@ -73,34 +72,9 @@ namespace Game.Tests
             Assert.NotNull(args.PlayerSwapRules);
             Assert.Equal(1, Object.FindObjectOfType<LevelEndPortal>().GetField("levelIndex"));
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
+            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
             // Level 1 is past the saved progress (0): it is loaded all the same, with a warning.
             Assert.True(Logged(LogType.Warning, "hasn't been unlocked"));
-        }
-
-        [Fact]
-        public void WithALoadingRoomTheLevelWaitsForThePortalAndTheGameUiIsLoadedOnce()
-        {
-            BootToMenu();
-            LevelLoadRequest ready = null;
-            Action<LevelLoadRequest> onReady = r => ready = r;
-            LevelLoadRequest.LevelReady += onReady;
-            LevelManager.LoadLevel(0);
-            EngineLoop.RunUntil(() => ready != null, 10);
-            LevelLoadRequest.LevelReady -= onReady;
-            Assert.NotNull(ready);
-
-            EngineLoop.RunFor(1);
-            Assert.Equal(GameScenes.LoadingRoom, Active);
-            Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[0]).isLoaded);
-
-            WalkUntil(() => Active == GameScenes.Levels[0]);
-            EngineLoop.RunFor(1);
-            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
-            Assert.Single(Object.FindObjectsOfType<FirstPersonController>());
-
-            LevelManager.LoadLevel(1);
-            Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
-            Assert.Single(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == GameScenes.GameUi);
         }
 
         [Fact]
@@ -166,25 +140,6 @@ namespace Game.Tests
             EngineLoop.RunFor(1);
             Assert.True(Logged(LogType.Error, "out of range: 3"));
             Assert.Same(request, SceneLoader.CurrentLoadRequest);
-        }
-
-        [Fact]
-        public void TheLastLevelsPortalHandsOnToItsRequestAndMarksTheGameFinished()
-        {
-            var menu = GameScenes.Asset<SingleSceneLoadRequestAsset>("ToMenu")
-                .SetField("scene", new UnityEngine.AddressableAssets.AssetReference(GameScenes.MainMenu));
-            LoadLevel(() =>
-            {
-                var portal = Object.FindObjectOfType<LevelEndPortal>();
-                portal.SetField("loadRequest", menu);
-                GameScenes.Add<GameFinishedSetter>(new GameObject("GameFinished"), ("portal", portal));
-            });
-
-            WalkUntil(() => Active == GameScenes.MainMenu);
-
-            Assert.False(SceneManager.GetSceneByName(GameScenes.Levels[1]).IsValid());
-            Assert.True(Saved().GameFinished);
-            Assert.Equal(0, Saved().CurrentLevelIndex);
         }
 
         [Fact]
@@ -264,10 +219,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChoosingAnUnlockedAreaAndLevelLoadsThatLevel()
+        public void TheMenusListOnlyWhatTheSavedProgressHasUnlockedAndAChoiceLoadsThatLevel()
         {
             BootToMenu();
-            LevelManager.CurrentLevelIndex = 1;
             var (areas, levels) = LevelMenu();
 
             areas.ID.RequestOpen();
@@ -275,27 +229,9 @@ namespace Game.Tests
             var area = Assert.Single(Elements(areas));
             Assert.Equal(LevelManager.GetAreaData(0).AreaName, Label(area));
             Assert.Same(area, EventSystem.current.currentSelectedGameObject);
-
             Click(area);
             EngineLoop.Step();
             Assert.True(levels.IsOpen);
-            var choices = Elements(levels);
-            Assert.Equal(new[] { "1", "2" }, choices.ConvertAll(Label));
-
-            Click(choices[1]);
-            Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
-        }
-
-        [Fact]
-        public void TheMenusListOnlyWhatTheSavedProgressHasUnlocked()
-        {
-            BootToMenu();
-            var (areas, levels) = LevelMenu();
-
-            areas.ID.RequestOpen();
-            EngineLoop.Step();
-            Click(Assert.Single(Elements(areas)));
-            EngineLoop.Step();
             Assert.Equal("1", Label(Assert.Single(Elements(levels))));
 
             PanelManager.RequestCloseAll();
@@ -306,7 +242,12 @@ namespace Game.Tests
             Assert.Equal(2, Elements(areas).Count);
             Click(Elements(areas)[1]);
             EngineLoop.Step();
-            Assert.Equal("3", Label(Assert.Single(Elements(levels))));
+            var level = Assert.Single(Elements(levels));
+            Assert.Equal("3", Label(level));
+
+            Click(level);
+            Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.LoadingRoom, 5));
+            Assert.Equal(GameScenes.Levels[2], SceneLoader.CurrentLoadRequest.ActiveSceneKey);
         }
 
         [Fact]

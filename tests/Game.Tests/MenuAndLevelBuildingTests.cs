@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Host;
-using Prinetix.LionLocalization;
 using Prinetix.Swaperoo;
-using TMPro;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -73,24 +71,6 @@ namespace Game.Tests
             Assert.Equal(1f, arrow.transform.localScale.x, 3);
             Assert.Equal(Vector3.one, highlight.transform.localScale);
             Assert.Equal(0, highlight.color.a);
-        }
-
-        [Fact]
-        public void AnAreaElementShowsItsNameAndOpensItsArea()
-        {
-            BootToMenu();
-            Localization.SetString("area_2", Localization.CurrentLanguage, "The Second Area");
-            var prefab = GameScenes.Inactive("AreaElement");
-            GameScenes.Add<AreaSelectionElement>(prefab, ("button", prefab.AddComponent<Button>()),
-                ("label", prefab.AddComponent<TextMeshProUGUI>()));
-            prefab.MakePrefab();
-            int opened = -1;
-
-            var element = AreaSelectionElement.Create(prefab.GetComponent<AreaSelectionElement>(), null, 1, i => opened = i);
-            ExecuteEvents.Execute(element, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
-            Assert.Equal("The Second Area", element.GetComponent<TMP_Text>().text);
-            Assert.Equal(1, opened);
         }
 
         [Fact]

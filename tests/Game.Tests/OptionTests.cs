@@ -225,7 +225,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RebindTakesTheNextKeyKeepsItOverARestartAndResetBringsTheDefaultBack()
+        public void RebindTakesTheNextKeyUnlessEscapedKeepsItOverARestartAndResetBringsTheDefaultBack()
         {
             BootToMenu();
             var events = new List<string>();
@@ -236,6 +236,22 @@ namespace Game.Tests
             try
             {
                 var (rebind, reset) = RebindRow(0);
+                Click(rebind);
+                InputDriver.Tap("<Keyboard>/escape");
+                EngineLoop.RunFor(0.1f);
+                Assert.Equal(new[] { "started Jump 0", "completed False" }, events);
+                Assert.True(Jumps("<Keyboard>/space"));
+
+                // An unknown binding starts no rebind.
+                var (unknown, _) = RebindRow(5);
+                Click(unknown);
+                InputDriver.Tap("<Keyboard>/k");
+                EngineLoop.RunFor(0.1f);
+                Assert.Equal(2, events.Count);
+                Assert.Contains(warnings, w => w.Contains("Binding index 5 does not exist"));
+                Assert.False(Jumps("<Keyboard>/k"));
+
+                events.Clear();
                 Click(rebind);
                 InputDriver.Tap("<Mouse>/leftButton");
                 EngineLoop.RunFor(0.1f);
@@ -259,36 +275,6 @@ namespace Game.Tests
             finally
             {
                 PlayerInput.RebindStarted -= started;
-                PlayerInput.RebindCompleted -= completed;
-            }
-        }
-
-        [Fact]
-        public void EscapeCancelsARebindAndAnUnknownBindingStartsNone()
-        {
-            BootToMenu();
-            var events = new List<bool>();
-            Action<bool> completed = events.Add;
-            PlayerInput.RebindCompleted += completed;
-            try
-            {
-                var (rebind, _) = RebindRow(0);
-                Click(rebind);
-                InputDriver.Tap("<Keyboard>/escape");
-                EngineLoop.RunFor(0.1f);
-                Assert.Equal(new[] { false }, events);
-                Assert.True(Jumps("<Keyboard>/space"));
-
-                (rebind, _) = RebindRow(5);
-                Click(rebind);
-                InputDriver.Tap("<Keyboard>/k");
-                EngineLoop.RunFor(0.1f);
-                Assert.Equal(new[] { false }, events);
-                Assert.Contains(warnings, w => w.Contains("Binding index 5 does not exist"));
-                Assert.False(Jumps("<Keyboard>/k"));
-            }
-            finally
-            {
                 PlayerInput.RebindCompleted -= completed;
             }
         }
