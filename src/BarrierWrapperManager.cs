@@ -66,6 +66,9 @@ namespace Prinetix.Swaperoo
             // Matches on the swapable, so the rules here must agree with TriggerEnter for a
             // wrapper to be found.
             var wrapper = wrappers.Find(x => x.Swapable == swapable);
+            // A swapable that entered while this manager was disabled has no wrapper to remove.
+            if (wrapper == null)
+                return;
             
             Debug.Log($"{wrapper}Destroyed");
             

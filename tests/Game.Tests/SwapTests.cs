@@ -427,5 +427,33 @@ namespace Game.Tests
             Assert.NotNull(outside.GetComponentInChildren<BarrierWrapper>());
             Assert.Equal(0, barrier.transform.childCount);
         }
+
+        [Fact]
+        public void AnObjectThatEnteredWhileTheWrappersWereOffLeavesWithoutAWrapper()
+        {
+            BarrierWrapperManager manager = null;
+            Swapable pillar = null;
+            LoadLevel(() =>
+            {
+                var barrier = Barrier<Barrier>(GameScenes.LevelSpawn + new Vector3(0, 0, 4), new Vector3(10, 2, 0.2f));
+                var wrapper = GameScenes.Inactive("Wrapper");
+                GameScenes.Add<BarrierWrapper>(wrapper, ("filter", wrapper.AddComponent<MeshFilter>()), ("meshRenderer", wrapper.AddComponent<MeshRenderer>()));
+                manager = GameScenes.Add<BarrierWrapperManager>(barrier.gameObject, ("wrappingPrefab", wrapper.MakePrefab()),
+                    ("reliableTrigger", barrier.GetComponent<ReliableTrigger>()));
+                pillar = Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(3, 0, 10));
+            });
+            var errors = new List<string>();
+            EngineLoop.Logged += (type, message) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); };
+
+            manager.enabled = false;
+            pillar.transform.position = GameScenes.LevelSpawn + new Vector3(3, 1, 4);
+            EngineLoop.RunFor(0.1f);
+            manager.enabled = true;
+            pillar.transform.position = GameScenes.LevelSpawn + new Vector3(3, 1, 10);
+            EngineLoop.RunFor(0.1f);
+
+            Assert.Empty(errors);
+            Assert.Null(pillar.GetComponentInChildren<BarrierWrapper>());
+        }
     }
 }
