@@ -37,8 +37,7 @@ namespace Prinetix.Swaperoo
 
         private void Start()
         {
-            // Text is set once on Start only; later counter changes drive the animator, not this
-            // text.
+            // Later counter changes update the text in OnCounterChanged.
             UpdateCounterText();
         }
 
@@ -82,6 +81,7 @@ namespace Prinetix.Swaperoo
 
         private void OnCounterChanged(int newCounter)
         {
+            UpdateCounterText();
             bombPump.Play();
             animator.SetTrigger(ChangeID);
             countSoundEvent.Post(gameObject);

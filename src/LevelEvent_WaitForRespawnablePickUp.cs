@@ -20,9 +20,8 @@ namespace Prinetix.Swaperoo
 
         protected override IEnumerator Execute()
         {
-            // This needs a spawn to have already happened, and the spawned object needs a
-            // PortableObject component.
-            currentObject.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
+            // Waits for a pick-up of the copy the respawner handed on last, even one spawned
+            // during the wait.
             pickedUp = false;
 
             while (!pickedUp)
@@ -34,6 +33,8 @@ namespace Prinetix.Swaperoo
         private void OnObjectSpawned(GameObject obj)
         {
             currentObject = obj;
+            // The spawned object needs a PortableObject component.
+            currentObject.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
         }
 
         private void OnObjectPickedUp(PortableObject obj)

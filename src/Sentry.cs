@@ -93,6 +93,9 @@ namespace Prinetix.Swaperoo
                 respawnAnimation.AnimationStarted -= OnRespawnAnimationStarted;
                 respawnAnimation.AnimationEnded -= OnRespawnAnimationEnded;
             }
+
+            // A removed sentry ends its beam on the target it was hitting.
+            HitTarget = null;
         }
 
         private void OnRespawnAnimationStarted()

@@ -40,6 +40,8 @@ namespace Prinetix.Swaperoo
             }
 
             currentSubtitleIndex = 0;
+            // A new line that interrupts the previous one starts without its text.
+            visuals.ClearText();
             // Removing first keeps a single subscription when a new line interrupts the previous
             // one.
             VoiceOverPlayer.PlayPositionChanged -= OnPlayPositionChanged;

@@ -365,10 +365,10 @@ namespace Game.Tests
                 Add<LevelEvent_SetActiveGameObject>(Child(sequence.gameObject, "Done"), ("targetActiveState", true),
                     ("gameObjects", new[] { done }));
             });
-            // A copy replaced before its wait starts: the wait takes the newest one.
+            PressPickUp();
+            PressPickUp();
+            // A copy replaced during its wait: the wait follows the newest one.
             respawner.OnSignalResponseChanged(true);
-            PressPickUp();
-            PressPickUp();
             Turn(90);
             Assert.False(done.activeSelf);
             PressPickUp();

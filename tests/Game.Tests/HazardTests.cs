@@ -68,7 +68,7 @@ namespace Game.Tests
             var bomb = Arm(Swapable<SwapCounterBomb>("CounterBomb", position)).SetField("startCounter", count);
             bomb.SetField("bombAnimation", Add<BombAnimation>(bomb.gameObject, ("bomb", bomb),
                 ("animator", bomb.gameObject.AddComponent<Animator>()), ("bombPump", bomb.gameObject.AddComponent<ParticleSystem>()),
-                ("countSoundEvent", new Event("Play_Bomb_Count"))));
+                ("countSoundEvent", new Event("Play_Bomb_Count")), ("counterText", Child(bomb.gameObject, "Count").AddComponent<TMPro.TextMeshProUGUI>())));
             Add<BombDetonationVisuals>(bomb.gameObject, ("bomb", bomb), ("prefab", blast), ("soundEvent", new Event("Play_Bomb_Blast")));
             return bomb;
         }
@@ -190,6 +190,7 @@ namespace Game.Tests
             Click(bomb);
             EngineLoop.RunFor(1);
             Assert.Equal(new[] { 1 }, counts);
+            Assert.Equal("1", bomb.GetComponentInChildren<TMPro.TMP_Text>().text);
             Assert.True(bomb.GetComponent<Animator>().GetBool("Change"));
             Assert.True(bomb.GetComponent<ParticleSystem>().isPlaying);
 
@@ -357,6 +358,11 @@ namespace Game.Tests
             EngineLoop.RunFor(2);
             Assert.False(sentry.Suppressed);
             Assert.Equal(PlayerStatus.HealthState.TakingDamage, Health(player));
+
+            // A sentry removed while firing ends its beam on the player.
+            Object.Destroy(sentry.gameObject);
+            EngineLoop.RunFor(0.1f);
+            Assert.NotEqual(PlayerStatus.HealthState.TakingDamage, Health(player));
         }
 
         [Fact]

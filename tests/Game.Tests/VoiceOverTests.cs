@@ -221,6 +221,10 @@ namespace Game.Tests
             Assert.Equal((0f, 1f), (text.color.a, box.alpha));
             EngineLoop.RunFor(0.5f);
             Assert.Equal(("Swap!", 1f), (text.text, text.color.a));
+            // A line without subtitles that cuts this one off starts with the text cleared.
+            VoiceOverPlayer.Play(new Event("VO_Aside"));
+            EngineLoop.Step();
+            Assert.Equal(0, text.color.a);
             Assert.True(EngineLoop.RunUntil(() => !VoiceOverPlayer.IsPlaying, 2));
             Assert.Equal(0, box.alpha);
 

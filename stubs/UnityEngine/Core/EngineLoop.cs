@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             get
             {
-                persistentDataPath ??= Path.Combine(Path.GetTempPath(), "swaperoo-data");
+                persistentDataPath ??= Path.Combine(Path.GetTempPath(), "game-data");
                 Directory.CreateDirectory(persistentDataPath);
                 return persistentDataPath;
             }
