@@ -39,7 +39,7 @@ namespace EasyCharacterMovement
 
     /// <summary>
     /// The transform's position is the capsule's bottom. Sideways, the capsule above the step offset is pushed
-    /// out of solid colliders (lower obstacles are stepped onto); vertically it passes through everything except the
+    /// out of solid colliders (lower obstacles are stepped onto, or block where the callback refuses the step); vertically it passes through everything except the
     /// walkable ground it lands on. Ceilings do not block.
     /// </summary>
     public class CharacterMovement : MonoBehaviour
@@ -81,7 +81,7 @@ namespace EasyCharacterMovement
             rideTransform = null;
             if (updateGround)
             {
-                UpdateGround(ref position);
+                UpdateGround(ref position, position);
             }
 
             transform.position = position;
@@ -121,10 +121,11 @@ namespace EasyCharacterMovement
                 position += rideTransform.position - rideLastPosition;
             }
 
+            Vector3 from = position;
             position += velocity * dt;
             PushOutSideways(ref position);
             groundConstraintPause -= dt;
-            UpdateGround(ref position);
+            UpdateGround(ref position, from);
             transform.position = position;
         }
 
@@ -162,23 +163,32 @@ namespace EasyCharacterMovement
             }
         }
 
-        private void UpdateGround(ref Vector3 position)
+        /// <summary>Grounds the character at position; a refused step-up sends it back to from, as a wall would.</summary>
+        private void UpdateGround(ref Vector3 position, Vector3 from)
         {
             wasGrounded = isGrounded;
-            Collider previousGround = currentGround.collider;
-            FindGroundResult ground = FindGround(position, _height * 0.5f + (wasGrounded ? _groundSnapDistance : 0.01f));
+            float reach = _height * 0.5f + (wasGrounded ? _groundSnapDistance : 0.01f);
+            FindGroundResult ground = FindGround(position, reach);
+            // The callback runs while the character still stands on its previous ground.
+            CollisionBehavior behavior = BehaviorOf(ground);
+            if (wasGrounded && ground.hitGround && ground.collider != currentGround.collider
+                && ground.point.y > position.y + 0.02f && (behavior & CollisionBehavior.CanNotStepOn) != 0)
+            {
+                position.x = from.x;
+                position.z = from.z;
+                ground = FindGround(position, reach);
+                behavior = BehaviorOf(ground);
+            }
+
             bool paused = groundConstraintPause > 0f;
             isGrounded = false;
             rideTransform = null;
 
             if (ground.hitGround)
             {
-                CollisionBehavior behavior = collisionBehaviorCallback?.Invoke(ground.collider) ?? CollisionBehavior.Default;
-                bool steppingUp = wasGrounded && ground.collider != previousGround && ground.point.y > position.y + 0.02f;
                 ground.isWalkable = (behavior & CollisionBehavior.Walkable) != 0
                     || (behavior & CollisionBehavior.NotWalkable) == 0
-                    && ground.normal.y >= Mathf.Cos(_slopeLimit * Mathf.Deg2Rad)
-                    && !(steppingUp && (behavior & CollisionBehavior.CanNotStepOn) != 0);
+                    && ground.normal.y >= Mathf.Cos(_slopeLimit * Mathf.Deg2Rad);
 
                 if (ground.isWalkable && !paused)
                 {
@@ -201,6 +211,9 @@ namespace EasyCharacterMovement
 
             currentGround = ground;
         }
+
+        private CollisionBehavior BehaviorOf(FindGroundResult ground)
+            => ground.hitGround ? collisionBehaviorCallback?.Invoke(ground.collider) ?? CollisionBehavior.Default : CollisionBehavior.Default;
 
         /// <summary>Nearest solid collider straight below the capsule's centre within the distance.</summary>
         private FindGroundResult FindGround(Vector3 position, float distance)

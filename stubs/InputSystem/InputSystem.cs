@@ -75,6 +75,9 @@ namespace UnityEngine.InputSystem
         private static void Apply(InputControl control, Vector2 value, long now)
         {
             Vector2 old = control.value;
+            // A delta set again, even to the same value, falls back to zero the frame after.
+            if (control is Vector2Control { resetsEachFrame: true } && value != Vector2.zero)
+                pending.Add(new Change { control = control, value = Vector2.zero, due = now + 1, automatic = true });
             if (old == value)
                 return;
 
@@ -82,8 +85,6 @@ namespace UnityEngine.InputSystem
             control.value = value;
             if (control.isActuated && !wasActuated)
                 control.pressFrame = now;
-            if (control is Vector2Control { resetsEachFrame: true } && value != Vector2.zero)
-                pending.Add(new Change { control = control, value = Vector2.zero, due = now + 1, automatic = true });
 
             onEvent?.Invoke(new InputEventPtr(control, old), control.device);
             foreach (InputAction action in enabledActions.ToArray())

@@ -216,7 +216,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DisablingOrSwappingTheCarriedBoxForcesADrop()
+        public void DisablingSwappingOrStandingOnTheCarriedBoxForcesADrop()
         {
             PortableObject box = null, other = null;
             PortableSwapable swapable = null;
@@ -254,6 +254,15 @@ namespace Game.Tests
             Assert.False(swapable.Swapping);
             Assert.True(Vector3.Distance(LevelSpawn + new Vector3(2, 1.6f, 0), box.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(heldAt, other.transform.position) < 0.01f);
+
+            // Standing on the carried box (held fast where it is) drops it.
+            Turn(90);
+            PressPickUp();
+            Assert.True(picker.IsCarrying);
+            box.Rigidbody.isKinematic = true;
+            player.SetPositionAndRotation(box.transform.position + Vector3.up * 0.25f, Quaternion.identity);
+            EngineLoop.RunFor(0.1f);
+            Assert.False(box.IsPickedUp || picker.IsCarrying);
         }
 
         [Fact]

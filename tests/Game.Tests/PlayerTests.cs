@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AJumpFromAMovingPortableObjectIsRefused()
+        public void AMovingPortableObjectRefusesAStepOntoItAndAJumpFromIt()
         {
             var player = Load(content: () =>
             {
@@ -101,6 +101,19 @@ namespace Game.Tests
                 GameScenes.Add<PortableObject>(block, ("rigidbody", body), ("visualsGameObject", block));
             });
             var crate = Object.FindObjectOfType<PortableObject>();
+            // A 0.3 m slab, low enough to step onto, sliding across the player's way.
+            var slab = new GameObject("Slab");
+            slab.transform.position = GameScenes.LevelSpawn + new Vector3(0, 0.15f, -2);
+            slab.AddComponent<BoxCollider>().size = new Vector3(4, 0.3f, 2);
+            var slabBody = slab.AddComponent<Rigidbody>();
+            slabBody.useGravity = false;
+            GameScenes.Add<PortableObject>(slab, ("rigidbody", slabBody), ("visualsGameObject", slab));
+            slabBody.velocity = new Vector3(1.5f, 0, 0);
+            InputDriver.Press("<Keyboard>/s");
+            Assert.InRange(Peak(player, 1), -0.01f, 0.01f);
+            InputDriver.Release("<Keyboard>/s");
+            Assert.True(player.transform.position.z > GameScenes.LevelSpawn.z - 1.05f);
+
             StandOn(player, crate.gameObject);
 
             crate.Rigidbody.velocity = new Vector3(0.2f, 0, 0);
@@ -142,11 +155,14 @@ namespace Game.Tests
             var camera = Object.FindObjectOfType<FirstPersonCamera>();
             new Option<float>("CameraSensitivity", 0.5f).Apply();
 
+            // The same delta on two frames turns twice, then stops with the mouse.
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(40, 10));
+            EngineLoop.Step();
             InputDriver.SetValue("<Mouse>/delta", new Vector2(40, 10));
             EngineLoop.RunFor(0.1f);
-            Assert.Equal(20, camera.Yaw, 3);
-            Assert.Equal(-5, camera.Pitch, 3);
-            Assert.Equal(Quaternion.Euler(-5, 20, 0), camera.transform.rotation);
+            Assert.Equal(40, camera.Yaw, 3);
+            Assert.Equal(-10, camera.Pitch, 3);
+            Assert.Equal(Quaternion.Euler(-10, 40, 0), camera.transform.rotation);
         }
 
         [Fact]
