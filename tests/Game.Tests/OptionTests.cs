@@ -142,6 +142,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnOffRowsOfferTheInvertedLookAndAimAssist()
+        {
+            LoadLevel();
+            var camera = Object.FindObjectOfType<FirstPersonCamera>();
+            var menu = Menu();
+            var invertY = Choice(menu, "InvertY", row => Wrappers(row, OnOff<FeatureEnabledOption>("InvertCameraYAxis").Reverse().ToArray()));
+            var aimAssist = Choice(menu, "AimAssist", row => Wrappers(row, OnOff<FeatureEnabledOption>("AimAssist").Reverse().ToArray()));
+            menu.SetActive(true);
+            Assert.False((bool)camera.GetComponent<AimAssist>().GetField("aimAssistEnabled"));
+
+            Click(Arrow(invertY, "Right"));
+            Click(Arrow(aimAssist, "Right"));
+            Assert.Equal("On", Label(invertY));
+            Assert.True((bool)camera.GetComponent<AimAssist>().GetField("aimAssistEnabled"));
+            InputDriver.SetValue("<Mouse>/delta", new Vector2(0, 10));
+            EngineLoop.RunFor(0.1f);
+            Assert.True(camera.Pitch > 0, $"looked down with the inverted axis: {camera.Pitch}");
+        }
+
+        [Fact]
         public void SlidersMoveWithInputPublishAndStoreTheirValue()
         {
             LoadLevel();
@@ -324,10 +344,10 @@ namespace Game.Tests
         private static OptionObjectProvider Wrappers(GameObject row, params OptionWrapper[] options) =>
             GameScenes.Add<OptionObjectProvider>(row, ("defaultOption", options[0]), ("options", options.ToList()));
 
-        private static OptionWrapper[] OnOff<T>() where T : FeatureEnabledOption => new OptionWrapper[]
+        private static OptionWrapper[] OnOff<T>(string optionId = null) where T : FeatureEnabledOption => new OptionWrapper[]
         {
-            GameScenes.Asset<T>("On").SetField("featureEnabled", true).SetField("displayNameKey", "options.on"),
-            GameScenes.Asset<T>("Off").SetField("featureEnabled", false).SetField("displayNameKey", "options.off"),
+            GameScenes.Asset<T>("On").SetField("featureEnabled", true).SetField("displayNameKey", "options.on").SetField("featureOptionID", optionId),
+            GameScenes.Asset<T>("Off").SetField("featureEnabled", false).SetField("displayNameKey", "options.off").SetField("featureOptionID", optionId),
         };
 
         /// <summary>A rebind row for the jump binding: its buttons' inspector listeners start a rebind or reset it.</summary>
