@@ -12,6 +12,7 @@ namespace Prinetix.Swaperoo
         private float interactionDistance = 3f;
 
         private FirstPersonCamera firstPersonCamera;
+        private IInteractableObject aimedInteractable;
 
         public event Action Interacted;
 
@@ -20,17 +21,20 @@ namespace Prinetix.Swaperoo
             this.firstPersonCamera = firstPersonCamera;
         }
 
+        private void OnDisable()
+        {
+            ShowIndicator(null);
+        }
+
         private void Update()
         {
-            if (!PlayerInput.PickUp)
-            {
-                return;
-            }
-
             // Includes trigger colliders, so trigger-only interactables can be hit within
             // interactionDistance.
-            if (!Physics.Raycast(firstPersonCamera.GetRay(), out RaycastHit hitInfo, interactionDistance, interactionLayers.Mask,
-                QueryTriggerInteraction.Collide))
+            bool hit = Physics.Raycast(firstPersonCamera.GetRay(), out RaycastHit hitInfo, interactionDistance, interactionLayers.Mask,
+                QueryTriggerInteraction.Collide);
+            ShowIndicator(hit && hitInfo.collider.TryGetComponent(out IInteractableObject aimed) ? aimed : null);
+
+            if (!PlayerInput.PickUp || !hit)
             {
                 return;
             }
@@ -42,6 +46,25 @@ namespace Prinetix.Swaperoo
                 interactable.OnInteract();
                 Interacted?.Invoke();
             }
+        }
+
+        /// <summary>
+        /// The object aimed at shows whether it can be interacted with; the one aimed at before
+        /// hides its indicator, unless it was destroyed.
+        /// </summary>
+        private void ShowIndicator(IInteractableObject aimed)
+        {
+            if (aimedInteractable != aimed)
+            {
+                if (aimedInteractable as UnityEngine.Object != null)
+                {
+                    aimedInteractable.UpdateInteractableIndicator(false);
+                }
+
+                aimedInteractable = aimed;
+            }
+
+            aimed?.UpdateInteractableIndicator(aimed.CanBeInteractedWith);
         }
     }
 }

@@ -52,6 +52,8 @@ namespace Host
                 Area("area_2", Level(Levels[2], true)),
             };
             LevelDatabase = Asset<LevelDatabaseAsset>("LevelDatabase").SetField("areas", areas);
+            // The project's layer setting: held objects' visuals move to it to be outlined.
+            LayerMask.SetLayerName(6, "Outlined");
 
             SceneCatalog.Register(Boot, _ => Add<Bootstrap>(new GameObject("Bootstrap"), ("initialScene", new AssetReference(MainMenu))));
             SceneCatalog.Register(Persistent, BuildPersistent);

@@ -17,8 +17,10 @@ namespace Game.Tests
         /// <summary>Straight ahead of the spawned player's eyes, 2 m away.</summary>
         private static readonly Vector3 Ahead = LevelSpawn + new Vector3(0, 1.6f, 2);
 
-        /// <summary>A floating box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
-        private static PortableObject Box(Vector3 position)
+        /// <summary>A floating swapable box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
+        private static PortableObject Box(Vector3 position) => Box<Swapable>(position);
+
+        private static PortableObject Box<T>(Vector3 position) where T : Swapable
         {
             var box = Inactive("Box");
             box.transform.position = position;
@@ -27,7 +29,7 @@ namespace Game.Tests
             body.useGravity = false;
             body.mass = 2;
             return Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", Child(box, "Visuals")),
-                ("pickedUpPhysicMaterial", new PhysicMaterial()));
+                ("pickedUpPhysicMaterial", new PhysicMaterial()), ("swapable", Add<T>(box, ("swapPositionTarget", body))));
         }
 
         private static PortableObject ActiveBox(Vector3 position)
@@ -63,7 +65,7 @@ namespace Game.Tests
                 renderer.localBounds = new Bounds(Vector3.zero, new Vector3(0.5f, 0.5f, 0.5f));
                 Add<RespawnObjectAnimation>(box.gameObject, ("swapableRigidbody", box.Rigidbody), ("meshRenderer", renderer));
             }
-            var swapable = Add<Swapable>(box.gameObject, ("swapPositionTarget", box.Rigidbody));
+            var swapable = box.GetComponent<Swapable>();
             Add<RespawnAudioTrigger>(box.gameObject, ("respawnable", new SerializableInterface<IRespawnable>(swapable)),
                 ("audioEvent", new Event("Play_Despawn")));
             box.gameObject.SetActive(true);
@@ -133,6 +135,33 @@ namespace Game.Tests
             Assert.Null(box.GetComponent<Collider>().material);
             Assert.Equal(0.4f, EmissionAlpha(glow), 3);
             Assert.True(Vector3.Distance(headRight, box.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void AimingWithinReachOutlinesAButtonOrABoxUntilTheAimLeaves()
+        {
+            PortableObject box = null;
+            GameObject outline = null;
+            LoadLevel(() =>
+            {
+                box = ActiveBox(Ahead);
+                var button = new GameObject("Button");
+                button.transform.position = LevelSpawn + new Vector3(2, 1.6f, 0);
+                button.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+                outline = Child(button, "Outline");
+                outline.SetActive(false);
+                Add<SignalButton>(button, ("outlineVisual", outline));
+            });
+            var visuals = (GameObject)box.GetField("visualsGameObject");
+            EngineLoop.Step();
+            Assert.Equal("Outlined", LayerMask.LayerToName(visuals.layer));
+            Assert.False(outline.activeSelf);
+
+            Turn(90);
+            Assert.True(outline.activeSelf);
+            Assert.Equal("Default", LayerMask.LayerToName(visuals.layer));
+            Turn(90);
+            Assert.False(outline.activeSelf);
         }
 
         [Fact]
@@ -222,13 +251,10 @@ namespace Game.Tests
             PortableSwapable swapable = null;
             var player = LoadLevel(() =>
             {
-                box = Box(Ahead);
-                swapable = Add<PortableSwapable>(box.gameObject, ("swapPositionTarget", box.Rigidbody),
-                    ("portable", new SerializableInterface<IPortableObject>(box)));
-                box.SetField("swapable", swapable);
+                box = Box<PortableSwapable>(Ahead);
+                swapable = box.GetComponent<PortableSwapable>().SetField("portable", new SerializableInterface<IPortableObject>(box));
                 box.gameObject.SetActive(true);
                 other = ActiveBox(LevelSpawn + new Vector3(2, 1.6f, 0));
-                Add<Swapable>(other.gameObject, ("swapPositionTarget", other.Rigidbody));
             });
             var picker = player.GetComponent<PortableObjectPicker>();
             PressPickUp();

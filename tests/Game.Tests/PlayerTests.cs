@@ -98,7 +98,8 @@ namespace Game.Tests
                 var block = Block("Crate");
                 var body = block.AddComponent<Rigidbody>();
                 body.useGravity = false;
-                GameScenes.Add<PortableObject>(block, ("rigidbody", body), ("visualsGameObject", block));
+                GameScenes.Add<PortableObject>(block, ("rigidbody", body), ("visualsGameObject", block),
+                    ("swapable", GameScenes.Add<Swapable>(block, ("swapPositionTarget", body))));
             });
             var crate = Object.FindObjectOfType<PortableObject>();
             // A 0.3 m slab, low enough to step onto, sliding across the player's way.
@@ -107,7 +108,8 @@ namespace Game.Tests
             slab.AddComponent<BoxCollider>().size = new Vector3(4, 0.3f, 2);
             var slabBody = slab.AddComponent<Rigidbody>();
             slabBody.useGravity = false;
-            GameScenes.Add<PortableObject>(slab, ("rigidbody", slabBody), ("visualsGameObject", slab));
+            GameScenes.Add<PortableObject>(slab, ("rigidbody", slabBody), ("visualsGameObject", slab),
+                ("swapable", GameScenes.Add<Swapable>(slab, ("swapPositionTarget", slabBody))));
             slabBody.velocity = new Vector3(1.5f, 0, 0);
             InputDriver.Press("<Keyboard>/s");
             Assert.InRange(Peak(player, 1), -0.01f, 0.01f);

@@ -34,6 +34,12 @@ namespace UnityEngine
             return names;
         }
 
+        /// <summary>Not Unity API: names a user layer, as the project's layer settings do.</summary>
+        public static void SetLayerName(int layer, string layerName)
+        {
+            layerNames[layer] = layerName;
+        }
+
         /// <summary>The layer's name, or "" when it has none.</summary>
         public static string LayerToName(int layer)
         {
