@@ -10,8 +10,8 @@ namespace Prinetix.Swaperoo
         private bool pickedUp;
 
         /// <summary>
-        /// The spawned object is tracked from level initialization onward, because Execute needs an
-        /// object that was spawned before the event ran.
+        /// The spawned objects are tracked from level initialization onward, because Execute needs
+        /// the ones that were spawned before the event ran.
         /// </summary>
         protected override void OnInitialize(LevelLoadedArgs args)
         {
