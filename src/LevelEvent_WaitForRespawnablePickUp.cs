@@ -6,7 +6,6 @@ namespace Prinetix.Swaperoo
     public class LevelEvent_WaitForRespawnablePickUp : LevelEvent
     {
         [SerializeField] private Respawner respawner;
-        private GameObject currentObject;
         private bool pickedUp;
 
         /// <summary>
@@ -32,9 +31,8 @@ namespace Prinetix.Swaperoo
 
         private void OnObjectSpawned(GameObject obj)
         {
-            currentObject = obj;
             // The spawned object needs a PortableObject component.
-            currentObject.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
+            obj.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
         }
 
         private void OnObjectPickedUp(PortableObject obj)

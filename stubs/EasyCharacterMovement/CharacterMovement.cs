@@ -39,8 +39,8 @@ namespace EasyCharacterMovement
 
     /// <summary>
     /// The transform's position is the capsule's bottom. Sideways, the capsule above the step offset is pushed
-    /// out of solid colliders (lower obstacles are stepped onto, or block where the callback refuses the step); vertically it passes through everything except the
-    /// walkable ground it lands on. Ceilings do not block.
+    /// out of solid colliders (lower obstacles are stepped onto, or block where the callback refuses the step);
+    /// vertically it passes through everything except the walkable ground it lands on. Ceilings do not block.
     /// </summary>
     public class CharacterMovement : MonoBehaviour
     {
