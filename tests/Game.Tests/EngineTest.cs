@@ -25,6 +25,11 @@ namespace Game.Tests
             Directory.CreateDirectory(EngineLoop.PersistentDataPath);
         }
 
+        /// <summary>A portable object on the box, with the Swapable the game's carried objects have.</summary>
+        protected static PortableObject Portable(GameObject box, Rigidbody body, GameObject visuals) =>
+            GameScenes.Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", visuals),
+                ("swapable", GameScenes.Add<Swapable>(box, ("swapPositionTarget", body))));
+
         /// <summary>A new start of the game: the engine and the game's statics are fresh; files stay.</summary>
         protected static void Restart()
         {

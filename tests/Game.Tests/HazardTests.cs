@@ -287,8 +287,7 @@ namespace Game.Tests
                 body.useGravity = false;
                 var look = box.AddComponent<MeshRenderer>();
                 look.sharedMaterial = new Material((Shader)null);
-                crate = Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", box),
-                    ("swapable", Add<Swapable>(box, ("swapPositionTarget", body))));
+                crate = Portable(box, body, box);
                 Add<PortableObjectHeatVisuals>(box, ("meshRenderer", look), ("portableObject", crate));
             });
             Target(player);

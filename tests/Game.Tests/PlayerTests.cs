@@ -98,8 +98,7 @@ namespace Game.Tests
                 var block = Block("Crate");
                 var body = block.AddComponent<Rigidbody>();
                 body.useGravity = false;
-                GameScenes.Add<PortableObject>(block, ("rigidbody", body), ("visualsGameObject", block),
-                    ("swapable", GameScenes.Add<Swapable>(block, ("swapPositionTarget", body))));
+                Portable(block, body, block);
             });
             var crate = Object.FindObjectOfType<PortableObject>();
             // A 0.3 m slab, low enough to step onto, sliding across the player's way.
@@ -108,8 +107,7 @@ namespace Game.Tests
             slab.AddComponent<BoxCollider>().size = new Vector3(4, 0.3f, 2);
             var slabBody = slab.AddComponent<Rigidbody>();
             slabBody.useGravity = false;
-            GameScenes.Add<PortableObject>(slab, ("rigidbody", slabBody), ("visualsGameObject", slab),
-                ("swapable", GameScenes.Add<Swapable>(slab, ("swapPositionTarget", slabBody))));
+            Portable(slab, slabBody, slab);
             slabBody.velocity = new Vector3(1.5f, 0, 0);
             InputDriver.Press("<Keyboard>/s");
             Assert.InRange(Peak(player, 1), -0.01f, 0.01f);

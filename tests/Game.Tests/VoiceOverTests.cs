@@ -325,8 +325,7 @@ namespace Game.Tests
                 var collectButton = GameScenes.Add<SwapPowerCollectButton>(collect, ("visualEffect", collect.AddComponent<UnityEngine.VFX.VisualEffect>()));
                 var crate = Box("Crate", Ahead(2.5f));
                 crate.AddComponent<Rigidbody>().useGravity = false;
-                var portable = GameScenes.Add<PortableObject>(crate, ("rigidbody", crate.GetComponent<Rigidbody>()), ("visualsGameObject", crate),
-                    ("swapable", GameScenes.Add<Swapable>(crate, ("swapPositionTarget", crate.GetComponent<Rigidbody>()))));
+                var portable = Portable(crate, crate.GetComponent<Rigidbody>(), crate);
                 var statue = Box("Statue", Ahead(5));
                 statue.AddComponent<Rigidbody>().useGravity = false;
                 GameScenes.Add<Swapable>(statue, ("swapPositionTarget", statue.GetComponent<Rigidbody>()), ("playerSwapable", true));
