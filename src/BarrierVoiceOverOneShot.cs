@@ -1,6 +1,7 @@
 using AK.Wwise;
 using System.Collections;
 using UnityEngine;
+using Event = AK.Wwise.Event;
 
 namespace Prinetix.Swaperoo
 {

@@ -53,7 +53,7 @@ namespace Prinetix.Swaperoo
 			// something.
 			if (other.TryGetComponent(out PortableObjectPicker picker) && picker.IsCarrying)
 			{
-				portableAchievement.Trigger();
+				if (portableAchievement) portableAchievement.Trigger();
 			}
 		}
 	}

@@ -54,6 +54,12 @@ namespace Prinetix.Swaperoo
             StopAllCoroutines();
             current = null;
 
+            // The events' own coroutines, which play their child events, stop with the sequence.
+            foreach (var levelEvent in GetComponentsInChildren<LevelEvent>())
+            {
+                levelEvent.StopAllCoroutines();
+            }
+
             // Every event is told of the skip, including ones already played or not yet reached.
             foreach (var levelEvent in levelEvents)
             {

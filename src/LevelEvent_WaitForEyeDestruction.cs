@@ -30,6 +30,14 @@ namespace Prinetix.Swaperoo
             {
                 yield return null;
             }
+
+            foreach (var eye in eyes)
+            {
+                if (eye != null)
+                {
+                    eye.Destroyed -= OnEyeDestroyed;
+                }
+            }
         }
 
         private void OnEyeDestroyed()

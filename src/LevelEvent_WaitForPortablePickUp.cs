@@ -20,6 +20,8 @@ namespace Prinetix.Swaperoo
             {
                 yield return null;
             }
+
+            portableObject.PickedUp -= OnPickedUp;
         }
 
         private void OnPickedUp(PortableObject obj)

@@ -144,7 +144,12 @@ namespace Prinetix.Swaperoo
             while (!op.isDone) yield return null;
 
             SceneManager.SetActiveScene(sceneHandle.Result.Scene);
-            Addressables.UnloadSceneAsync(loadingRoomHandle, autoReleaseHandle: true);
+            // A loading room that was already there before this request has no handle here and is
+            // unloaded by its name.
+            if (loadingRoomHandle.IsValid())
+                Addressables.UnloadSceneAsync(loadingRoomHandle, autoReleaseHandle: true);
+            else
+                SceneManager.UnloadSceneAsync(LoadingRoomSceneName);
             
             yield return null;
 

@@ -46,7 +46,7 @@ namespace Prinetix.Swaperoo
         {
             if (other.TryGetComponent(out PortableObjectPicker picker) && picker.IsCarrying)
             {
-                portableAchievement.Trigger();
+                if (portableAchievement) portableAchievement.Trigger();
             }
         }
     }

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Prinetix.Swaperoo
 {
     /// <summary>
-    /// Maps a point to a 0..1 fade value: 0 inside the collider box, rising to 1 at the
-    /// TransitionBorder box.
+    /// Maps a point to a 0..1 fade value: 0 on and outside the collider box, rising to 1 at the
+    /// smaller TransitionBorder box inside it.
     /// </summary>
     public class PortalDistanceProvider : MonoBehaviour
     {
@@ -24,7 +24,7 @@ namespace Prinetix.Swaperoo
             // Half extents, since the distance from the centre is measured along each axis.
             var minX = size.x / 2;
             var borderMinX = TransitionBorder.x / 2;
-            // Example: size.x 1, border x 3 maps distance 0.5 to 0 and 1.5 to 1, so 1.0 gives 0.5.
+            // Example: size.x 10, border x 2 maps distance 5 to 0 and 1 to 1, so 3 gives 0.5.
             var transitionX = Remap(Mathf.Abs(pointLocalToCollider.x - center.x), 
                 new Vector2(minX, borderMinX), new Vector2(0, 1));
 
@@ -38,7 +38,7 @@ namespace Prinetix.Swaperoo
             var transitionZ = Remap(Mathf.Abs(pointLocalToCollider.z - center.z), 
                 new Vector2(minZ, borderMinZ), new Vector2(0, 1));
 
-            // The smallest axis value wins, so the fade reaches 1 only when the point is at the
+            // The smallest axis value wins, so the fade reaches 1 only when the point is within the
             // border on every axis; values outside the box are clamped.
             return Mathf.Clamp01(Mathf.Min(transitionX, transitionY, transitionZ));
         }

@@ -85,9 +85,16 @@ namespace Prinetix.Swaperoo
             
             Debug.Log($"[SaveFile] Loading save file: {SavePath}");
             var saveJson = File.ReadAllText(SavePath);
-            // FromJson yields null for a null or empty string; other malformed text throws rather
-            // than returning false.
-            data = JsonUtility.FromJson<Data>(saveJson);
+            // FromJson yields null for a null or empty string and throws on other malformed text;
+            // both count as a corrupt file.
+            try
+            {
+                data = JsonUtility.FromJson<Data>(saveJson);
+            }
+            catch (System.ArgumentException)
+            {
+                data = null;
+            }
             if (data == null)
             {
                 Debug.LogError($"[SaveFile] Invalid or corrupted save file: {SavePath}");

@@ -1,5 +1,6 @@
 using AK.Wwise;
 using UnityEngine;
+using Event = AK.Wwise.Event;
 
 namespace Prinetix.Swaperoo
 {

@@ -122,12 +122,16 @@ namespace Game.Tests
         {
             SignalProbe probe = null;
             LevelEventSequence sequence = null;
+            GameObject door = null;
             LoadLevel(() =>
             {
                 probe = Receiver("Lamp", out var receiver);
+                door = GameScenes.Inactive("Door");
                 var trigger = GameScenes.Add<TagTrigger>(new GameObject("FarAway"), ("triggerTag", GameScenes.PlayerTag));
                 sequence = Sequence();
-                Event<LevelEvent_Trigger>(sequence, "Wait", ("trigger", trigger));
+                var wait = Event<LevelEvent_Trigger>(sequence, "Wait", ("trigger", trigger));
+                Event<LevelEvent_SetActiveGameObject>(wait, "OpenLater", ("startDelay", 1f),
+                    ("targetActiveState", true), ("gameObjects", new[] { door }));
                 Event<LevelEvent_EmitSignal>(sequence, "Light", ("signal", true), ("receivers", new List<SignalReceiver> { receiver }));
             });
             Assert.Empty(probe.Signals);
@@ -137,6 +141,8 @@ namespace Game.Tests
             EngineLoop.RunFor(1);
 
             Assert.Single(probe.Signals);
+            // A child event still waiting when the sequence is skipped does not run.
+            Assert.False(door.activeSelf);
         }
 
         [Fact]

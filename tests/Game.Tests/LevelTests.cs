@@ -108,12 +108,35 @@ namespace Game.Tests
             LevelManager.LoadLevel(1);
             Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[1], 5));
             Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
+
+            // A loading room already open when a level loads is not loaded again, and completing goes past it.
+            EngineLoop.RunFor(1);
+            SceneCatalog.Load(GameScenes.LoadingRoom);
+            LevelManager.LoadLevel(0);
+            EngineLoop.RunFor(2);
+            ((LevelLoadRequest)SceneLoader.CurrentLoadRequest).Complete();
+            Assert.True(EngineLoop.RunUntil(() => Active == GameScenes.Levels[0], 5));
+            EngineLoop.RunFor(0.5f);
+            Assert.False(SceneManager.GetSceneByName(GameScenes.LoadingRoom).IsValid());
+            Assert.False(Logged(LogType.Error, "not valid"));
         }
 
         [Fact]
         public void EnteringTheEndPortalLoadsTheNextLevelAndSavesTheProgress()
         {
-            LoadLevel();
+            // Carried in, with no portable achievement set on the portal.
+            var player = LoadLevel(() =>
+            {
+                var box = new GameObject("Box");
+                box.transform.position = GameScenes.LevelSpawn + new Vector3(0, 1.6f, 2);
+                box.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+                var body = box.AddComponent<Rigidbody>();
+                body.useGravity = false;
+                Portable(box, body, GameScenes.Child(box, "Visuals"));
+            });
+            InputDriver.Tap("<Keyboard>/e");
+            EngineLoop.RunFor(0.3f);
+            Assert.True(player.GetComponent<PortableObjectPicker>().IsCarrying);
 
             WalkUntil(() => Active == GameScenes.LoadingRoom);
 

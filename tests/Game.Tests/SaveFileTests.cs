@@ -20,6 +20,11 @@ namespace Game.Tests
 
             Assert.Equal(0, SaveFile.Current.CurrentLevelIndex);
             Assert.NotEqual("", File.ReadAllText(path));
+
+            File.WriteAllText(path, "{\"CurrentLevelIndex\": 2");
+            SaveFile.LoadOrCreate();
+            Assert.Equal(0, SaveFile.Current.CurrentLevelIndex);
+            Assert.True(ScriptableObject.CreateInstance<SaveFile>().Load());
         }
     }
 }

@@ -125,6 +125,19 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
+        /// <summary>Destroys the named scene's objects during the next frame.</summary>
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            var data = GetSceneByName(sceneName).data;
+            var op = new AsyncOperation();
+            EngineLoop.Schedule(() =>
+            {
+                if (data != null && !data.unloaded) Unload(data);
+                op.Finish();
+            });
+            return op;
+        }
+
         internal static void Unload(SceneData data)
         {
             foreach (var g in new Scene(data).GetRootGameObjects()) Lifecycle.DestroyNow(g);
