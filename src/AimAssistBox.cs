@@ -15,6 +15,8 @@ namespace Prinetix.Swaperoo
         
         private void OnEnable()
         {
+            // Once detached, a later enable keeps the captured parent and its constraint source.
+            if (parent) return;
             // The parent is captured before SetParent(null), because it is the constraint source.
             parent = transform.parent;
             var parentConstraintSource = new ConstraintSource { sourceTransform = parent, weight = 1};

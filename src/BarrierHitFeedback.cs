@@ -37,8 +37,9 @@ namespace Prinetix.Swaperoo
             // The ripple waits for the swap select delay, then runs 0 to 1 over 0.25 s.
             materialToMove.DOFloat(1f,"_FeedbackProgress",.25f).From(0f).SetEase(Ease.OutQuad).SetDelay(objectSwapSettings.SelectDelay);
             
-            // The copy is destroyed after 1 s, which ends its tween too.
+            // The copy and its material are destroyed after 1 s, which ends its tween too.
             Destroy(instance, 1f);
+            Destroy(materialToMove, 1f);
         }
     }
 }

@@ -80,6 +80,7 @@ namespace Prinetix.Swaperoo
         private void OnDestroy()
         {
             fadeInTween.Stop();
+            Destroy(material);
         }
 
         /// <summary>

@@ -181,6 +181,8 @@ namespace Prinetix.Swaperoo
                 // Speed needed to reach jumpHeight under gravity: v = sqrt(-2gh), about 4.43 for h
                 // 1 and g -9.81. Gravity must be negative or this gives NaN.
                 verticalVelocity = Mathf.Sqrt(-2f * gravity * jumpHeight);
+                // The jump uses up the coyote time, so it gives no second jump in the air.
+                coyoteTimer = 0;
             }
 
             // Cleared every step, so a request that could not jump is dropped rather than queued.

@@ -50,6 +50,12 @@ namespace Prinetix.Swaperoo
             this.swapInput = swapInput;
             selectionMediator = mediator;
 
+            // .materials returns per-renderer copies, so changing them does not touch the shared
+            // assets.
+            var materials = playerHandRenderer.materials;
+            handMaterial = materials[handMaterialSlotIndex];
+            glowMaterial = materials[glowMaterialSlotIndex];
+
             // Hides the glow right away when input starts disabled, since the Disabled event will
             // not fire for that state.
             if(!swapInput.enabled)
@@ -66,12 +72,6 @@ namespace Prinetix.Swaperoo
 
             if (Instance == null)
                 Instance = this;
-
-            // .materials returns per-renderer copies, so changing them does not touch the shared
-            // assets.
-            var materials = playerHandRenderer.materials;
-            handMaterial = materials[handMaterialSlotIndex];
-            glowMaterial = materials[glowMaterialSlotIndex];
         }
 
         private void OnSwapInputDisabled()
@@ -124,7 +124,9 @@ namespace Prinetix.Swaperoo
             UnmarkBarrier.DeselectedSwapable -= OnLoseSelection;
 
             SwapPowerCollectionAnimation.SwapPowerCollected -= OnSwapPowerCollected;
-            
+
+            Destroy(handMaterial);
+            Destroy(glowMaterial);
         }
     }
 }

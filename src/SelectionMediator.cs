@@ -42,9 +42,8 @@ namespace Prinetix.Swaperoo
 
                 if (!swapable.IsValid())
                 {
-                    // Removing by index without stepping i back means the element moved into slot
-                    // i is not checked until the next frame.
-                    currentSelection.RemoveAt(i);
+                    // Stepping i back checks the element moved into slot i in the same frame.
+                    currentSelection.RemoveAt(i--);
                     SwapableDeselected?.Invoke(new ISwapable[] { swapable });
                 }
             }
@@ -67,7 +66,7 @@ namespace Prinetix.Swaperoo
         {
             if (target is null)
             {
-                throw new ArgumentNullException("Selection target mustn't be null.");
+                throw new ArgumentNullException(nameof(target), "Selection target mustn't be null.");
             }
 
             var success = false;
@@ -96,7 +95,7 @@ namespace Prinetix.Swaperoo
         {
             if (target is null)
             {
-                throw new ArgumentNullException("Deselection target mustn't be null.");
+                throw new ArgumentNullException(nameof(target), "Deselection target mustn't be null.");
             }
 
             var success = false;
@@ -123,7 +122,7 @@ namespace Prinetix.Swaperoo
         {
             if (target is null)
             {
-                throw new ArgumentNullException("Deselection target mustn't be null.");
+                throw new ArgumentNullException(nameof(target), "Deselection target mustn't be null.");
             }
 
             if (IsSelected(target))

@@ -53,7 +53,7 @@ namespace Prinetix.Swaperoo
             secondLinePoint.TangentIn = -normal * magnitude * 0.15f;
             secondLinePoint.TangentOut = normal * magnitude * 0.15f;
             // The end tangent is not scaled by the distance.
-            endPoint.TangentIn = normal * 0.1f;
+            endPoint.TangentIn = -normal * 0.1f;
 
             BezierKnot[] points =
             {

@@ -28,16 +28,15 @@ namespace Prinetix.Swaperoo
             lineRenderer.positionCount = count;
             for (int i = 0; i < count; i++)
             {
-                // Samples run from t = 0 up to (count - 1) / count, so the last point is just
-                // short of the spline end.
-                var pos = spline.EvaluatePosition(i / (float)count);
+                // Samples run from t = 0 to 1, so the last point sits on the spline end.
+                var pos = spline.EvaluatePosition(i / Mathf.Max(1f, count - 1));
                 var randomOffsetX = Random.Range(-maxRandomOffset, maxRandomOffset);
                 var randomOffsetY = Random.Range(-maxRandomOffset, maxRandomOffset);
                 var randomOffsetZ = Random.Range(-maxRandomOffset, maxRandomOffset);
                 var randomOffset = new Vector3(randomOffsetX, randomOffsetY, randomOffsetZ);
                 Vector3 offsetPos;
                 // The end samples are never jittered, so the line stays pinned to the beam's
-                // source.
+                // source and its end.
                 if (i == 0 || i == count - 1)
                 {
                     offsetPos = pos;

@@ -62,10 +62,10 @@ namespace Prinetix.Swaperoo
             private readonly float drag;
             private readonly float angularDrag;
 
-            public RigidbodyStats(Rigidbody target)
+            public RigidbodyStats(Rigidbody target, bool atRest = false)
             {
-                velocity = target.velocity;
-                angularVelocity = target.angularVelocity;
+                velocity = atRest ? Vector3.zero : target.velocity;
+                angularVelocity = atRest ? Vector3.zero : target.angularVelocity;
                 drag = target.drag;
                 angularDrag = target.angularDrag;
             }
@@ -86,8 +86,8 @@ namespace Prinetix.Swaperoo
         }
         private RigidbodyStats beforeSwapState;
         /// <summary>
-        /// This is never assigned, so it holds default values: zero velocity and zero drag.
-        /// Applying it brings the body to rest.
+        /// Zero velocities with the body's own drag, taken when a swap is prepared. Applying it
+        /// brings the body to rest.
         /// </summary>
         private RigidbodyStats restState;
 
@@ -134,6 +134,7 @@ namespace Prinetix.Swaperoo
             // The velocities are saved first and then cleared, so the body does not drift while it
             // dissolves.
             beforeSwapState = new RigidbodyStats(SwapPositionTarget);
+            restState = new RigidbodyStats(SwapPositionTarget, atRest: true);
             restState.ApplyStats(SwapPositionTarget);
 
             if (VFXSettings != null)

@@ -90,8 +90,7 @@ namespace Prinetix.Swaperoo
                 var moveProgress = curve.Evaluate(progress);
                 var position = Vector3.Lerp(currentPosition, targetPosition, moveProgress);
                 SetObjectPosition(position);
-                // Invoked without a null check, so a subscriber must be present.
-                OnMoveAnimationUpdated(progress);
+                OnMoveAnimationUpdated?.Invoke(progress);
             }
             SetObjectPosition(targetPosition);
             movingRoutine = null;

@@ -63,7 +63,8 @@ namespace Game.Tests
             LoadLevel(() =>
             {
                 a = Pillar("A", GameScenes.LevelSpawn + new Vector3(0, 0, 5));
-                b = Pillar("B", GameScenes.LevelSpawn + new Vector3(5, 0, 5));
+                b = Pillar("B", GameScenes.LevelSpawn + new Vector3(5, 0, 5)).SetField("resetRigidbodyAfterSwap", true);
+                b.GetComponent<Rigidbody>().drag = 2;
                 var display = GameScenes.Child(a.gameObject, "Highlight");
                 highlight = display.AddComponent<MeshRenderer>();
                 highlight.sharedMaterial = new Material((Shader)null);
@@ -87,6 +88,8 @@ namespace Game.Tests
             Assert.False(highlight.enabled);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(5, 1, 5), a.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 1, 5), b.transform.position) < 0.01f);
+            // Brought to rest after its swap, B keeps its own drag.
+            Assert.Equal(2, b.GetComponent<Rigidbody>().drag);
         }
 
         [Fact]
@@ -107,6 +110,13 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(target, player.transform.position) < 0.01f);
             Assert.True(Vector3.Distance(GameScenes.LevelSpawn + Vector3.up, pillar.transform.position) < 0.01f);
             Assert.Equal(fieldOfView, lens.m_Lens.FieldOfView, 3);
+
+            // Without the camera effects nothing hears the move's progress; the swap back still glides.
+            Object.Destroy(lens.GetComponent<PlayerSwapCameraEffects>());
+            Turn(180);
+            Press(PlayerSwapKey);
+            EngineLoop.RunFor(1.2f);
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn, player.transform.position) < 0.01f);
         }
 
         [Fact]
@@ -270,6 +280,8 @@ namespace Game.Tests
             {
                 Pillar("Pillar", GameScenes.LevelSpawn + new Vector3(0, 0, 5), playerSwapable: true);
                 disabler = new GameObject("SwapInputDisabler").AddComponent<SwapInputDisabler>();
+                // Here the player's swap input is already off when the level sets the player up.
+                ((Component)Object.FindObjectOfType<LevelSetup>().GetField("playerPrefab")).GetComponentInChildren<SwapInput>(true).enabled = false;
             });
             var crosshair = (UnityEngine.UI.Image)Object.FindObjectOfType<CrosshairAnimator>().GetField("crosshairImage");
             Assert.False(crosshair.enabled);
@@ -351,6 +363,7 @@ namespace Game.Tests
             var line = beams.GetChild(0).GetComponentInChildren<LineRenderer>();
             Assert.True(line.positionCount > 1);
             Assert.Equal(hands.transform.position, line.GetPosition(0));
+            Assert.True(Vector3.Distance(GameScenes.LevelSpawn + new Vector3(0, 1.6f, 4.5f), line.GetPosition(line.positionCount - 1)) < 0.01f);
             Assert.True(Posted("Play_Beam_Fire"));
             Assert.True(((Animator)hands.GetComponent<PlayerHandAnimator>().GetField("animator")).GetBool("Select"));
             Assert.Equal(1, hands.GetComponent<SkinnedMeshRenderer>().sharedMaterials[1].GetFloat("_SelectedProgress"));
