@@ -40,9 +40,13 @@ namespace Prinetix.Swaperoo {
 
 		//clamps an angle between min and max
 		Quaternion ClampRotation(Quaternion rotation) {
-			// ToAngleAxis yields an angle in 0..360 degrees; only its magnitude is clamped, and
-			// the axis is kept.
+			// ToAngleAxis yields an angle in 0..360 degrees; one past 180 is the shorter turn the
+			// other way about the reversed axis. Only its magnitude is clamped.
 			rotation.ToAngleAxis(out float totalAngle, out Vector3 axis);
+			if (totalAngle > 180) {
+				totalAngle = 360 - totalAngle;
+				axis = -axis;
+			}
 			totalAngle = Mathf.Clamp(totalAngle, minRotationAngle, maxRotationAngle);
 			return Quaternion.AngleAxis(totalAngle, axis);
 		}

@@ -214,6 +214,10 @@ namespace Game.Tests
         {
             ToblasEye eye = null;
             var player = LoadLevel(() => eye = Eye());
+            // An eye turned slightly left of its socket's forward eases on, not over to the far limit.
+            eye.transform.localRotation = Quaternion.Euler(0, 355, 0);
+            EngineLoop.Step();
+            Assert.True(Vector3.Angle(eye.transform.parent.forward, eye.transform.forward) < 5);
             EngineLoop.RunFor(3);
             var toPlayer = player.transform.position - eye.transform.position;
             Assert.True(Vector3.Angle(toPlayer, eye.transform.forward) < 1);
