@@ -35,9 +35,10 @@ namespace Prinetix.Swaperoo
         {
             // Get resources from the node
             tex = new Texture2D(textureResolution.x, textureResolution.y);
-            // Reading the projector's material gives this decal its own material instance, so the
-            // texture set below only affects this decal.
-            materialInstance = projector.material;
+            // The projector's material is the shared one, so this decal gives its projector its own
+            // copy; the texture set below then only affects this decal.
+            materialInstance = new Material(projector.material);
+            projector.material = materialInstance;
 
             // Multiple decals can share the same material, so we need to set the texture on specifically OUR material
             materialInstance.SetTexture("Base_Map", tex);
@@ -56,6 +57,7 @@ namespace Prinetix.Swaperoo
         {
             // Destroy resources from node
             Destroy(tex);
+            Destroy(materialInstance);
             // Disposing while a RenderRoutine is still waiting on its jobs would leave those jobs
             // using freed arrays.
             raycastCommands.Dispose();

@@ -387,6 +387,7 @@ namespace Game.Tests
             Assert.DoesNotContain(edge, y => Drawn(15, y));
             Assert.False(Drawn(0, 0));
             Assert.Equal(1, texture.appliedCount);
+            Assert.Null(material.GetTexture("Base_Map"));
         }
 
         [Fact]

@@ -15,28 +15,12 @@ namespace UnityEngine.Rendering.Universal
     public class DecalProjector : MonoBehaviour
     {
         [SerializeField] private Material m_Material;
-        private bool owned;
 
-        /// <summary>
-        /// This decal's own material: the assigned one is copied on first read, so properties set on it
-        /// reach this decal only (what the game's decal code relies on).
-        /// </summary>
+        /// <summary>The material as assigned, shared with every projector that was given it.</summary>
         public Material material
         {
-            get
-            {
-                if (!owned && m_Material != null)
-                {
-                    m_Material = new Material(m_Material);
-                    owned = true;
-                }
-                return m_Material;
-            }
-            set
-            {
-                m_Material = value;
-                owned = false;
-            }
+            get => m_Material;
+            set => m_Material = value;
         }
     }
 
