@@ -101,8 +101,8 @@ namespace Prinetix.Swaperoo
         {
             foreach (var signalEmitter in signalEmitters)
             {
-                // Null entries in the list are skipped when subscribing but would throw here.
-                if (signalEmitter.Emitting == emittingCondition)
+                // Null entries in the list are skipped here as when subscribing.
+                if (signalEmitter != null && signalEmitter.Emitting == emittingCondition)
                 {
                     return responseCondition;
                 }

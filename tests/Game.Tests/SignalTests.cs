@@ -207,7 +207,7 @@ namespace Game.Tests
                 any = go.AddComponent<Record>();
                 all = go.AddComponent<Record>();
                 Receiver(none, 0, a, b);
-                Receiver(any, 1, a, b);
+                Receiver(any, 1, a, null, b);
                 Receiver(all, 2, a, b);
             });
             a.Toggle();
