@@ -35,8 +35,8 @@ namespace Prinetix.Swaperoo
         {
             GetReferences();
 
-            // An empty or absent spline leaves the mesh untouched.
-            if (spline == null || spline.Spline == null || spline.Spline.Count == 0) return;
+            // An absent spline, or one with fewer than the two knots a tube needs, builds no tube.
+            if (spline == null || spline.Spline == null || spline.Spline.Count < 2) return;
 
             CreateKnotTransformParent();
 

@@ -211,6 +211,11 @@ namespace Game.Tests
             Assert.Contains(mesh.vertices, v => Mathf.Abs(Vector3.Distance(v, points[0]) - 0.1f) < 1e-4f);
             Assert.Contains(mesh.vertices, v => Mathf.Abs(Vector3.Distance(v, points[2]) - 0.1f) < 1e-4f);
             Assert.Equal(0, cable.transform.childCount);
+
+            // A spline with its first knot only, as while it is being placed, builds nothing.
+            cable.GetComponent<SplineContainer>().Spline = new Spline(new[] { new BezierKnot(new float3(0, 0, 0)) });
+            generator.GenerateMesh();
+            Assert.Equal(0, cable.transform.childCount);
         }
 
         [Fact]
