@@ -55,6 +55,8 @@ namespace Prinetix.Swaperoo
             knotCount = spline.Spline.Count;
             
             meshFilter = GetComponent<MeshFilter>();
+            // The mesh of the previous call is replaced, so it is destroyed first.
+            if (mesh) DestroyImmediate(mesh);
             mesh = new Mesh { name = "Cable" };
             meshFilter.mesh = mesh;
         }
