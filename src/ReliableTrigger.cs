@@ -34,8 +34,8 @@ namespace Prinetix.Swaperoo
         }
 
         /// <summary>
-        /// Each frame, disabled colliders or inactive objects get a synthetic exit, because physics
-        /// sends none for them.
+        /// Each frame, destroyed or disabled colliders and inactive objects get a synthetic exit,
+        /// because physics sends none for them.
         /// </summary>
         private void Update()
         {
@@ -43,9 +43,12 @@ namespace Prinetix.Swaperoo
             
             foreach (var enteredCollider in enteredColliders)
             {
-                //If the object got destroyed, it never communicated an exit.
+                //If the object got destroyed, it never communicated an exit, so it gets one here.
                 if (enteredCollider == null)
+                {
+                    toRemove.Add(enteredCollider);
                     continue;
+                }
                 
                 if (!enteredCollider.enabled || !enteredCollider.gameObject.activeInHierarchy)
                 {

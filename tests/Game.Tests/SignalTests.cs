@@ -119,6 +119,10 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => !zone.Emitting, 5));
             Assert.True(player.transform.position.z < GameScenes.LevelSpawn.z + 2.5f);
             Assert.Equal(new[] { false }, changes);
+            crate.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(() => zone.Emitting, 1));
+            Object.Destroy(crate);
+            Assert.True(EngineLoop.RunUntil(() => !zone.Emitting, 1));
         }
 
         [Fact]
