@@ -39,8 +39,8 @@ namespace Prinetix.Swaperoo
                     }
                     else
                     {
-                        // An immediate off does not stop a pending delayed on, which can still
-                        // turn the signal on afterwards.
+                        // An immediate off also cancels a pending delayed on.
+                        StopAllCoroutines();
                         Emitting = false;
                     }
 
@@ -52,6 +52,8 @@ namespace Prinetix.Swaperoo
                     }
                     else
                     {
+                        // An immediate on also cancels a pending delayed off.
+                        StopAllCoroutines();
                         Emitting = true;
                     }
 

@@ -195,6 +195,16 @@ namespace Game.Tests
             EngineLoop.RunFor(0.15f);
             Assert.False(repeater.Emitting);
             Assert.False(delayOff.Emitting);
+
+            // A change back within the delay cancels the delayed one.
+            input.Toggle();
+            EngineLoop.RunFor(0.3f);
+            input.Toggle();
+            EngineLoop.RunFor(0.3f);
+            input.Toggle();
+            EngineLoop.RunFor(0.8f);
+            Assert.False(delayOn.Emitting);
+            Assert.True(delayOff.Emitting);
         }
 
         [Fact]
