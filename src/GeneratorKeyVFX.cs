@@ -24,6 +24,8 @@ namespace Prinetix.Swaperoo
 
         private Material material;
         private Tween tween;
+        private VFXCustomPositionBinder from;
+        private VFXCustomPositionBinder to;
 
         private void Start()
         {
@@ -99,13 +101,16 @@ namespace Prinetix.Swaperoo
         }
 
         /// <summary>
-        /// Each call adds two more binders to the same VFXPropertyBinder; "From" follows this key,
-        /// "To" follows the generator.
+        /// The first call adds two binders to the VFXPropertyBinder and later calls reuse them;
+        /// "From" follows this key, "To" follows the generator.
         /// </summary>
         private void SetUpConnector(Transform signalGenerator)
         {
-            var from = Connector.GetComponent<VFXPropertyBinder>().AddPropertyBinder<VFXCustomPositionBinder>();
-            var to = Connector.GetComponent<VFXPropertyBinder>().AddPropertyBinder<VFXCustomPositionBinder>();
+            if (!to)
+            {
+                from = Connector.GetComponent<VFXPropertyBinder>().AddPropertyBinder<VFXCustomPositionBinder>();
+                to = Connector.GetComponent<VFXPropertyBinder>().AddPropertyBinder<VFXCustomPositionBinder>();
+            }
             from.Property = "From";
             from.Target = transform;
             to.Property = "To";

@@ -343,6 +343,9 @@ namespace Game.Tests
             EngineLoop.RunFor(0.1f);
             Assert.False(connector.activeSelf);
             Assert.Equal(0, generatorSource.material.GetFloat("_EnergyProgress"));
+            key.transform.position = new Vector3(-20, 0, 0);
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(2, connector.GetComponents<VFXCustomPositionBinder>().Length);
         }
 
         private static float DistanceToSegment(Vector3 point, Vector3 a, Vector3 b)
