@@ -40,6 +40,8 @@ namespace Prinetix.Swaperoo
         {
             if(swapable)
                 swapable.SwappingChanged -= OnSwappableChangedState;
+            // The clone made in Start is this key's own and goes with it.
+            Destroy(material);
         }
 
         /// <summary>
