@@ -46,11 +46,11 @@ namespace Prinetix.Swaperoo
 
             // The end pose lifts the object by the bounds minimum so its lowest point sits at the
             // original height. The start pose lowers it by the bounds maximum so it begins fully
-            // below.
+            // below. Both are the world bounds' heights over the pivot, so scale and rotation count.
             Vector3 respawnPosition = transform.localPosition;
-            respawnPosition.y -= transform.InverseTransformVector(meshRenderer.localBounds.min).y;
+            respawnPosition.y -= meshRenderer.bounds.min.y - transform.position.y;
             Vector3 respawnStartPosition = transform.localPosition;
-            respawnStartPosition.y -= transform.InverseTransformVector(meshRenderer.localBounds.max).y;
+            respawnStartPosition.y -= meshRenderer.bounds.max.y - transform.position.y;
             SetLocalRigidBodyPosition(respawnStartPosition);
             var objectRespawnTween = DOTween.To(
                     LocalRigidBodyPosition,

@@ -320,6 +320,7 @@ namespace Game.Tests
 
             GameObject second = null;
             respawner.Spawned += copy => second = copy;
+            template.transform.localScale = 2 * Vector3.one;
             PressPickUp();
             Assert.NotNull(second);
             Assert.NotSame(first.gameObject, second);
@@ -328,6 +329,9 @@ namespace Game.Tests
             EngineLoop.RunFor(1);
             Assert.True(first == null);
             Assert.True(second.activeSelf && template != null);
+            // The doubled copy stops with its lowest point on the floor as well.
+            EngineLoop.RunFor(0.1f);
+            Assert.True(Vector3.Distance(floor + new Vector3(0, 0.5f, 0), second.transform.position) < 0.01f);
         }
 
         [Fact]
