@@ -166,6 +166,8 @@ namespace Prinetix.Swaperoo
         private void OnDestroy()
         {
             sequence.Stop(true);
+            // The material instance is this copy's own, so it goes with it.
+            Destroy(material);
         }
 
         private void Reset()
