@@ -133,12 +133,14 @@ namespace Prinetix.Swaperoo
 
         private void CreateNormals()
         {
+            // The triangles wind clockwise seen from -Z, so the front face and its normals point
+            // to -Z.
             normals = new List<Vector3>()
             {
-                Vector3.forward,
-                Vector3.forward,
-                Vector3.forward,
-                Vector3.forward
+                Vector3.back,
+                Vector3.back,
+                Vector3.back,
+                Vector3.back
             };
         }
         

@@ -188,6 +188,7 @@ namespace Game.Tests
             Mesh mesh = plane.GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal(new[] { new Vector3(-1, 0, 0), new Vector3(-1, 2, 0), new Vector3(3, 2, 0), new Vector3(3, 0, 0) }, mesh.vertices);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, mesh.triangles);
+            Assert.All(mesh.normals, n => Assert.Equal(Vector3.back, n));
             Assert.Equal(new Vector3(1, 1, 0), plane.GetComponent<BoxCollider>().center);
             Assert.Equal(new Vector3(4, 2, 0.1f), plane.GetComponent<BoxCollider>().size);
         }
