@@ -82,7 +82,8 @@ namespace Prinetix.Swaperoo
 
         private PickUpBlock sentryBlock;
         private float sentryHitHeat;
-        private bool hitBySentry;
+        private int sentryHitCount;
+        private bool hitBySentry => sentryHitCount > 0;
 
         private RigidbodyConfig backupConfig;
 
@@ -212,12 +213,13 @@ namespace Prinetix.Swaperoo
 
         public void OnSentryBeamEnter()
         {
-            hitBySentry = true;
+            // Counts beams so overlapping beams keep the hit going until all exit.
+            sentryHitCount++;
         }
 
         public void OnSentryBeamExit()
         {
-            hitBySentry = false;
+            sentryHitCount--;
         }
 
         public void UpdateInteractableIndicator(bool indicatorIsVisible)
