@@ -30,6 +30,7 @@ namespace Prinetix.Swaperoo
         private void OnDestroy()
         {
             portableObject.SentryHitHeatUpdated -= OnHeatUpdated;
+            Destroy(material);
         }
 
         private void Reset()
