@@ -72,9 +72,9 @@ namespace Prinetix.Swaperoo.SignalResponse
         {
             AnimationTween.Stop(false);
             AnimationTween = null;
-            // The local start position is converted through this object's transform, not the
-            // target's parent.
-            target.position = transform.TransformPoint(startPosition);
+            // The start pose is local to the target's parent, as Start places it.
+            target.localPosition = startPosition;
+            target.localRotation = Quaternion.Euler(startRotation);
         }
     }
 }
