@@ -22,10 +22,15 @@ namespace Prinetix.Swaperoo
             meshRenderer = GetComponent<MeshRenderer>();
             // A private material copy keeps this cable's emission progress from lighting every
             // cable that shares the material.
-            material = new Material(meshRenderer.material);
+            material = new Material(meshRenderer.sharedMaterial);
             meshRenderer.material = material;
             
             material.SetFloat(EmissionProgress, 0f);
+        }
+
+        private void OnDestroy()
+        {
+            Destroy(material);
         }
 
         public override Tween BuildTween()
