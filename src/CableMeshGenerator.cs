@@ -35,8 +35,8 @@ namespace Prinetix.Swaperoo
         {
             GetReferences();
 
-            // An empty or absent spline leaves the mesh untouched.
-            if (spline == null || spline.Spline == null || spline.Spline.Count == 0) return;
+            // An absent spline, or one with fewer than the two knots a tube needs, builds no tube.
+            if (spline == null || spline.Spline == null || spline.Spline.Count < 2) return;
 
             CreateKnotTransformParent();
 
@@ -55,6 +55,8 @@ namespace Prinetix.Swaperoo
             knotCount = spline.Spline.Count;
             
             meshFilter = GetComponent<MeshFilter>();
+            // The mesh of the previous call is replaced, so it is destroyed first.
+            if (mesh) DestroyImmediate(mesh);
             mesh = new Mesh { name = "Cable" };
             meshFilter.mesh = mesh;
         }

@@ -188,6 +188,7 @@ namespace Game.Tests
             Mesh mesh = plane.GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal(new[] { new Vector3(-1, 0, 0), new Vector3(-1, 2, 0), new Vector3(3, 2, 0), new Vector3(3, 0, 0) }, mesh.vertices);
             Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, mesh.triangles);
+            Assert.All(mesh.normals, n => Assert.Equal(Vector3.back, n));
             Assert.Equal(new Vector3(1, 1, 0), plane.GetComponent<BoxCollider>().center);
             Assert.Equal(new Vector3(4, 2, 0.1f), plane.GetComponent<BoxCollider>().size);
         }
@@ -210,6 +211,11 @@ namespace Game.Tests
             Assert.All(distances, d => Assert.InRange(d, 0.07f, 0.101f));
             Assert.Contains(mesh.vertices, v => Mathf.Abs(Vector3.Distance(v, points[0]) - 0.1f) < 1e-4f);
             Assert.Contains(mesh.vertices, v => Mathf.Abs(Vector3.Distance(v, points[2]) - 0.1f) < 1e-4f);
+            Assert.Equal(0, cable.transform.childCount);
+
+            // A spline with its first knot only, as while it is being placed, builds nothing.
+            cable.GetComponent<SplineContainer>().Spline = new Spline(new[] { new BezierKnot(new float3(0, 0, 0)) });
+            generator.GenerateMesh();
             Assert.Equal(0, cable.transform.childCount);
         }
 
@@ -338,6 +344,9 @@ namespace Game.Tests
             EngineLoop.RunFor(0.1f);
             Assert.False(connector.activeSelf);
             Assert.Equal(0, generatorSource.material.GetFloat("_EnergyProgress"));
+            key.transform.position = new Vector3(-20, 0, 0);
+            EngineLoop.RunFor(0.1f);
+            Assert.Equal(2, connector.GetComponents<VFXCustomPositionBinder>().Length);
         }
 
         private static float DistanceToSegment(Vector3 point, Vector3 a, Vector3 b)

@@ -119,6 +119,10 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => !zone.Emitting, 5));
             Assert.True(player.transform.position.z < GameScenes.LevelSpawn.z + 2.5f);
             Assert.Equal(new[] { false }, changes);
+            crate.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(() => zone.Emitting, 1));
+            Object.Destroy(crate);
+            Assert.True(EngineLoop.RunUntil(() => !zone.Emitting, 1));
         }
 
         [Fact]
@@ -191,6 +195,16 @@ namespace Game.Tests
             EngineLoop.RunFor(0.15f);
             Assert.False(repeater.Emitting);
             Assert.False(delayOff.Emitting);
+
+            // A change back within the delay cancels the delayed one.
+            input.Toggle();
+            EngineLoop.RunFor(0.3f);
+            input.Toggle();
+            EngineLoop.RunFor(0.3f);
+            input.Toggle();
+            EngineLoop.RunFor(0.8f);
+            Assert.False(delayOn.Emitting);
+            Assert.True(delayOff.Emitting);
         }
 
         [Fact]
@@ -207,7 +221,7 @@ namespace Game.Tests
                 any = go.AddComponent<Record>();
                 all = go.AddComponent<Record>();
                 Receiver(none, 0, a, b);
-                Receiver(any, 1, a, b);
+                Receiver(any, 1, a, null, b);
                 Receiver(all, 2, a, b);
             });
             a.Toggle();
