@@ -115,8 +115,9 @@ namespace Prinetix.Swaperoo
 
         protected bool IsSwapable(Collider other, out ISwapable swapable)
         {
-            // Searches children, so the swapable may sit below the collider in the hierarchy.
-            swapable = other.GetComponentInChildren<ISwapable>();
+            // Searches children, so the swapable may sit below the collider in the hierarchy. A
+            // destroyed collider, whose exit ReliableTrigger still raises, has none.
+            swapable = other ? other.GetComponentInChildren<ISwapable>() : null;
             return swapable != null;
         }
 
@@ -155,7 +156,7 @@ namespace Prinetix.Swaperoo
 
         protected bool IsPlayer(Collider other)
         {
-            return other.IsTaggedAs(playerTag);
+            return other && other.IsTaggedAs(playerTag);
         }
     }
 }

@@ -58,7 +58,8 @@ namespace Prinetix.Swaperoo
         
         private void TriggerExit(Collider other)
         {
-            var swapable = other.GetComponentInChildren<Swapable>();
+            // A destroyed collider's exit finds no swapable.
+            var swapable = other ? other.GetComponentInChildren<Swapable>() : null;
             
             if (swapable == null || swapable.GetType() == typeof(SwapablePlayer))
                 return;

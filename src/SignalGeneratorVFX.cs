@@ -47,7 +47,8 @@ namespace Prinetix.Swaperoo
         }
         private void OnValidColliderExit(Collider collider)
         {
-            var colliderVFX = collider.GetComponent<GeneratorKeyVFX>();
+            // A destroyed collider's exit finds no effect to stop.
+            var colliderVFX = collider ? collider.GetComponent<GeneratorKeyVFX>() : null;
             if (colliderVFX == null)
                 return;
 
