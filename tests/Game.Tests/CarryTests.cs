@@ -17,28 +17,6 @@ namespace Game.Tests
         /// <summary>Straight ahead of the spawned player's eyes, 2 m away.</summary>
         private static readonly Vector3 Ahead = LevelSpawn + new Vector3(0, 1.6f, 2);
 
-        /// <summary>A floating swapable box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
-        private static PortableObject Box(Vector3 position) => Box<Swapable>(position);
-
-        private static PortableObject Box<T>(Vector3 position) where T : Swapable
-        {
-            var box = Inactive("Box");
-            box.transform.position = position;
-            box.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-            var body = box.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.mass = 2;
-            return Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", Child(box, "Visuals")),
-                ("pickedUpPhysicMaterial", new PhysicMaterial()), ("swapable", Add<T>(box, ("swapPositionTarget", body))));
-        }
-
-        private static PortableObject ActiveBox(Vector3 position)
-        {
-            var box = Box(position);
-            box.gameObject.SetActive(true);
-            return box;
-        }
-
         private static MeshRenderer Renderer(GameObject gameObject)
         {
             var renderer = gameObject.AddComponent<MeshRenderer>();

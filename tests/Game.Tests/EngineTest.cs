@@ -30,6 +30,28 @@ namespace Game.Tests
             GameScenes.Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", visuals),
                 ("swapable", GameScenes.Add<Swapable>(box, ("swapPositionTarget", body))));
 
+        /// <summary>A floating swapable box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
+        protected static PortableObject Box(Vector3 position) => Box<Swapable>(position);
+
+        protected static PortableObject Box<T>(Vector3 position) where T : Swapable
+        {
+            var box = GameScenes.Inactive("Box");
+            box.transform.position = position;
+            box.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            var body = box.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            body.mass = 2;
+            return GameScenes.Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", GameScenes.Child(box, "Visuals")),
+                ("pickedUpPhysicMaterial", new PhysicMaterial()), ("swapable", GameScenes.Add<T>(box, ("swapPositionTarget", body))));
+        }
+
+        protected static PortableObject ActiveBox(Vector3 position)
+        {
+            var box = Box(position);
+            box.gameObject.SetActive(true);
+            return box;
+        }
+
         /// <summary>A new start of the game: the engine and the game's statics are fresh; files stay.</summary>
         protected static void Restart()
         {

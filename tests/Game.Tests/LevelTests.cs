@@ -125,15 +125,7 @@ namespace Game.Tests
         public void EnteringTheEndPortalLoadsTheNextLevelAndSavesTheProgress()
         {
             // Carried in, with no portable achievement set on the portal.
-            var player = LoadLevel(() =>
-            {
-                var box = new GameObject("Box");
-                box.transform.position = GameScenes.LevelSpawn + new Vector3(0, 1.6f, 2);
-                box.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-                var body = box.AddComponent<Rigidbody>();
-                body.useGravity = false;
-                Portable(box, body, GameScenes.Child(box, "Visuals"));
-            });
+            var player = LoadLevel(() => ActiveBox(GameScenes.LevelSpawn + new Vector3(0, 1.6f, 2)));
             InputDriver.Tap("<Keyboard>/e");
             EngineLoop.RunFor(0.3f);
             Assert.True(player.GetComponent<PortableObjectPicker>().IsCarrying);
