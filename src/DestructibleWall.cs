@@ -38,7 +38,7 @@ namespace Prinetix.Swaperoo
             StartCoroutine(OnBombDetonatedImpl(bomb.transform.position, bomb.EffectRadius));
         }
 
-        private IEnumerator OnBombDetonatedImpl(Vector3 bombPosition, float bomEffectRadius)
+        private IEnumerator OnBombDetonatedImpl(Vector3 bombPosition, float bombEffectRadius)
         {
             // An override lets the designer aim the blast from a fixed point instead of the bomb.
             if (explosionOriginOverride)
@@ -55,7 +55,7 @@ namespace Prinetix.Swaperoo
             foreach (ExplodingPiece piece in pieces)
             {
                 piece.transform.localScale = Vector3.one * 0.75f;
-                piece.OnDetonate(bombPosition, bomEffectRadius);
+                piece.OnDetonate(bombPosition, bombEffectRadius);
             }
             destroySoundEvent.Post(gameObject);
             
