@@ -157,9 +157,9 @@ namespace Prinetix.Swaperoo
             const float spawnRayDistance = 100f;
             // Aims a ray from outside the area back toward its centre to find the edge in a random
             // direction, then blends between centre and edge.
-            Vector3 randomPointInSpawnArea = RandomOnUnitCircleXZ();
-            Vector3 startPoint = spawnArea.transform.position + randomPointInSpawnArea * spawnRayDistance;
-            Ray ray = new Ray(startPoint, randomPointInSpawnArea * -1);
+            Vector3 randomDirection = RandomOnUnitCircleXZ();
+            Vector3 startPoint = spawnArea.transform.position + randomDirection * spawnRayDistance;
+            Ray ray = new Ray(startPoint, randomDirection * -1);
             if (spawnArea.Raycast(ray, out RaycastHit hit, spawnRayDistance))
             {
                 float randomBlend = Random.value;
