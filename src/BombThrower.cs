@@ -84,8 +84,7 @@ namespace Prinetix.Swaperoo
                 // The bomb may have been destroyed by StopThrowing during the wait.
                 if (bomb != null)
                 {
-                    Vector3 vector = CalculateLaunchVector();
-                    bomb.Rigidbody.AddForce(vector, ForceMode.VelocityChange);
+                    bomb.Rigidbody.AddForce(CalculateLaunchVector(), ForceMode.VelocityChange);
                     throwSoundEvent.Post(gameObject);
                     bomb.StartDetonationTimer(bombDetonationTime);
                     throwingBomb = null;
