@@ -29,12 +29,12 @@ namespace Prinetix.Swaperoo
         {
             get
             {
-                // Reading mesh.material gives this renderer its own material instance, so tweens
-                // below change only this piece.
-                var mesh = GetComponent<MeshRenderer>();
-                if (mesh)
+                // Reading meshRenderer.material gives this renderer its own material instance, so
+                // tweens below change only this piece.
+                var meshRenderer = GetComponent<MeshRenderer>();
+                if (meshRenderer)
                 {
-                    return mesh.material;
+                    return meshRenderer.material;
                 }
 
                 return null;
@@ -47,10 +47,10 @@ namespace Prinetix.Swaperoo
         
         private void Awake()
         {
-            var mesh = GetComponent<MeshRenderer>();
-            if (mesh)
+            var meshRenderer = GetComponent<MeshRenderer>();
+            if (meshRenderer)
             {
-                material = mesh.material;
+                material = meshRenderer.material;
             }
         }
 
@@ -61,14 +61,14 @@ namespace Prinetix.Swaperoo
             col.enabled = true;
             
             float strength = UnityEngine.Random.Range(minStrength, maxStrength);
-            Vector3 position = forcePosition;
+            Vector3 blastPoint = forcePosition;
             // Blast point is raised 75% of the way toward the wall's height, e.g. bomb y 0 and
             // wall y 2 gives 1.5, so pieces are thrown outward more than upward.
-            position.y = Mathf.Lerp(forcePosition.y, transform.parent.position.y, 0.75f);
+            blastPoint.y = Mathf.Lerp(forcePosition.y, transform.parent.position.y, 0.75f);
             
             // Strength is scaled by 1000 and the force radius doubled so pieces beyond the bomb
             // radius still move.
-            body.AddExplosionForce(strength * 1000, position, forceEffectRadius * 2);
+            body.AddExplosionForce(strength * 1000, blastPoint, forceEffectRadius * 2);
             
             Dissolve();
         }
