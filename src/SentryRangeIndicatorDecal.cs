@@ -195,10 +195,8 @@ namespace Prinetix.Swaperoo
                 var raycastHit = RaycastHits[index];
                 // The angle must match the formula in RenderRoutine exactly, because the hit at
                 // this index belongs to the ray fired at that angle.
-                var i = index;
-
                 // Calculate the direction of the ray
-                var angle = 2 * Mathf.PI / RaycastResolution * i;
+                var angle = 2 * Mathf.PI / RaycastResolution * index;
                 var xDir = Mathf.Cos(angle);
                 var yDir = Mathf.Sin(angle);
 
