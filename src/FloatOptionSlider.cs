@@ -14,8 +14,8 @@ namespace Prinetix.Swaperoo
             SetValueDisplay(displayValue);
             // The option ID comes from the serialized field, so each slider instance can drive a
             // different float option.
-            Option<float> soundOption = new(optionId, adjustedValue);
-            soundOption.Apply();
+            Option<float> option = new(optionId, adjustedValue);
+            option.Apply();
         }
     }
 }
