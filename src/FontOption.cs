@@ -11,8 +11,7 @@ namespace Prinetix.Swaperoo
         {
             // Every font choice shares the "Font" ID, so applying one replaces the previous font
             // setting.
-            Option<TMP_FontAsset> fontOption = new Option<TMP_FontAsset>("Font", fontAsset);
-            return fontOption;
+            return new Option<TMP_FontAsset>("Font", fontAsset);
         }
     }
 }

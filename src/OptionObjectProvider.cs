@@ -17,8 +17,7 @@ namespace Prinetix.Swaperoo
             // Lazy initialization means platform filtering happens on first use, not on Awake.
             if (!isInitialized) Initialize();
             OptionWrapper wrapper = options[index];
-            Option option = wrapper.GetOption();
-            return option;
+            return wrapper.GetOption();
         }
 
         public int GetDefaultOptionIndex()

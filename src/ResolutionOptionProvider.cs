@@ -34,8 +34,7 @@ namespace Prinetix.Swaperoo
         {
             if (!initialized) Initialize();
             ResolutionOption option = resolutionOptions[index];
-            string output = option.GetDisplayName();
-            return output;
+            return option.GetDisplayName();
         }
 
         private void Initialize()
