@@ -70,9 +70,9 @@ namespace Prinetix.Swaperoo
         /// </summary>
         public static bool TryGetOption<T>(string optionID, out T option) where T : class, IOption
         {
-            if (currentOptions.TryGetValue(optionID, out var iOption))
+            if (currentOptions.TryGetValue(optionID, out var storedOption))
             {
-                option = iOption as T;
+                option = storedOption as T;
                 return true;
             }
             else

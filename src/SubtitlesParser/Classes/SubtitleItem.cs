@@ -31,9 +31,9 @@ namespace SubtitlesParser.Classes
         {
             // The five-argument TimeSpan constructor takes milliseconds last, so 1500 becomes
             // 00:00:01.5.
-            TimeSpan timeSpan = new TimeSpan(0, 0, 0, 0, StartTime);
-            TimeSpan timeSpan2 = new TimeSpan(0, 0, 0, 0, EndTime);
-            return string.Format("{0} --> {1}: {2}", timeSpan.ToString("G"), timeSpan2.ToString("G"),
+            TimeSpan start = new TimeSpan(0, 0, 0, 0, StartTime);
+            TimeSpan end = new TimeSpan(0, 0, 0, 0, EndTime);
+            return string.Format("{0} --> {1}: {2}", start.ToString("G"), end.ToString("G"),
                 string.Join(Environment.NewLine, Lines));
         }
     }
