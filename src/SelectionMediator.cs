@@ -91,7 +91,7 @@ namespace Prinetix.Swaperoo
             return success;
         }
 
-        public bool TryDeselect(ISwapable target, RaycastHit selectSource)
+        public bool TryDeselect(ISwapable target, RaycastHit deselectSource)
         {
             if (target is null)
             {
@@ -99,14 +99,14 @@ namespace Prinetix.Swaperoo
             }
 
             var success = false;
-            var deselectRequest = new DeselectRequest(target, selectSource);
+            var deselectRequest = new DeselectRequest(target, deselectSource);
             var rulesPass = DeselectionRules.IsTargetValid(deselectRequest);
 
             if (IsSelected(target) && rulesPass)
             {
                 // A deselection that passes the rules goes through the raycast path; ForceDeselect
                 // skips the rules and uses the system path.
-                DeselectByRaycast(target, selectSource);
+                DeselectByRaycast(target, deselectSource);
                 SwapableDeselected?.Invoke(new ISwapable[] { target });
                 success = true;
             }
