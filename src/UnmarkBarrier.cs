@@ -98,18 +98,18 @@ namespace Prinetix.Swaperoo
             return !playerContact && !swapableContacts.Contains(request.ObjectToSwap);
         }
 
-        public bool IsTargetValid(SelectRequest target)
+        public bool IsTargetValid(SelectRequest request)
         {
             if (!EnabledState)
             {
                 return true;
             }
             
-            Vector3 position = target.SelectionToAdd.GetObjectPosition();
-            Vector3 preferedPosition = target.SelectSource.point;
+            Vector3 position = request.SelectionToAdd.GetObjectPosition();
+            Vector3 hitPoint = request.SelectSource.point;
             
-            bool volumeRule = CheckVolumeRule(position, preferedPosition); 
-            bool isContained = swapableContacts.Contains(target.SelectionToAdd);
+            bool volumeRule = CheckVolumeRule(position, hitPoint); 
+            bool isContained = swapableContacts.Contains(request.SelectionToAdd);
 
             // A contained object may still be selected if the volume rule accepts the clicked
             // point; player contact always refuses.
