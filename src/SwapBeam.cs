@@ -71,12 +71,12 @@ namespace Prinetix.Swaperoo
             float normalizedPosition,
             float radius)
         {
-            Vector3 normalizedOffset = to - from;
-            float magnitude = normalizedOffset.magnitude;
+            Vector3 line = to - from;
+            float magnitude = line.magnitude;
             // With from at 0, to at 10 along X and a position of 0.6, the circle centre is at 6.
-            Vector3 offsetPosition = from + normalizedOffset.normalized * magnitude * normalizedPosition;
+            Vector3 offsetPosition = from + line.normalized * magnitude * normalizedPosition;
             float randomAngle = Random.Range(0f, 360f);
-            return new BezierKnot(PositionOnCircle(offsetPosition, normalizedOffset.normalized, radius, randomAngle));
+            return new BezierKnot(PositionOnCircle(offsetPosition, line.normalized, radius, randomAngle));
         }
 
         /// <summary>
@@ -96,9 +96,7 @@ namespace Prinetix.Swaperoo
             float cos = Mathf.Cos(angleInRadians) * radius;
             float sin = Mathf.Sin(angleInRadians) * radius;
 
-            Vector3 instantiatedPos = position + tangent * cos + bitangent * sin;
-
-            return instantiatedPos;
+            return position + tangent * cos + bitangent * sin;
         }
     }
 }
