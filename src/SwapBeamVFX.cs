@@ -75,14 +75,14 @@ namespace Prinetix.Swaperoo
         
         private void DisplayHitEffect(Vector3 position, Vector3 viewNormal)
         {
-            var hit = Instantiate(swapBeamHit, position, Quaternion.LookRotation(viewNormal));
-            beamHitEvent.Post(hit);
+            var hitEffect = Instantiate(swapBeamHit, position, Quaternion.LookRotation(viewNormal));
+            beamHitEvent.Post(hitEffect);
         }
 
         private bool HandleBarrierHit(RaycastHit hit)
         {
-            var barrier = hit.transform.GetComponent<ScriptableTags>();
-            if (barrier && barrier.Contains(barrierTag))
+            var tags = hit.transform.GetComponent<ScriptableTags>();
+            if (tags && tags.Contains(barrierTag))
             {
                 var barrierHitFeedback = hit.transform.GetComponent<BarrierHitFeedback>();
                 if (barrierHitFeedback)
