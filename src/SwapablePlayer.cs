@@ -77,7 +77,7 @@ namespace Prinetix.Swaperoo
         #region Movement
         private IEnumerator MoveToTarget(Vector3 targetPosition, float duration)
         {
-            var currentPosition = GetObjectPosition();
+            var startPosition = GetObjectPosition();
             var elapsedTime = 0f;
 
             // Moves in physics steps. With a duration of zero the loop is skipped and the player
@@ -88,7 +88,7 @@ namespace Prinetix.Swaperoo
                 elapsedTime += Time.fixedDeltaTime;
                 var progress = elapsedTime / duration;
                 var moveProgress = curve.Evaluate(progress);
-                var position = Vector3.Lerp(currentPosition, targetPosition, moveProgress);
+                var position = Vector3.Lerp(startPosition, targetPosition, moveProgress);
                 SetObjectPosition(position);
                 OnMoveAnimationUpdated?.Invoke(progress);
             }
