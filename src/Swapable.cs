@@ -279,7 +279,7 @@ namespace Prinetix.Swaperoo
 
         private static void SetMaterialSwapOffset(Material material, Vector3 offset)
         {
-            material.SetVector("_SwapOffset", (Vector4)offset);
+            material.SetVector("_SwapOffset", offset);
         }
 
         protected static Tween TweenMaterialProgress(Material material, float endValue, float duration)
