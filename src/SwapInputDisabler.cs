@@ -27,7 +27,7 @@ namespace Prinetix.Swaperoo
             swapInput = args.PlayerObject.GetComponentInChildren<SwapInput>();
             swapInput.enabled = false;
 
-            Debug.Log($"[Swap Input Disabler] Disabled swap input.", this);
+            Debug.Log(logPrefix + "Disabled swap input.", this);
         }
 
         public void EnableSwapInputDelayed(float delayInSeconds)
@@ -44,7 +44,7 @@ namespace Prinetix.Swaperoo
 
             swapInput.enabled = true;
 
-            Debug.Log("[Swap Input Disabler] Enabled swap input.", this);
+            Debug.Log(logPrefix + "Enabled swap input.", this);
         }
     }
 }
