@@ -21,9 +21,8 @@ namespace Prinetix.Swaperoo
         {
             var instance = Instantiate(BarrierFeedback, transform, false);
             
-            var filter = instance.GetComponent<MeshFilter>();
             // Uses this object's own mesh so the effect matches the barrier's shape.
-            filter.mesh = GetComponent<MeshFilter>().mesh;
+            instance.GetComponent<MeshFilter>().mesh = GetComponent<MeshFilter>().mesh;
             
             // Reading .material clones it per instance, so each hit animates independently.
             var materialToMove = instance.GetComponent<MeshRenderer>().material;

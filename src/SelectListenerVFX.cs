@@ -76,8 +76,7 @@ namespace Prinetix.Swaperoo
         {
             if (args.Hit.HasValue)
             {
-                var position = args.Hit.Value.point;
-                selectableDisplay.material.SetVector(HitPositionID, position);
+                selectableDisplay.material.SetVector(HitPositionID, args.Hit.Value.point);
             }
         }
 

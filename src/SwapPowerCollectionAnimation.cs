@@ -56,8 +56,7 @@ namespace Prinetix.Swaperoo
             collectableAnimator.SetTrigger(DespawnID);
             
             // Binders are set up before activation so the effect's first frame has both positions.
-            var binder = swapPowerCollect.GetComponent<VFXPropertyBinder>();
-            SetUpConnector(binder);
+            SetUpConnector(swapPowerCollect.GetComponent<VFXPropertyBinder>());
             swapPowerCollect.gameObject.SetActive(true);
             SwapPowerCollected?.Invoke();
         }

@@ -43,8 +43,7 @@ namespace Prinetix.Swaperoo
         {
             onRequestExecuted?.Invoke(this);
 
-            var swap = new Swap(swapableA, swapableB, TriggersReswap(), coroutineRunner);
-            return swap;
+            return new Swap(swapableA, swapableB, TriggersReswap(), coroutineRunner);
         }
 
         public void CancelRequest()
