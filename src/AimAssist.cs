@@ -76,19 +76,17 @@ namespace Prinetix.Swaperoo
         private Vector2 CalculateAimAssistInput(RaycastHit aimBoxHit)
         {
             var directionToBox = (aimBoxHit.transform.position - transform.position).normalized;
-            var boxProjectedOntoRight = Vector3.ProjectOnPlane(transform.forward, transform.right);
+            var forwardProjectedOntoRight = Vector3.ProjectOnPlane(transform.forward, transform.right);
             var directionToBoxProjectedOntoRight = Vector3.ProjectOnPlane(directionToBox, transform.right);
-            var yawAngle = Vector3.SignedAngle(boxProjectedOntoRight, directionToBoxProjectedOntoRight,
+            var pitchAngle = Vector3.SignedAngle(forwardProjectedOntoRight, directionToBoxProjectedOntoRight,
                 transform.right);
-            var boxProjectedOntoUp = Vector3.ProjectOnPlane(transform.forward, Vector3.up);
+            var forwardProjectedOntoUp = Vector3.ProjectOnPlane(transform.forward, Vector3.up);
             var directionToBoxProjectedOntoUp = Vector3.ProjectOnPlane(directionToBox, Vector3.up);
-            var pitchAngle = Vector3.SignedAngle(boxProjectedOntoUp, directionToBoxProjectedOntoUp,
+            var yawAngle = Vector3.SignedAngle(forwardProjectedOntoUp, directionToBoxProjectedOntoUp,
                 Vector3.up);
-            // The axes are swapped and the yaw sign is flipped to fit the look-velocity convention
-            // of the caller.
-            var targetVelocity = new Vector2(pitchAngle, -yawAngle);
-            
-            return targetVelocity;
+            // Yaw goes first and the pitch sign is flipped to fit the look-velocity convention of
+            // the caller.
+            return new Vector2(yawAngle, -pitchAngle);
         }
 
         private float CalculateTargetValue(RaycastHit aimBoxHit)
@@ -113,16 +111,16 @@ namespace Prinetix.Swaperoo
             var size = boxCollider.size / 2;
             // Z is flattened, so only the front face's four edges are measured.
             size = Vector3.Scale(size, new Vector3(1, 1, 0));
-            var localScale = boxCollider.transform;
-            var directionCornerTopLeft = worldCenter + localScale.TransformVector(new Vector3(-size.x, -size.y));
-            var directionCornerTopRight = worldCenter + localScale.TransformVector(new Vector3(-size.x, size.y));
-            var directionCornerBottomRight = worldCenter + localScale.TransformVector(new Vector3(size.x, size.y));
-            var directionCornerBottomLeft = worldCenter + localScale.TransformVector(new Vector3(size.x, -size.y));
+            var boxTransform = boxCollider.transform;
+            var cornerBottomLeft = worldCenter + boxTransform.TransformVector(new Vector3(-size.x, -size.y));
+            var cornerTopLeft = worldCenter + boxTransform.TransformVector(new Vector3(-size.x, size.y));
+            var cornerTopRight = worldCenter + boxTransform.TransformVector(new Vector3(size.x, size.y));
+            var cornerBottomRight = worldCenter + boxTransform.TransformVector(new Vector3(size.x, -size.y));
             
-            boxEdgeBuffer[0] = new BoxEdge { A = directionCornerTopLeft, B = directionCornerTopRight };
-            boxEdgeBuffer[1] = new BoxEdge { A = directionCornerTopRight, B = directionCornerBottomRight };
-            boxEdgeBuffer[2] = new BoxEdge { A = directionCornerBottomRight, B = directionCornerBottomLeft };
-            boxEdgeBuffer[3] = new BoxEdge { A = directionCornerBottomLeft, B = directionCornerTopLeft };
+            boxEdgeBuffer[0] = new BoxEdge { A = cornerBottomLeft, B = cornerTopLeft };
+            boxEdgeBuffer[1] = new BoxEdge { A = cornerTopLeft, B = cornerTopRight };
+            boxEdgeBuffer[2] = new BoxEdge { A = cornerTopRight, B = cornerBottomRight };
+            boxEdgeBuffer[3] = new BoxEdge { A = cornerBottomRight, B = cornerBottomLeft };
         }
 
         private float CalculateDistanceFromBoxEdges(Vector3 point, Vector3 worldCenter)
@@ -160,12 +158,11 @@ namespace Prinetix.Swaperoo
         private static float CalculateDistanceFromEdge(Vector3 point, BoxEdge edge)
         {
             var edgeDirection = (edge.B - edge.A).normalized;
-            var pointToCenter = point - edge.A;
-            var dotProduct = Vector3.Dot(pointToCenter, edgeDirection);
+            var edgeStartToPoint = point - edge.A;
+            var dotProduct = Vector3.Dot(edgeStartToPoint, edgeDirection);
             var closestPointOnEdge = edge.A + dotProduct * edgeDirection;
-            var distance = (point - closestPointOnEdge).magnitude;
             
-            return distance;
+            return (point - closestPointOnEdge).magnitude;
         }
 
         private void OnAimAssistOptionChanged()
