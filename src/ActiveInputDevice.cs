@@ -54,15 +54,13 @@ namespace Prinetix.Swaperoo
         {
             // Devices that are neither keyboard, mouse nor gamepad map to Unknown, as does null
             // before any input.
-            InputDeviceType deviceType = device switch
+            return device switch
             {
                 Keyboard => InputDeviceType.KeyboardMouse,
                 Mouse => InputDeviceType.KeyboardMouse,
                 Gamepad => InputDeviceType.Gamepad,
                 _ => InputDeviceType.Unknown
             };
-
-            return deviceType;
         }
     }
 }

@@ -74,8 +74,7 @@ namespace Prinetix.Swaperoo
             PlayerStatus.PlayerDeath += OnDeath;
 
             // A negative X scale mirrors the hands for the other side.
-            Vector3 scale = new Vector3(mirror ? -1 : 1, 1, 1);
-            transform.localScale = scale;
+            transform.localScale = new Vector3(mirror ? -1 : 1, 1, 1);
         }
 
         private void OnObjectSwapInputReceived(ObjectSwapInputArgs args) => animator.SetTrigger(selectTriggerHash);
@@ -93,8 +92,7 @@ namespace Prinetix.Swaperoo
         {
             // A random float in 0..1 is set before the trigger so the animator can pick a swap
             // variant.
-            float rand = Random.value;
-            animator.SetFloat(randomFloatHash, rand);
+            animator.SetFloat(randomFloatHash, Random.value);
             animator.SetTrigger(swapTriggerHash);
         }
     }

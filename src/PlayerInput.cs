@@ -230,8 +230,7 @@ namespace Prinetix.Swaperoo
 
         private static Vector2 GetLookInput()
         {
-            var main = instance.controls.Main;
-            Vector2 input = main.Look.ReadValue<Vector2>();
+            Vector2 input = instance.controls.Main.Look.ReadValue<Vector2>();
 
             // Gamepad stick values are scaled by frame time. Mouse delta is already per frame, so
             // it is returned unchanged.
