@@ -51,7 +51,7 @@ namespace Prinetix.Swaperoo
 
             // Change image color to represent swapable objects
             if (Physics.Raycast(raycastSource.Value.GetRay(), out var hit, float.MaxValue, interactionLayers.Mask, QueryTriggerInteraction.Ignore) 
-                && hit.collider.TryGetComponent<Swapable>(out var swapable))
+                && hit.collider.TryGetComponent<Swapable>(out _))
             {
                 // Only colliders on the interaction layers count; triggers are ignored, so a
                 // trigger volume in front of an object does not block the tint.
