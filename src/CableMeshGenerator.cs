@@ -63,12 +63,11 @@ namespace Prinetix.Swaperoo
 
         private void CreateKnotTransformParent()
         {
-            var verticesPositionsParentGO = new GameObject
+            verticesPositionsParent = new GameObject
             {
                 name = "Vertices Parent",
                 transform = { parent = transform }
             };
-            verticesPositionsParent = verticesPositionsParentGO;
         }
 
         /// <summary>
@@ -125,7 +124,7 @@ namespace Prinetix.Swaperoo
             // edgeSubdivision 4 give (4 - 2) * 4 + 2 = 10 rings.
             knotCount = ((knotCount - 2) * edgeSubdivision) + 2;
             
-            DestroyImmediate(frameTransformGO.gameObject);
+            DestroyImmediate(frameTransformGO);
             
             return knotsWithEdges;
         }
@@ -138,12 +137,12 @@ namespace Prinetix.Swaperoo
             {
                 bezierKnots.Add(knot);
                     
-                var knotStruct = new Knot
+                var savedKnot = new Knot
                 {
                     Position = knot.Position
                 };
                 
-                knots.Add(knotStruct);
+                knots.Add(savedKnot);
             }
             
             // Every knot is written back with the In tangent mode, and only after all of them have
@@ -232,8 +231,7 @@ namespace Prinetix.Swaperoo
                 // the ends are set exactly.
                 var progress = (1f / (edgeSubdivision - 1)) * i;
 
-                var knotPosition = CalculatePosOnBezierCurve(startPosition, endPosition, currentKnot, progress);
-                edgePositions[i] = knotPosition;
+                edgePositions[i] = CalculatePosOnBezierCurve(startPosition, endPosition, currentKnot, progress);
             }
 
             edgePositions[edgePositions.Length - 1] = endPosition;
@@ -280,32 +278,27 @@ namespace Prinetix.Swaperoo
         /// </summary>
         private static Vector3 GetPointOnCircle(Vector3 knotPosition, float radius, float radAngle)
         {
-            var point = new Vector3
+            return new Vector3
             {
                 x = radius * Mathf.Cos(radAngle) + knotPosition.x,
                 y = radius * Mathf.Sin(radAngle) + knotPosition.y,
                 z = knotPosition.z
             };
-
-            return point;
         }
 
         private static float CalculateCurvature(float degrees)
         {
-            var radians = degrees * (Mathf.PI / 180);
+            var radians = degrees * Mathf.Deg2Rad;
             var cos = Mathf.Cos(radians);
-            var multiplier = 1 + cos;
 
-            return multiplier;
+            return 1 + cos;
         }
 
         private static Vector3 CalculatePosOnBezierCurve(Vector3 startPoint, Vector3 endPoint, Vector3 handlePoint, float progress)
         {
             var lerpStartToHandle = Vector3.Lerp(startPoint, handlePoint, progress);
             var lerpHandleToEnd = Vector3.Lerp(handlePoint, endPoint, progress);
-            var result = Vector3.Lerp(lerpStartToHandle, lerpHandleToEnd, progress);
-
-            return result;
+            return Vector3.Lerp(lerpStartToHandle, lerpHandleToEnd, progress);
         }
 
         /// <summary>
@@ -321,9 +314,9 @@ namespace Prinetix.Swaperoo
             {
                 for (var j = 0; j < VertexCountPerVertexPos; j++)
                 {
-                    foreach (var t in knots[i].VertexPositions)
+                    foreach (var vertexPosition in knots[i].VertexPositions)
                     {
-                        vertices.Add(t);
+                        vertices.Add(vertexPosition);
                     }
                 }
             }
@@ -347,20 +340,20 @@ namespace Prinetix.Swaperoo
         /// </summary>
         private List<int> CreateTriangles(List<Vector3> vertices)
         {
-            // o is the index count of one segment: subdivision quads of 2 triangles with 3 indices
-            // each.
-            var o = subdivision * 3 * 2;
-            var p = subdivision * 2;
-            var r = p + subdivision;
+            // segmentIndexCount is the index count of one segment: subdivision quads of 2 triangles
+            // with 3 indices each.
+            var segmentIndexCount = subdivision * 3 * 2;
+            var nextRingStart = subdivision * 2;
+            var nextRingCopyStart = nextRingStart + subdivision;
             var triangles = new int[]
             {
-                0, 1, p, 1, p + 1, p, 
-                subdivision + 1, subdivision + 2, r + 1, subdivision + 2, r + 2, r + 1
+                0, 1, nextRingStart, 1, nextRingStart + 1, nextRingStart, 
+                subdivision + 1, subdivision + 2, nextRingCopyStart + 1, subdivision + 2, nextRingCopyStart + 2, nextRingCopyStart + 1
             };
 
             var trianglesList = new List<int>(triangles);
 
-            for (var j = triangles.Length; j < o; j++)
+            for (var j = triangles.Length; j < segmentIndexCount; j++)
             {
                 // Each step of +2 shifts the template quad around the ring. The doubled ring
                 // layout keeps this step inside the block.
@@ -369,9 +362,9 @@ namespace Prinetix.Swaperoo
 
             for (var j = 0; j < knotCount - 2; j++)
             {
-                for (var i = 0; i < o; i++)
+                for (var i = 0; i < segmentIndexCount; i++)
                 {
-                    trianglesList.Add(trianglesList[i + j * o] + subdivision * 2);
+                    trianglesList.Add(trianglesList[i + j * segmentIndexCount] + subdivision * 2);
                 }
             }
 
@@ -379,9 +372,9 @@ namespace Prinetix.Swaperoo
             // tail, so the wrap-around quad gets its own UV and normals.
             for (var i = 0; i < knotCount - 1; i++)
             {
-                trianglesList[(o + (i) * o) - 5] = vertices.Count - ((i * 2 + 1));
-                trianglesList[(o + (i) * o) - 3] = vertices.Count - ((i * 2 + 1));
-                trianglesList[(o + (i) * o) - 2] = vertices.Count - ((i * 2 + 2));
+                trianglesList[(segmentIndexCount + (i) * segmentIndexCount) - 5] = vertices.Count - ((i * 2 + 1));
+                trianglesList[(segmentIndexCount + (i) * segmentIndexCount) - 3] = vertices.Count - ((i * 2 + 1));
+                trianglesList[(segmentIndexCount + (i) * segmentIndexCount) - 2] = vertices.Count - ((i * 2 + 2));
             }
 
             return trianglesList;
@@ -435,7 +428,7 @@ namespace Prinetix.Swaperoo
             mesh.triangles = triangles.ToArray();
             mesh.uv = uv.ToArray();
             mesh.RecalculateNormals();
-            var avrgNormals = new Vector3[vertices.Count];
+            var averagedNormals = new Vector3[vertices.Count];
 
             // Each ring's two copies get the average of their normals, so shading stays smooth
             // where segments meet.
@@ -446,23 +439,23 @@ namespace Prinetix.Swaperoo
 
                 for (var m = 0; m < subdivision; m++)
                 {
-                    avrgNormals[m + i] = avrgNormals[m + j] = (mesh.normals[m + i] + mesh.normals[m + j]) / 2f;
+                    averagedNormals[m + i] = averagedNormals[m + j] = (mesh.normals[m + i] + mesh.normals[m + j]) / 2f;
                 }
 
                 if (k > 0 && k < knotCount - 1)
                 {
                     // The tail seam vertices copy their ring's averaged normal, so the seam leaves
                     // no shading line.
-                    avrgNormals[avrgNormals.Length - (k * VertexCountPerVertexPos)] = avrgNormals[i];
-                    avrgNormals[avrgNormals.Length - (k * VertexCountPerVertexPos + 1)] = avrgNormals[j];
+                    averagedNormals[averagedNormals.Length - (k * VertexCountPerVertexPos)] = averagedNormals[i];
+                    averagedNormals[averagedNormals.Length - (k * VertexCountPerVertexPos + 1)] = averagedNormals[j];
                 }
             }
 
-            avrgNormals[avrgNormals.Length - ((knotCount - 1) * VertexCountPerVertexPos)] = 
-                avrgNormals[(knotCount - 1) * subdivision * VertexCountPerVertexPos];
-            avrgNormals[^1] = avrgNormals[0];
+            averagedNormals[averagedNormals.Length - ((knotCount - 1) * VertexCountPerVertexPos)] = 
+                averagedNormals[(knotCount - 1) * subdivision * VertexCountPerVertexPos];
+            averagedNormals[^1] = averagedNormals[0];
             
-            mesh.normals = avrgNormals;
+            mesh.normals = averagedNormals;
 
             // The helper transforms were only needed to compute positions, so they are removed
             // once the mesh is built.
