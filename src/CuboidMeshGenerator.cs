@@ -480,32 +480,32 @@ namespace Prinetix.Swaperoo
             for(int i = 0; i < 4; i++)
             {
                 int offset = 4 * i;
-                int faceIndex = (i % 2 == 0) ? 48 : 72;
+                int copyOffset = (i % 2 == 0) ? 48 : 72;
 
-                bevelTriangles.Add(faceIndex + 19 - i);
+                bevelTriangles.Add(copyOffset + 19 - i);
                 // For i = 3 the term becomes 19 - (-1) - 1 = 19, which wraps the up-face index
                 // from 16 back round to 19.
-                bevelTriangles.Add(faceIndex + (19 - (i == 3 ? -1 : i)) - 1);
-                bevelTriangles.Add(faceIndex + offset + 2);
+                bevelTriangles.Add(copyOffset + (19 - (i == 3 ? -1 : i)) - 1);
+                bevelTriangles.Add(copyOffset + offset + 2);
 
-                bevelTriangles.Add(faceIndex + 19 - i);
-                bevelTriangles.Add(faceIndex + offset + 2);
-                bevelTriangles.Add(faceIndex + offset + 1);
+                bevelTriangles.Add(copyOffset + 19 - i);
+                bevelTriangles.Add(copyOffset + offset + 2);
+                bevelTriangles.Add(copyOffset + offset + 1);
             }
             
             // Top and bottom face
             for (int i = 0; i < 4; i++)
             {
                 int offset = 4 * i;
-                int faceIndex = (i % 2 == 0) ? 48 : 72;
+                int copyOffset = (i % 2 == 0) ? 48 : 72;
                 
-                bevelTriangles.Add(faceIndex + 20 + (i + 3) % 4);
-                bevelTriangles.Add(faceIndex + 20 + (i + 2) % 4);
-                bevelTriangles.Add(faceIndex + offset);
+                bevelTriangles.Add(copyOffset + 20 + (i + 3) % 4);
+                bevelTriangles.Add(copyOffset + 20 + (i + 2) % 4);
+                bevelTriangles.Add(copyOffset + offset);
 
-                bevelTriangles.Add(faceIndex + 20 + (i + 3) % 4);
-                bevelTriangles.Add(faceIndex + offset);
-                bevelTriangles.Add(faceIndex + offset + 3);
+                bevelTriangles.Add(copyOffset + 20 + (i + 3) % 4);
+                bevelTriangles.Add(copyOffset + offset);
+                bevelTriangles.Add(copyOffset + offset + 3);
             }
         }
 
