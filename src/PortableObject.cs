@@ -18,7 +18,7 @@ namespace Prinetix.Swaperoo
         /// </summary>
         private static readonly RigidbodyConfig PickedUpConfig = new RigidbodyConfig
         {
-            Mass = 0.0000001f,
+            Mass = PickedUpMass,
             Drag = 0,
             AngularDrag = 0,
             MaxAngularVelocity = float.PositiveInfinity,
@@ -194,7 +194,7 @@ namespace Prinetix.Swaperoo
         {
             // Keeps only downward vertical speed; horizontal and upward motion are removed.
             // Example: (3, 2, 1) becomes zero, and (0, -4, 0) is kept.
-            Vector3 dropVelocity = new Vector3(0, 1, 0) * rigidbody.velocity.y;
+            Vector3 dropVelocity = Vector3.up * rigidbody.velocity.y;
             if (dropVelocity.y > 0)
             {
                 dropVelocity.y = 0;
