@@ -178,9 +178,9 @@ namespace Prinetix.Swaperoo
             pickedUpRb.velocity = currentVelocity;
 
             // Rotate by the players view around the Y axis only
-            Quaternion onlyHoritonalRotation = Quaternion.Euler(0, yaw, 0);
-            Vector3 forward = onlyHoritonalRotation * currentObjectForward;
-            Vector3 up = onlyHoritonalRotation * currentObjectUp;
+            Quaternion onlyHorizontalRotation = Quaternion.Euler(0, yaw, 0);
+            Vector3 forward = onlyHorizontalRotation * currentObjectForward;
+            Vector3 up = onlyHorizontalRotation * currentObjectUp;
 
             // Skip rotation if no rotation is needed
             var rotation = Quaternion.LookRotation(forward, up) * Quaternion.Inverse(pickedUpRb.rotation);
