@@ -40,11 +40,11 @@ namespace Prinetix.Swaperoo
             sequence = DOTween.Sequence();
             // The press target is the offset taken as a local position, not added to the rest
             // position, while the return uses the stored world position.
-            var animationMove1 = buttonTransform.DOLocalMove(buttonPressedOffset, duration / 2f);
-            var animationMove2 = buttonTransform.DOMove(buttonDefaultPosition, duration / 2f);
+            var pressMove = buttonTransform.DOLocalMove(buttonPressedOffset, duration / 2f);
+            var returnMove = buttonTransform.DOMove(buttonDefaultPosition, duration / 2f);
 
-            sequence.Append(animationMove1);
-            sequence.Append(animationMove2);
+            sequence.Append(pressMove);
+            sequence.Append(returnMove);
 
             soundEvent.Post(gameObject);
         }

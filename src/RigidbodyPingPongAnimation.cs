@@ -37,11 +37,11 @@ namespace Prinetix.Swaperoo
             var positionTween = targetBody.DOMove(transform.TransformPoint(endPosition), animationDuration)
                 .From(transform.TransformPoint(startPosition)).SetEase(curve);
             
-            var startWRot = transform.rotation * Quaternion.Euler(startRotation);
-            var endWRot = transform.rotation * Quaternion.Euler(endRotation);
+            var startWorldRotation = transform.rotation * Quaternion.Euler(startRotation);
+            var endWorldRotation = transform.rotation * Quaternion.Euler(endRotation);
             // Euler angles are taken from world quaternions, so DORotate follows its own path
             // between the two angle sets, not necessarily the shortest one.
-            var rotationTween = targetBody.DORotate(endWRot.eulerAngles, animationDuration).From(startWRot.eulerAngles)
+            var rotationTween = targetBody.DORotate(endWorldRotation.eulerAngles, animationDuration).From(startWorldRotation.eulerAngles)
                 .SetEase(curve);
             
             var sequence = DOTween.Sequence();
