@@ -46,8 +46,7 @@ namespace Prinetix.Swaperoo
         /// </summary>
         public bool IsFinished()
         {
-            bool isFinished = Type == DurationType.TimerInSeconds && Mathf.Approximately(timer, 0f);
-            return isFinished;
+            return Type == DurationType.TimerInSeconds && Mathf.Approximately(timer, 0f);
         }
     }
 }

@@ -34,8 +34,7 @@ namespace Prinetix.Swaperoo
             }
 
             // The outline is hidden while a pulse is active, even if the indicator is requested.
-            var showSignal = !Emitting && indicatorIsVisible;
-            outlineVisual.SetActive(showSignal);
+            outlineVisual.SetActive(!Emitting && indicatorIsVisible);
         }
     }
 }

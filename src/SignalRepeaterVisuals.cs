@@ -11,9 +11,9 @@ namespace Prinetix.Swaperoo
         private void Update()
         {
             // The value is formatted with one decimal place, for example 1.25 shows as "1.3".
-            var intValue = string.Format("{0:F1}", repeater.Timer);
+            var timerText = string.Format("{0:F1}", repeater.Timer);
 
-            text.SetText(intValue);
+            text.SetText(timerText);
         }
     }
 }
