@@ -29,10 +29,10 @@ namespace Prinetix.Swaperoo
             }
         }
 
-        private void OnObjectSpawned(GameObject obj)
+        private void OnObjectSpawned(GameObject spawnedObject)
         {
             // The spawned object needs a PortableObject component.
-            obj.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
+            spawnedObject.GetComponent<PortableObject>().PickedUp += OnObjectPickedUp;
         }
 
         private void OnObjectPickedUp(PortableObject obj)
