@@ -37,24 +37,24 @@ namespace Prinetix.Swaperoo
         {
             // Each one-shot gets its own emitter object so overlapping sounds do not share a Wwise
             // game object.
-            GameObject gameObject = new($"AudioSource_OneShot_{audioEvent.Name}");
+            GameObject emitter = new($"AudioSource_OneShot_{audioEvent.Name}");
             // Parenting under the manager means one-shots are destroyed with it if the event never
             // ends.
-            gameObject.transform.SetParent(instance.gameObject.transform, false);
+            emitter.transform.SetParent(instance.gameObject.transform, false);
 
             // The object itself is passed as the cookie so the callback knows which one to
             // destroy.
-            audioEvent.Post(gameObject, (uint)AkCallbackType.AK_EndOfEvent, OneShotCallback, gameObject);
+            audioEvent.Post(emitter, (uint)AkCallbackType.AK_EndOfEvent, OneShotCallback, emitter);
         }
 
         static void OneShotCallback(object cookie, AkCallbackType type, object info)
         {
-            GameObject gameObject = (GameObject)cookie;
+            GameObject emitter = (GameObject)cookie;
 
             if (type == AkCallbackType.AK_EndOfEvent)
             {
                 // Destroy only on end of event; other callback types are ignored.
-                Destroy(gameObject);
+                Destroy(emitter);
             }
         }
     }

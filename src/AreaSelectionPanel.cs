@@ -25,12 +25,12 @@ namespace Prinetix.Swaperoo {
 			var firstElementSet = false;
 			for (var i = 0; i < areaCount; i++) {
 				if (LevelManager.IsAreaUnlocked(i)) {
-					var createdApp = AreaSelectionElement.Create(selectionElementPrefab, selectionElementParent, i, OnElementClick);
+					var createdElement = AreaSelectionElement.Create(selectionElementPrefab, selectionElementParent, i, OnElementClick);
 
 					// The first unlocked area gets initial focus; if none is unlocked, the initial
 					// selection is left unchanged.
 					if (!firstElementSet) {
-						panelSelection.ChangeInitialSelection(createdApp);
+						panelSelection.ChangeInitialSelection(createdElement);
 						firstElementSet = true;
 					}
 				}
