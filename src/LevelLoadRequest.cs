@@ -124,7 +124,7 @@ namespace Prinetix.Swaperoo
 
         public void Complete()
         {
-            // A request with no level loaded nothing to complete.
+            // A request with no level has loaded nothing to complete.
             if (levelSceneKey == null) return;
             CoroutineRunner.StartRoutine(CompleteRoutine());
         }
