@@ -27,8 +27,11 @@ namespace Game.Tests
 
         /// <summary>A portable object on the box, with the Swapable the game's carried objects have.</summary>
         protected static PortableObject Portable(GameObject box, Rigidbody body, GameObject visuals) =>
+            Portable<Swapable>(box, body, visuals);
+
+        protected static PortableObject Portable<T>(GameObject box, Rigidbody body, GameObject visuals) where T : Swapable =>
             GameScenes.Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", visuals),
-                ("swapable", GameScenes.Add<Swapable>(box, ("swapPositionTarget", body))));
+                ("swapable", GameScenes.Add<T>(box, ("swapPositionTarget", body))));
 
         /// <summary>A floating swapable box (no gravity until dropped) as a level would hold it, inactive until the caller is done.</summary>
         protected static PortableObject Box(Vector3 position) => Box<Swapable>(position);
@@ -41,8 +44,7 @@ namespace Game.Tests
             var body = box.AddComponent<Rigidbody>();
             body.useGravity = false;
             body.mass = 2;
-            return GameScenes.Add<PortableObject>(box, ("rigidbody", body), ("visualsGameObject", GameScenes.Child(box, "Visuals")),
-                ("pickedUpPhysicMaterial", new PhysicMaterial()), ("swapable", GameScenes.Add<T>(box, ("swapPositionTarget", body))));
+            return Portable<T>(box, body, GameScenes.Child(box, "Visuals")).SetField("pickedUpPhysicMaterial", new PhysicMaterial());
         }
 
         protected static PortableObject ActiveBox(Vector3 position)
